@@ -1,0 +1,8 @@
+/*
+ * Declares a DoctorInstrument subclass with no members of its own.
+ */
+using UnityEngine;
+
+public class BloodPressureCuff : DoctorInstrument
+{
+}

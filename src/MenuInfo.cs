@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;using System;[System.Serializable]public class MenuInfo{	public UIState uiState;	public GameObject mainPanelGO;	public GameObject childPanelGOStandardUI;	public GameObject childPanelGONewUI;	}

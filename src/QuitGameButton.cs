@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class QuitGameButton : MonoBehaviour 
+{
+	void OnMouseDown() 
+	{
+		// Input is turned off on press; in TAP_MODE the early return leaves it off.
+		InputManager.inputEnabled = false;
+	}
+
+	void OnMouseUp() 
+	{
+		if (InputManager.instance.eGameType == InputManager.GAME_TYPE.TAP_MODE)
+			return;
+
+		InputManager.instance.AskDisengagement();
+		InputManager.inputEnabled = true;
+	}
+}

@@ -1,0 +1,23 @@
+/*
+ * Demonstrates ArabicFixer: at Start the GUIText shows the raw string and then its fixed form,
+ * with both optional flags off.
+ */
+using UnityEngine;
+
+public class SetArabicTextExample : MonoBehaviour {
+	public string text;
+
+	// Use this for initialization
+	void Start () {
+		gameObject.GetComponent<GUIText>().text = 	"This sentence (wrong display):\n"
+													+ text 
+													+ "\n\nWill appear correctly as:\n"
+													+ ArabicSupport.ArabicFixer.Fix(text, false, false);		
+		
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		
+	}
+}
