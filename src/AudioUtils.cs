@@ -5,7 +5,7 @@ using UnityEngine;
 
 public static class AudioUtils {
 	
-	public static float GetLengthIfNotNull(AudioClip clip, float defaultValue = 1f) {
+	public static float GetLengthIfNotNull(this AudioClip clip, float defaultValue = 1f) {
 		if(clip != null) {
 			return clip.length;
 		}

@@ -185,7 +185,7 @@ public class BRILELORFoundRod
     }
 
     private Vector2 CalculateCenter() {
-        if (rod.centerPlacement == BRILELORCenterPlacement.HoleA) {
+        if (rod.centerPlacement == BRILELORRod.CenterPlacement.CenterOfAllPoints) {
             return (a + b + c) / 3;
         }
         else {

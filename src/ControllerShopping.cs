@@ -11,7 +11,7 @@ public class ControllerShopping : MonoBehaviour {
             return;
         }
 
-        if( RentazaPay.applePayEnabled == RentazaPay.ApplePayState.Yes ) {
+        if( RentazaPay.applePayEnabled == RentazaPay.Status.EnabledWithCreditCard ) {
             GASingleton.LogMenuEvent( GAConstants.ACT_BUY_APPLE_PAY, "InSettings" );
             RentazaPay.Purchase();
         } else {

@@ -67,7 +67,7 @@ public class GASingleton : MonoBehaviour
             instance.LogEvent(GAConstants.CAT_GAME, action, label, value);
     }
     
-    public static void LogMenuEvent(string action, string label, long value)
+    public static void LogMenuEvent(string action, string label, long value = 0)
     {      
         if(instance != null)
             instance.LogEvent(GAConstants.CAT_MENU, action, label, value);

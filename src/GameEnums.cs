@@ -22,6 +22,7 @@ public enum AudioType
 public enum ExaminationStepType
 {
     AEAnimation = 0,
+    AfterEffectStep = 0,
     ZoomInAtExaminationStart = 1,
     GameplayInteraction = 2,
     ZoomOutAtExaminationEnd = 3,
@@ -68,8 +69,10 @@ public enum InstrumentType
 public enum PatientType
 {
     XRayBoy = 0,
+    Normal = 0,
     OutsideProblemsGirl = 1,
-    TongueBoy = 2
+    TongueBoy = 2,
+    OutsideProblemsBoy = 3
 }
 
 public enum ToyLetter

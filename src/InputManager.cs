@@ -15,6 +15,7 @@ public class InputManager : MonoBehaviour
 		DOOR,
 		OCTOPUS,
 		VACCUUM,
+		TAP_MODE,
 	}
     
     private static InputManager _instance;    

@@ -10,6 +10,7 @@ public class InstrumentController : MonoBehaviour
     public enum State
     {
         Disabled,
+        Idle = Disabled,
         WaitingForInput,
         BeingDragged,
         WaitingAfterDrag,

@@ -10,7 +10,7 @@ public class QuitGameButton : MonoBehaviour
 
 	void OnMouseUp() 
 	{
-		if (InputManager.instance.eGameType == InputManager.GAME_TYPE.TAP_MODE)
+		if (InputManager.instance.eGameType == InputManager.eGAMETYPE.TAP_MODE)
 			return;
 
 		InputManager.instance.AskDisengagement();

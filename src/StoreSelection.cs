@@ -14,7 +14,8 @@ public static class StoreSelection {
 		InStoreDemo,
 		IXDARIXDemo,
 		ChineseStore,
-		ChineseGooglePlay
+		ChineseGooglePlay,
+		QVCDemo
 
 	}
 

@@ -195,7 +195,7 @@ namespace Rentaza.CrossPromo
                     
                     // Buying through Apple Pay closes the pop-up without a parent check; the
                     // website fallback goes through the parent check in OpenUrl.
-                    if (RentazaPay.applePayEnabled == RentazaPay.ApplePayEnabled.True)
+                    if (RentazaPay.applePayEnabled == RentazaPay.Status.EnabledWithCreditCard)
                     {
                         GASingleton.LogMenuEvent(GAConstants.ACT_BUY_APPLE_PAY, "InUIUX", 0);
                         Analytics.LogPopUpExit(promotionType, imageName, Analytics.PopUpExitType.Action1);
