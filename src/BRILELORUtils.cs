@@ -6,7 +6,7 @@ using SimpleJSON;
 
 public static class BRILELORUtils
 {
-	public const string PPI_LIST_URL = "https://devices-data.example/devices-properties/devices-ppi_ANDROID.json";
+	public static string PPI_LIST_URL = "https://devices-data.example/devices-properties/devices-ppi_ANDROID.json";
 	public const string PPI_LIST_RESOURCES_PATH = "devices-ppi_ANDROID";
 	public const string DEVICE_PPI_KEY = "DevicePPI";
 	public const string ENABLE_PHASE_CHECK_KEY = "EnablePhaseCheck";

@@ -1,0 +1,125 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ToyLettersDetectionTests : ToyLettersTest
+{
+    [Fact]
+    public void TwoRodsAndAStrayTouchAreReportedTogetherAfterTheDelay()
+    {
+        PlayerPrefs.SetInt(BRILELORManager.PLAY_MODE_KEY, 1);
+        BRILELORManager manager = Manager();
+        Down(0, Place(Rod(1), new Vector2(5, 5)));
+        EngineHost.Step();
+        Down(3, Place(Rod(3), new Vector2(80, 50)));
+        EngineHost.Step();
+        Down(6, new Vector2(190, 140) * Screen.dpi / 25.4f);
+        EngineHost.Run(0.05f);
+        Assert.Empty(detected);
+
+        EngineHost.Run(0.1f);
+        Assert.Equal(new[] { "ai" }, detected.Select(Names));
+        removed = 0;
+        Up(0, 1, 2, 3, 4, 5, 6);
+        EngineHost.Step();
+        Assert.Equal(0, removed);
+        EngineHost.Step();
+        Assert.True(removed > 0);
+        Assert.Single(detected);
+    }
+
+    [Fact]
+    public void WithoutRodsTheFingerCountIsTheRodAndATapOnTheSceneIsNotOne()
+    {
+        BRILELORManager manager = Manager();
+        Assert.False(manager.withRods);
+        manager.TapObjectInScene();
+        EngineHost.TouchDown(0, new Vector2(500, 500));
+        EngineHost.Run(0.3f);
+        Up(0);
+        EngineHost.Run(0.1f);
+        Assert.Empty(detected);
+
+        Down(0, new Vector2(500, 500), new Vector2(700, 500));
+        EngineHost.Step();
+        EngineHost.TouchDown(2, new Vector2(900, 500));
+        EngineHost.Run(0.2f);
+        Up(0, 1, 2);
+        EngineHost.Run(0.5f);
+        Assert.Equal(new[] { "i" }, detected.Select(Names));
+
+        EngineHost.TouchDown(0, new Vector2(500, 500));
+        EngineHost.Run(0.2f);
+        Assert.Equal(new[] { "i", "a" }, detected.Select(Names));
+    }
+
+    [Fact]
+    public void TheNewMethodFollowsAnExpectedRodByFingerAndReportsTheDpiItMatched()
+    {
+        PlayerPrefs.SetInt(BRILELORManager.PLAY_MODE_KEY, 1);
+        BRILELORManager manager = Manager(newMethod: true);
+        float dpiSeen = 0f;
+        manager.ExpectToy(3, dpi => dpiSeen = dpi);
+        Vector2[] points = Place(Rod(3), new Vector2(40, 40), 300f);
+        Down(0, points);
+        EngineHost.Step();
+        Assert.Equal(300f, dpiSeen, 1);
+        Assert.Equal(new[] { "i" }, detected.Select(Names));
+        BRILELORFoundRod rod = manager.currentRods.Single();
+        Assert.Equal(new[] { 0, 1, 2 }, rod.fingerIds);
+
+        Vector2 shift = new Vector2(100, 50);
+        for (int i = 0; i < 3; i++) EngineHost.TouchMove(i, points[i] + shift);
+        EngineHost.Step();
+        Assert.Equal(TouchPhase.Moved, rod.phase);
+        Assert.Equal(points[1] + shift, rod.b);
+        Assert.Single(detected);
+
+        Up(0, 1, 2);
+        EngineHost.Step();
+        Assert.Equal(1, removed);
+        EngineHost.Step();
+        Assert.Empty(manager.currentRods);
+    }
+
+    [Fact]
+    public void PlayModeIsStoredByTheSingletonOnlyAndAnnounced()
+    {
+        BRILELORManager manager = Manager();
+        BRILELORManager other = Manager(singleton: false);
+        int changes = 0, otherChanges = 0;
+        manager.OnModeChanged += () => changes++;
+        other.OnModeChanged += () => otherChanges++;
+
+        manager.ToggleRods();
+        Assert.True(manager.toyMode);
+        Assert.Equal(1, PlayerPrefs.GetInt(BRILELORManager.PLAY_MODE_KEY));
+        other.withRods = false;
+        Assert.Equal(1, PlayerPrefs.GetInt(BRILELORManager.PLAY_MODE_KEY));
+        manager.toyMode = false;
+        Assert.Equal(0, PlayerPrefs.GetInt(BRILELORManager.PLAY_MODE_KEY));
+        Assert.Equal(2, changes);
+        Assert.Equal(1, otherChanges);
+    }
+
+    [Fact]
+    public void UnlockingSavesTheFlagAndAnnouncesItClearingDeletesIt()
+    {
+        BRILELORManager manager = Manager();
+        int unlocks = 0;
+        BRILELORManager.OnUnlocked += () => unlocks++;
+        string saved = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+        Assert.False(manager.unlocked);
+
+        manager.unlocked = true;
+        Assert.True(manager.unlocked);
+        Assert.Contains("GAME_UNLOCKED", File.ReadAllText(saved));
+        Assert.Equal(1, unlocks);
+
+        manager.unlocked = false;
+        Assert.False(PlayerPrefs.HasKey("GAME_UNLOCKED"));
+        Assert.DoesNotContain("GAME_UNLOCKED", File.ReadAllText(saved));
+        Assert.Equal(1, unlocks);
+    }
+}
