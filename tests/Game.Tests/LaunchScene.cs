@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// The objects and inspector references the launch scenes hold (scene files are not written):
+/// loading, mode choice, unlock screen, curtain, waiting room and a patient scene's root.
+public static class LaunchScene
+{
+    public static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0, bool collider = false)
+    {
+        var go = new GameObject(name);
+        if (parent != null) go.transform.parent = parent;
+        go.transform.position = new Vector3(x, y, 0);
+        if (collider) go.AddComponent<BoxCollider>();
+        return go;
+    }
+
+    public static AudioClip Clip(string name, float seconds = 1f) { return AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false); }
+
+    public static void Camera()
+    {
+        var cam = Obj("Main Camera");
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>();
+        cam.transform.position = new Vector3(0, 0, -10);
+    }
+
+    /// The toy detection, kept across scenes, knowing toys 1 to 3 (triangles in millimetres whose shapes differ).
+    public static BRILELORManager Toys()
+    {
+        var m = Obj("BRILELORManager").AddComponent<BRILELORManager>();
+        m.useNewMethod = true;
+        m.rods = new List<BRILELORRod>();
+        for (int n = 1; n <= 3; n++) m.rods.Add(new BRILELORRod { number = n, name = "" + n, p1 = Vector2.zero, p2 = new Vector2(40 * n, 0), p3 = new Vector2(0, 25 + 5 * n) });
+        return m;
+    }
+
+    /// Places toy n with its three points at the given dots per inch, around (600, 600).
+    public static void PlaceToy(BRILELORManager m, int n, float dpi, int firstFinger = 0)
+    {
+        BRILELORRod rod = m.rods.First(r => r.number == n);
+        Vector2[] ps = { rod.p1, rod.p2, rod.p3 };
+        for (int i = 0; i < 3; i++) EngineHost.TouchDown(firstFinger + i, new Vector2(600, 600) + ps[i] * dpi / 25.4f);
+    }
+
+    public static void LiftToys(int fingers = 3)
+    {
+        for (int i = 0; i < fingers; i++) EngineHost.TouchUp(i);
+    }
+
+    public static AudioManager Audio()
+    {
+        var go = Obj("AudioManager");
+        go.AddComponent<AudioSource>();
+        var m = go.AddComponent<DoctorAudioManager>();
+        m.musicSource = Obj("Music", go.transform).AddComponent<AudioSource>();
+        Obj("Voiceovers", go.transform).AddComponent<AudioSource>();
+        Obj("Voiceovers2", go.transform).AddComponent<AudioSource>();
+        return m;
+    }
+
+    public static ModeSelectionScreen ModeChoice()
+    {
+        var s = Obj("ModeSelectionScreen").AddComponent<ModeSelectionScreen>();
+        s.bg = Obj("bg", s.transform).AddComponent<SpriteRenderer>();
+        s.panel = Obj("panel", s.transform);
+        s.buttonToys = Obj("toys", s.panel.transform, -3, 0, true);
+        s.buttonFingers = Obj("fingers", s.panel.transform, 3, 0, true);
+        s.playSnd = Clip("mode_play");
+        return s;
+    }
+
+    static AlphaTweenable Fade(string name, Transform parent)
+    {
+        var go = Obj(name, parent);
+        go.AddComponent<SpriteRenderer>();
+        return go.AddComponent<AlphaTweenable>();
+    }
+
+    public static UnlockScreen Unlock(BRILELORManager toys)
+    {
+        var go = Obj("UnlockScreen");
+        go.AddComponent<AudioSource>();
+        var u = go.AddComponent<UnlockScreen>();
+        Transform t = go.transform;
+        u.unlock = Fade("unlock", t); u.unlocked = Fade("unlocked", t); u.bottom = Fade("bottom", t);
+        u.rod1 = Fade("rod1", t); u.rod2 = Fade("rod2", t); u.rod3 = Fade("rod3", t);
+        u.restart = Obj("restart", t, 0, -4, true);
+        u.info = Obj("info", t, 5, 4, true);
+        u.back = Obj("back", t, -5, 4, true);
+        u.wholeScreen = Obj("wholeScreen", t, 0, 0, true);
+        u.wholeScreen.GetComponent<BoxCollider>().size = new Vector3(20, 20, 1);
+        u.wholeScreen.transform.position = new Vector3(0, 0, 5);
+        u.rope = Obj("rope", t);
+        u.soundRod1 = Clip("rod1"); u.soundRod2 = Clip("rod2"); u.soundRod3 = Clip("rod3");
+        u.soundRodMistake = Clip("rod_mistake"); u.soundPlay = Clip("unlock_back");
+        u.alternativeDetectionManager = toys;
+        return u;
+    }
+
+    /// Taps the middle of an object as the main camera shows it.
+    public static void Click(GameObject go)
+    {
+        Vector3 p = UnityEngine.Camera.main.WorldToScreenPoint(go.transform.position);
+        EngineHost.Tap(new Vector2(p.x, p.y));
+    }
+}
