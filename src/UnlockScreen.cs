@@ -153,9 +153,8 @@ public class UnlockScreen : MonoBehaviour {
 	{
 		this.successCallback = successCallback;
 		this.abortCallback = abortCallback;
-		// Sets open and shows the lock image without calling Show, so other children keep their
-		// current active state.
-		open = true;
+		// Shows the screen's controls, then the lock image.
+		Show();
 		unlock.gameObject.SetActive(true);
 		unlocked.gameObject.SetActive(false);
 		// Setting waitingFor to 3 starts the toy sequence at the highest number.

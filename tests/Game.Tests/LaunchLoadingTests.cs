@@ -49,7 +49,9 @@ public class LaunchLoadingTests : EngineTest
         Assert.True(modes.open);
         Assert.True(modes.buttonFingers.activeInHierarchy);
 
+        PlayerPrefs.SetInt("PlayMode", 1);
         Click(modes.buttonFingers);
+        Assert.Equal(0, PlayerPrefs.GetInt("PlayMode"));
         Assert.Single(EngineHost.Printed, l => l.Contains("[analytics]") && l.Contains(GAConstants.ACT_CHOOSE_FINGER_MODE));
         EngineHost.Run(0.6f);
         Assert.Equal("loading", Application.loadedLevelName);
