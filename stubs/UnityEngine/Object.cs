@@ -68,7 +68,7 @@ namespace UnityEngine
                 if (!go.activeInHierarchy) continue;
                 if (type.IsAssignableFrom(typeof(GameObject))) result.Add(go);
                 foreach (Component c in go.components)
-                    if (type.IsInstanceOfType(c) && !c.destroyed && (!(c is Behaviour b) || b.enabled || !(c is MonoBehaviour))) result.Add(c);
+                    if (type.IsInstanceOfType(c) && !c.destroyed) result.Add(c); // disabled components too, as Unity's
             }
             // The array's element type is the one asked for, as Unity's, so `as T[]` works.
             var typed = (Object[])Array.CreateInstance(type, result.Count);
