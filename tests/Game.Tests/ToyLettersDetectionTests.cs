@@ -30,6 +30,44 @@ public class ToyLettersDetectionTests : ToyLettersTest
     }
 
     [Fact]
+    public void ASideJustOutsideTheAllowedErrorIsNotARod()
+    {
+        PlayerPrefs.SetInt(BRILELORManager.PLAY_MODE_KEY, 1);
+        BRILELORManager manager = Manager();
+        Assert.Equal(15f, manager.maxApprox);
+        foreach (float error in new[] { 15.2f, 14.8f })
+        {
+            Vector2[] points = Place(Rod(3), new Vector2(40, 40));
+            points[0].y -= error * Screen.dpi / 25.4f;
+            Down(0, points);
+            EngineHost.Run(0.2f);
+            Up(0, 1, 2);
+            EngineHost.Run(0.1f);
+        }
+        Assert.Equal(new[] { "i" }, detected.Select(Names));
+    }
+
+    [Fact]
+    public void TwoRodsSharingAPointKeepTheBetterOneOrIfApartInTimeTheLowerOne()
+    {
+        PlayerPrefs.SetInt(BRILELORManager.PLAY_MODE_KEY, 1);
+        Manager();
+        Vector2[] e = Place(Rod(2), new Vector2(40, 40));
+        Vector2[] a = Place(Rod(1), new Vector2(40, 16.36f));
+        a[1].x += 3f * Screen.dpi / 25.4f;
+        for (int gap = 0; gap < 2; gap++)
+        {
+            Down(0, e);
+            if (gap > 0) EngineHost.Step();
+            Down(3, a[0], a[1]);
+            EngineHost.Run(0.2f);
+            Up(0, 1, 2, 3, 4);
+            EngineHost.Run(0.1f);
+        }
+        Assert.Equal(new[] { "e", "a" }, detected.Select(Names));
+    }
+
+    [Fact]
     public void WithoutRodsTheFingerCountIsTheRodAndATapOnTheSceneIsNotOne()
     {
         BRILELORManager manager = Manager();
