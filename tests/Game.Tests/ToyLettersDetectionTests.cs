@@ -30,7 +30,7 @@ public class ToyLettersDetectionTests : ToyLettersTest
     }
 
     [Fact]
-    public void ASideJustOutsideTheAllowedErrorIsNotARod()
+    public void ASideJustOutsideTheAllowedErrorIsNotARodForThreeContactsOrTwo()
     {
         PlayerPrefs.SetInt(BRILELORManager.PLAY_MODE_KEY, 1);
         BRILELORManager manager = Manager();
@@ -44,7 +44,15 @@ public class ToyLettersDetectionTests : ToyLettersTest
             Up(0, 1, 2);
             EngineHost.Run(0.1f);
         }
-        Assert.Equal(new[] { "i" }, detected.Select(Names));
+        manager.rods[0].twoTouchPoints = true;
+        foreach (float error in new[] { 15.2f, 14.8f })
+        {
+            Down(0, new Vector2(400, 400), new Vector2(400 + (manager.rods[0].d12 + error) * Screen.dpi / 25.4f, 400));
+            EngineHost.Run(0.2f);
+            Up(0, 1);
+            EngineHost.Run(0.1f);
+        }
+        Assert.Equal(new[] { "i", "a" }, detected.Select(Names));
     }
 
     [Fact]
