@@ -9,7 +9,8 @@ public class ToyLettersDetectionTests : ToyLettersTest
     public void TwoRodsAndAStrayTouchAreReportedTogetherAfterTheDelay()
     {
         PlayerPrefs.SetInt(BRILELORManager.PLAY_MODE_KEY, 1);
-        BRILELORManager manager = Manager();
+        Manager();
+        // One toy lands a frame after the other (a frame's best candidate is taken), the stray last.
         Down(0, Place(Rod(1), new Vector2(5, 5)));
         EngineHost.Step();
         Down(3, Place(Rod(3), new Vector2(80, 50)));
