@@ -108,7 +108,7 @@ public class CrossPromoScene
         if (storeSettings != null)
             downloader.storesSettingsData = new List<StoreSettingsData> { new StoreSettingsData { store = StoreSelection.store, settingsData = new TextAsset(storeSettings) } };
         if (withToys)
-            new GameObject("Toys").AddComponent<BRILELORManager>().rods = new List<BRILELORRod>();
+            new GameObject("Toys").AddComponent<BRILELORManager>().enabled = false; // locked toys; not started, so it fetches no PPI list
         var cache = promo.AddComponent<CacheManager>();
         cache.crossPromoData = data;
         textures = promo.AddComponent<TextureDownloader>();
