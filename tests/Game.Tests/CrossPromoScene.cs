@@ -25,6 +25,7 @@ public class CrossPromoScene
     public MoreAppsButtonView moreAppsButton;
     public ControllerSettingsPanel tray;
     public PromoSideBar sideBar;
+    public SwitchPlayButton playButton;
     public Texture2D defaultImage = new Texture2D(5, 5);
 
     static string FindServer()
@@ -149,6 +150,25 @@ public class CrossPromoScene
 
         BuildMoreApps(root);
         BuildTray(root);
+        if (withToys) BuildPlayButton(root);
+    }
+
+    void BuildPlayButton(GameObject root)
+    {
+        GameObject play = Child(root, "PlayButton", 800, -600);
+        play.AddComponent<AudioSource>();
+        play.AddComponent<BoxCollider>();
+        var move = play.AddComponent<TweenPosition>();
+        move.from = new Vector3(800, -900, 0);
+        move.to = new Vector3(800, -600, 0);
+        move.enabled = false;
+        playButton = play.AddComponent<SwitchPlayButton>();
+        playButton.toysContent = Child(play, "Toys");
+        playButton.toysContent.AddComponent<UITexture>();
+        playButton.fingerContent = Child(play, "Fingers");
+        playButton.fingerContent.AddComponent<UITexture>();
+        playButton.currentMode = Child(play, "Current").transform;
+        playButton.alternativeMode = Child(play, "Alternative").transform;
     }
 
     // A tile prefab: a texture with a name label below, tapped through its button.

@@ -78,6 +78,19 @@ public class CrossPromoTests : EngineTest
     }
 
     [Fact]
+    public void TheParserKeepsEachKnownSectionTypeWithItsToyAndApps()
+    {
+        var scene = new CrossPromoScene().Launch();
+        EngineHost.Run(0.1f);
+        Assert.Equal(new[] { SectionData.Type.AppListWithBanner, SectionData.Type.AppList, SectionData.Type.SquareBanners, SectionData.Type.RectangleBanners }, scene.data.appSections.Select(x => x.type));
+        Assert.Equal(new[] { RentazaConstants.Toys.Words, RentazaConstants.Toys.Counts, RentazaConstants.Toys.Shapes, RentazaConstants.Toys.None }, scene.data.appSections.Select(x => x.toyType));
+        AppData app = scene.data.appSections[0].apps[1];
+        Assert.Equal(new object[] { "Sesame", "icon.png", "https://store.example/sesame", "id-sesame", RentazaConstants.App.Sesame, true }, new object[] { app.displayName, app.imageURL, app.linkURL, app.appID, app.appType, app.enabled });
+        Assert.Equal(PopUpView.DisplayMode.URLAndCancel, scene.data.rateUsPromotion.downloadedInfo.displayMode);
+        Assert.Equal(PopUpView.DisplayMode.MailingList, scene.data.emailPromotion.downloadedInfo.displayMode);
+    }
+
+    [Fact]
     public void NewerPromotionsAreCachedAndLoadedOnTheNextLaunch()
     {
         var scene = new CrossPromoScene().Launch(3);
@@ -260,8 +273,10 @@ public class CrossPromoTests : EngineTest
     [Fact]
     public void TheMoreAppsViewStacksTheDownloadedSectionsAndSlidesInAndOut()
     {
-        var scene = new CrossPromoScene().Launch();
+        PlayerPrefs.SetInt("PlayModeSelected", 1);
+        var scene = new CrossPromoScene { withToys = true }.Launch();
         EngineHost.Run(1.5f);
+        Assert.True(scene.playButton.GetComponent<Collider>().enabled);
         Assert.Equal(2, scene.hero.GetComponentsInChildren<ButtonActions>(true).Length);
         SectionView[] sections = scene.moreApps.sectionParent.GetComponentsInChildren<SectionView>(true);
         Assert.Equal(new[] { 140f, -620f, -1180f, -1740f }, sections.Select(v => v.transform.localPosition.y));
@@ -277,6 +292,7 @@ public class CrossPromoTests : EngineTest
         Assert.Equal(MoreAppsView.State.Pushed, scene.moreApps.state);
         Assert.Equal(Vector3.zero, scene.moreApps.transform.localPosition);
         Assert.True(scene.tray.isHidden);
+        Assert.False(scene.playButton.GetComponent<Collider>().enabled);
         Assert.True(Printed("CrossPromotion MoreAppsOpened_button.png"));
         Assert.Equal(600, scene.hero.GetComponentsInChildren<UITexture>(true)[0].width);
         Assert.All(sections.SelectMany(v => v.GetComponentsInChildren<ButtonActions>(true)), t => Assert.NotNull(t.GetComponent<UITexture>().mainTexture));
@@ -286,6 +302,7 @@ public class CrossPromoTests : EngineTest
         Assert.Equal(MoreAppsView.State.Pulled, scene.moreApps.state);
         Assert.Equal(-4000f, scene.moreApps.transform.localPosition.y);
         Assert.False(scene.tray.isHidden);
+        Assert.True(scene.playButton.GetComponent<Collider>().enabled);
         Assert.True(Printed("CrossPromotion MoreAppsClosed"));
     }
 
