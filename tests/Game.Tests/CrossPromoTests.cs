@@ -100,13 +100,14 @@ public class CrossPromoTests : EngineTest
         Assert.False(File.Exists(CacheManager.CACHE_PATH + "/instant.png"));
         Assert.Equal(2, PlayerPrefs.GetInt("rate_i"));
 
+        // offline, at the downloaded rating session: the cached rating pop-up shows
         scene.settings = Offline;
-        scene.Launch(3);
+        scene.Launch(2);
         EngineHost.Step();
         PromotionData.Info cached = scene.data.rateUsPromotion.cachedInfo;
-        Assert.True(cached.shouldUse);
         Assert.Equal(4, cached.imageTexture.width);
-        Assert.Equal("RateUs", cached.button1Text);
+        Assert.Same(cached.imageTexture, scene.popUp.imageDisplay.mainTexture);
+        Assert.Equal("RateUs", scene.popUp.label1.text);
         Assert.Equal(PopUpView.DisplayMode.PayAndURL, scene.data.upsellPromotion.cachedInfo.displayMode);
     }
 
@@ -366,11 +367,12 @@ public class CrossPromoTests : EngineTest
     [Fact]
     public void TestKeysShowAPopUpCloseItAndOpenAndCloseMoreApps()
     {
-        var scene = new CrossPromoScene { settings = Offline }.Launch();
-        EngineHost.Step();
+        var scene = new CrossPromoScene().Launch();
+        EngineHost.Run(1.5f);
         EngineHost.PressKey(KeyCode.U);
         EngineHost.Run(0.6f);
         Assert.Equal(PromotionData.Type.Upsell, scene.popUp.promotionType);
+        Assert.Equal("https://shop.example/buy", scene.popUp.button1URL); // the downloaded info
         EngineHost.PressKey(KeyCode.P);
         EngineHost.Run(0.6f);
         Assert.Equal(PopUpView.State.Pulled, scene.popUp.state);
