@@ -85,7 +85,8 @@ namespace UnityEngine
         }
     }
 
-    // The www of a file: URL reads the file; an http(s) URL is fetched (tests point it at a loopback server).
+    // The www of a file: URL reads the file; an http(s) URL is fetched from this machine only (tests point it at a
+    // loopback server): the player has no network, so another host cannot be resolved.
     public class WWW : IDisposable
     {
         readonly Task<byte[]> task;
@@ -97,7 +98,8 @@ namespace UnityEngine
             if (url.StartsWith("file://"))
                 task = Task.FromResult(ReadFile(new Uri(url).LocalPath));
             else if (url.StartsWith("http://") || url.StartsWith("https://"))
-                task = client.GetByteArrayAsync(url);
+                task = new Uri(url).IsLoopback ? client.GetByteArrayAsync(url)
+                    : Task.FromException<byte[]>(new HttpRequestException("Cannot resolve destination host"));
             else
                 task = Task.FromResult(ReadFile(url));
         }

@@ -5,7 +5,6 @@ namespace Rentaza.CrossPromo
     //======================================================================
 
     using UnityEngine;
-    using System.Collections.Generic;
 
     //======================================================================
     // Classes
@@ -13,129 +12,26 @@ namespace Rentaza.CrossPromo
 
     /// <summary>
     /// A section showing its apps as a row of icons with their names, spread evenly across the
-    /// section's width. It adds its own apps when given its data.
+    /// section's width. It adds its own apps when given its data. The icon prefab holds a UITexture
+    /// and a UILabel for the name (themselves or children), with ButtonActions on its root.
     /// </summary>
-    public class AppListSectionView : SectionView
+    public class AppListSectionView : BannerSectionView
     {
         //----------------------------------------------------------------------
-        // Public Variables
-        //----------------------------------------------------------------------
-
-        // the icon prefab: a UITexture and a UILabel for the name (themselves or children), with
-        // ButtonActions on its root
-        public GameObject appPrefab;
-        // parent object for the icons
-        public GameObject appParent;
-
-        //----------------------------------------------------------------------
-        // Private Variables
-        //----------------------------------------------------------------------
-
-        private float width;
-
-        private List<AppData> apps = new List<AppData>();
-        private List<GameObject> appViews = new List<GameObject>();
-        private List<UITexture> appTextures = new List<UITexture>();
-
-        //----------------------------------------------------------------------
-        // MonoBehaviour Functions
+        // Protected Functions
         //----------------------------------------------------------------------
 
         /// <summary>
-        /// Place each icon once the texture downloader has loaded it.
+        /// Shows the app's name under its icon.
         /// </summary>
-        private void Update()
+        /// <param name="appView">The new icon</param>
+        /// <param name="appData">Its app</param>
+        protected override void SetUpTile(GameObject appView, AppData appData)
         {
-            for (int i = 0; i < apps.Count; i++)
-            {
-                if (apps[i].imageHasBeenPlaced == false && apps[i].imageTexture != null)
-                {
-                    apps[i].imageHasBeenPlaced = true;
-                    appTextures[i].mainTexture = apps[i].imageTexture;
-                }
-            }
-        }
-
-        //----------------------------------------------------------------------
-        // Public Functions
-        //----------------------------------------------------------------------
-
-        /// <summary>
-        /// Sets the section's width (the screen's) and spreads the icons across it.
-        /// </summary>
-        /// <param name="theWidth">The width in layout units</param>
-        public void SetWidth(float theWidth)
-        {
-            width = theWidth;
-
-            if (topBarSprite != null)
-            {
-                topBarSprite.width = (int)theWidth;
-            }
-
-            Reposition();
-        }
-
-        /// <summary>
-        /// Sets the section data and adds its apps.
-        /// </summary>
-        /// <param name="theData">The section data</param>
-        public override void SetSectionData(SectionData theData)
-        {
-            base.SetSectionData(theData);
-
-            foreach (var app in theData.apps)
-            {
-                AddApp(app);
-            }
-        }
-
-        /// <summary>
-        /// Adds an icon for the app; disabled apps are not shown.
-        /// </summary>
-        /// <param name="appData">The app</param>
-        public override void AddApp(AppData appData)
-        {
-            if (appData.enabled == false)
-            {
-                return;
-            }
-
-            GameObject appView = NGUITools.AddChild(appParent, appPrefab);
-
-            ButtonActions buttonActions = appView.GetComponent<ButtonActions>();
-            buttonActions.url = appData.linkURL;
-            buttonActions.analyticsType = ButtonActions.AnalyticsType.LogMoreAppsClick;
-            buttonActions.imageName = appData.imageURL;
-            buttonActions.sectionName = sectionData.title;
-            buttonActions.appName = appData.displayName;
-
             UILabel nameLabel = appView.GetComponentInChildren<UILabel>();
             if (nameLabel != null)
             {
                 nameLabel.text = appData.displayName;
-            }
-
-            apps.Add(appData);
-            appViews.Add(appView);
-            appTextures.Add(appView.GetComponentInChildren<UITexture>());
-
-            Reposition();
-        }
-
-        //----------------------------------------------------------------------
-        // Private Functions
-        //----------------------------------------------------------------------
-
-        /// <summary>
-        /// Centres each icon in an equal share of the width.
-        /// </summary>
-        private void Reposition()
-        {
-            for (int i = 0; i < appViews.Count; i++)
-            {
-                float x = -width * 0.5f + width * (i + 0.5f) / appViews.Count;
-                appViews[i].transform.localPosition = new Vector3(x, 0f, 0f);
             }
         }
     }

@@ -13,7 +13,8 @@ namespace Rentaza.CrossPromo
 
     /// <summary>
     /// A section showing its apps as a row of banners, square or rectangular as its prefab's are,
-    /// spread evenly across the section's width. It adds its own apps when given its data.
+    /// spread evenly across the section's width. It adds its own apps when given its data. The
+    /// other sections of tiles in a row build on it.
     /// </summary>
     public class BannerSectionView : SectionView
     {
@@ -31,6 +32,10 @@ namespace Rentaza.CrossPromo
         //----------------------------------------------------------------------
 
         private float width;
+
+        // whether SetSectionData adds the section's apps; the banner with apps is given its apps one
+        // by one
+        protected virtual bool addsAppsWithData { get { return true; } }
 
         private List<AppData> apps = new List<AppData>();
         private List<GameObject> appViews = new List<GameObject>();
@@ -83,6 +88,11 @@ namespace Rentaza.CrossPromo
         {
             base.SetSectionData(theData);
 
+            if (!addsAppsWithData)
+            {
+                return;
+            }
+
             foreach (var app in theData.apps)
             {
                 AddApp(app);
@@ -109,11 +119,26 @@ namespace Rentaza.CrossPromo
             buttonActions.sectionName = sectionData.title;
             buttonActions.appName = appData.displayName;
 
+            SetUpTile(appView, appData);
+
             apps.Add(appData);
             appViews.Add(appView);
             appTextures.Add(appView.GetComponentInChildren<UITexture>());
 
             Reposition();
+        }
+
+        //----------------------------------------------------------------------
+        // Protected Functions
+        //----------------------------------------------------------------------
+
+        /// <summary>
+        /// Fills in what a section's tile shows beside its image; a banner shows only the image.
+        /// </summary>
+        /// <param name="appView">The new tile</param>
+        /// <param name="appData">Its app</param>
+        protected virtual void SetUpTile(GameObject appView, AppData appData)
+        {
         }
 
         //----------------------------------------------------------------------
