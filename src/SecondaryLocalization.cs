@@ -47,7 +47,8 @@ public static class SecondaryLocalization
     /// </summary>
     public static string Get(string key)
     {
-        int index = Array.IndexOf(languages, language);
+        string current = language;
+        int index = Array.IndexOf(languages, current);
         string[] values;
         if (index < 0 || key == null || !dictionary.TryGetValue(key, out values) || index >= values.Length)
             return null;

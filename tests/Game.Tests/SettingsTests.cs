@@ -42,6 +42,23 @@ public class SettingsTests : EngineTest
         return b;
     }
 
+    /// A keypad key sends its message to the tray on click, as NGUI's UIButtonMessage does (a
+    /// UIButton would block the tray tab's click that the enter key sends in the link flow).
+    class KeyMessage : MonoBehaviour
+    {
+        public MonoBehaviour target;
+        public string method;
+        void OnClick() { target.SendMessage(method); }
+    }
+
+    GameObject Key(MonoBehaviour target, string method, GameObject parent)
+    {
+        KeyMessage k = Place(method, parent).AddComponent<KeyMessage>();
+        k.target = target;
+        k.method = method;
+        return k.gameObject;
+    }
+
     UIToggle Toggle(string method, GameObject parent)
     {
         UIToggle t = Place(method, parent).AddComponent<UIToggle>();
@@ -89,8 +106,8 @@ public class SettingsTests : EngineTest
             tray.labelMathEquation = Add<UILabel>("equation", tray.panelMathProblemContainer);
             tray.labelMathEquationUserEnteredValue = Add<UILabel>("entered", tray.panelMathProblemContainer);
             tray.clickablePanel = Button(tray, "HandlePanelOpenCloseButtonOnPress", tray.gameObject);
-            for (int i = 0; i < 10; i++) keys[i] = Button(tray, "HandleCalculator" + i + "Press", tray.panelMathProblemContainer);
-            enter = Button(tray, "HandleCalculatorEnterPress", tray.panelMathProblemContainer);
+            for (int i = 0; i < 10; i++) keys[i] = Key(tray, "HandleCalculator" + i + "Press", tray.panelMathProblemContainer);
+            enter = Key(tray, "HandleCalculatorEnterPress", tray.panelMathProblemContainer);
             tray.toggleSFX = Toggle("HandleSFXTogglePress", tray.panelSettingsContainer);
             tray.toggleMusic = Toggle("HandleMusicTogglePress", tray.panelSettingsContainer);
             tray.toggleVoiceOver = Toggle("HandleVoiceOverTogglePress", tray.panelSettingsContainer);
@@ -385,5 +402,272 @@ public class SettingsTests : EngineTest
         Click(button);
         Assert.True(popup.mainPanelGO.activeSelf);
         Assert.Equal(lines, EngineHost.Printed.Count);
+    }
+
+    [Fact]
+    public void ParentGateAsksAProductAndReportsTheAnswerOnce()
+    {
+        ParentGateController gates = null;
+        var results = new System.Collections.Generic.List<bool>();
+        EngineHost.Build(() =>
+        {
+            Scene();
+            gates = Add<ParentGateController>("gates");
+            CalculatorParentGateView prefab = Add<CalculatorParentGateView>("gate");
+            prefab.equationLabel = Add<UILabel>("equation", prefab.gameObject);
+            prefab.solutionLabel = Add<UILabel>("solution", prefab.gameObject);
+            for (int i = 0; i < 10; i++) keys[i] = Button(prefab, "Handle" + i + "Press", prefab.gameObject);
+            enter = Button(prefab, "HandleEnterPress", prefab.gameObject);
+            Button(prefab, "Cancel", prefab.gameObject);
+            gates.parentGatePrefab = EngineHost.MakeAsset(prefab.gameObject);
+        });
+        CalculatorParentGateView gate = null;
+        System.Action show = () =>
+        {
+            gates.ShowParentGate(ok => results.Add(ok));
+            gates.ShowParentGate(ok => results.Add(!ok));
+            EngineHost.Step();
+            Assert.Single(gates.GetComponentsInChildren<CalculatorParentGateView>());
+            gate = gates.GetComponentInChildren<CalculatorParentGateView>();
+            Assert.Matches("^[2-4] x [3-4] =$", gate.equationLabel.text);
+        };
+        show();
+        Click(keys[1]); Click(keys[2]); Click(keys[3]);
+        Assert.Equal("12", gate.solutionLabel.text);
+        gate.solutionLabel.text = "";
+        Answer(gate.equationLabel.text);
+        Assert.True(gate == null);
+        show();
+        Answer(gate.equationLabel.text, 1);
+        show();
+        Click(gate.transform.GetChild(gate.transform.childCount - 1).gameObject);
+        Assert.True(gate == null);
+        Assert.Equal(new[] { true, false, false }, results);
+    }
+
+    static void SetField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+    }
+
+    [Fact]
+    public void LanguageChangeRelocalizesTextsFlagsGlowsAndClips()
+    {
+        LanguageManager languages = null;
+        TextMesh text = null;
+        GameObject flags = null, french = null, enGlow = null, frGlow = null, secondary = null;
+        AudioClip en = AudioClip.Create("EN_Hello", 100, 1, 44100, false), fr = AudioClip.Create("FR_Hello", 100, 1, 44100, false);
+        EngineHost.RegisterResource("EN_Hello", en);
+        EngineHost.RegisterResource("FR_Hello", fr);
+        var clip = new LocalizableAudioClip("Hello");
+        var clip2 = new BilingualLocalizableAudioClip("Hello");
+        EngineHost.Build(() =>
+        {
+            Scene();
+            languages = Add<LanguageManager>("languages", Go("language panel"));
+            text = Add<TextMesh>("title");
+            text.text = "InternetConnectionRequired";
+            text.gameObject.AddComponent<Localize3DText>();
+            LocalizeActivationCustomKey activation = Add<LocalizeActivationCustomKey>("flags");
+            SetField(activation, "key", "Language_icon");
+            flags = activation.gameObject;
+            Go("flag_en", flags); Go("flag_fr", flags);
+            GameObject list = Go("list");
+            UISprite enEntry = Add<UISprite>("en", list), frEntry = Add<UISprite>("fr", list);
+            enEntry.spriteName = "flag_en"; frEntry.spriteName = "flag_fr";
+            Go("button", enEntry.gameObject).AddComponent<GlowController>();
+            french = Button(languages, "ChangeToFrench", frEntry.gameObject);
+            french.AddComponent<GlowController>();
+            enGlow = Go("glow", enEntry.gameObject); frGlow = Go("glow", frEntry.gameObject);
+            secondary = Button(languages, "ChangeSecondaryToFrench");
+        });
+        EngineHost.Step();
+        Assert.Equal("An internet connection is required.", text.text);
+        Assert.True(flags.transform.GetChild(0).gameObject.activeSelf);
+        Assert.False(flags.transform.GetChild(1).gameObject.activeSelf);
+        Assert.True(enGlow.activeSelf);
+        Assert.False(frGlow.activeSelf);
+        Assert.Same(en, clip.clip);
+        Assert.Same(en, clip2.clip2);
+
+        Click(french);
+        Assert.Equal("French", Localization.language);
+        Assert.Equal("Une connexion Internet est nécessaire.", text.text);
+        Assert.False(flags.transform.GetChild(0).gameObject.activeSelf);
+        Assert.True(flags.transform.GetChild(1).gameObject.activeSelf);
+        Assert.False(enGlow.activeSelf);
+        Assert.True(frGlow.activeSelf);
+        Assert.Same(fr, clip.clip);
+        Assert.Same(en, clip2.clip2);
+
+        Click(secondary);
+        Assert.Equal("French", SecondaryLocalization.language);
+        AudioSource source = Add<AudioSource>("voice");
+        source.PlayOneShotControlledSecondary(clip2);
+        Assert.True(Printed("voice play FR_Hello (one-shot)"));
+    }
+
+    static void Entries(MonoBehaviour c, string keyName, params (object key, GameObject go)[] entries)
+    {
+        var field = c.GetType().GetField("objectsToActivate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        var list = (System.Collections.IList)System.Activator.CreateInstance(field.FieldType);
+        System.Type type = field.FieldType.GetGenericArguments()[0];
+        foreach (var e in entries)
+        {
+            object entry = System.Activator.CreateInstance(type, true);
+            type.GetField(keyName).SetValue(entry, e.key);
+            type.GetField("gameObject").SetValue(entry, e.go);
+            list.Add(entry);
+        }
+        field.SetValue(c, list);
+    }
+
+    [Fact]
+    public void ObjectsShowByStoreToyPlayModeAndApplePayAtStart()
+    {
+        GameObject google = null, apple = null, words = null, shapes = null, toys = null, fingers = null, disabled = null, card = null;
+        EngineHost.Build(() =>
+        {
+            google = Go("google"); apple = Go("apple"); words = Go("words"); shapes = Go("shapes");
+            Entries(Add<StoreDependantActiveState>("by store"), "store", (StoreSelection.Store.GooglePlay, google), (StoreSelection.Store.AppleStore, apple));
+            Entries(Add<ToyDependantActiveState>("by toy"), "toy", (RentazaConstants.Toys.Words, words), (RentazaConstants.Toys.Shapes, shapes));
+            // The toy manager's own Start (rods, device list) is no part of this job.
+            Add<BRILELORManager>("toy manager").enabled = false;
+            toys = Add<PlayModeDependant>("toys only").gameObject;
+            toys.GetComponent<PlayModeDependant>().activateIn = PlayModeDependant.Type.ToyMode;
+            fingers = Add<PlayModeDependant>("fingers only").gameObject;
+            disabled = Add<ApplePayDependent>("no apple pay").gameObject;
+            disabled.GetComponent<ApplePayDependent>().activeIf = new System.Collections.Generic.List<RentazaPay.Status> { RentazaPay.Status.Disabled };
+            card = Add<ApplePayDependent>("apple pay").gameObject;
+            card.GetComponent<ApplePayDependent>().activeIf = new System.Collections.Generic.List<RentazaPay.Status> { RentazaPay.Status.EnabledWithCreditCard };
+        });
+        EngineHost.Step();
+        Assert.True(google.activeSelf); Assert.False(apple.activeSelf);
+        Assert.True(words.activeSelf); Assert.False(shapes.activeSelf);
+        Assert.False(toys.activeSelf); Assert.True(fingers.activeSelf);
+        Assert.True(disabled.activeSelf); Assert.False(card.activeSelf);
+    }
+
+    [Fact]
+    public void BackKeyClosesTheTrayAndTheMoreAppsViewOnlyWhileOpen()
+    {
+        BuildTray();
+        MoreAppsView view = null;
+        EngineHost.Build(() =>
+        {
+            tray.clickablePanel.AddComponent<BackButtonSettingsClose>();
+            view = Add<UIWidget>("more apps").gameObject.AddComponent<MoreAppsView>();
+            view.widget = view.GetComponent<UIWidget>();
+            view.verticalScrollView = Add<UIScrollView>("scroll", view.gameObject);
+            view.verticalScrollObject = view.verticalScrollView.gameObject;
+            view.topBarObject = Go("top bar", view.gameObject);
+            view.state = MoreAppsView.State.Pulled;
+            Button(view, "Pull", view.gameObject).AddComponent<BackButtonMoreAppsViewBackClick>();
+        });
+        EngineHost.PressKey(KeyCode.Escape);
+        Assert.False(tray.settingsPanelIsOpen);
+        Assert.Equal(MoreAppsView.State.Pulled, view.state);
+
+        Click(tray.clickablePanel);
+        EngineHost.PressKey(KeyCode.Escape);
+        Assert.False(tray.settingsPanelIsOpen);
+        Assert.Equal(1, closed);
+
+        MoreAppsView.PushInstance();
+        Assert.True(tray.isHidden);
+        EngineHost.Run(0.7f);
+        Assert.Equal(MoreAppsView.State.Pushed, view.state);
+        EngineHost.PressKey(KeyCode.Escape);
+        Assert.Equal(MoreAppsView.State.IsPulling, view.state);
+        Assert.False(tray.isHidden);
+        Assert.Equal(1, closed);
+        EngineHost.Run(1.1f);
+        Assert.Equal(MoreAppsView.State.Pulled, view.state);
+    }
+
+    [Fact]
+    public void LaunchesAreCountedAndAResetKeepsTheSoundSettings()
+    {
+        GameObject reset = null;
+        EngineHost.Build(() =>
+        {
+            Scene();
+            Add<SessionCounter>("counter");
+            reset = Button(Add<DifficultyController>("difficulty"), "HandleButtonPressResetDifficulty");
+        });
+        Assert.Equal(1, SessionCounter.numberOfTimesAppHasBeenOpened);
+        EngineHost.Build(() => Add<SessionCounter>("counter"));
+        Assert.Equal(2, PlayerPrefs.GetInt("NumberOfTimesOpened"));
+
+        UserSettings.sfxEnabled = false;
+        UserSettings.voiceOverEnabled = false;
+        UserSettings.rodModeUnlockingCompleted = true;
+        PlayerPrefs.SetInt("Progress", 3);
+        Click(reset);
+        Assert.False(PlayerPrefs.HasKey("Progress"));
+        Assert.False(PlayerPrefs.HasKey("NumberOfTimesOpened"));
+        Assert.False(UserSettings.sfxEnabled);
+        Assert.False(UserSettings.voiceOverEnabled);
+        Assert.True(UserSettings.extendedStoryTellingVoiceOverEnabled);
+        Assert.True(UserSettings.rodModeUnlockingCompleted);
+    }
+
+    [Fact]
+    public void HoldingTheTopLeftCornerSetsTheDebugFlagForSixSeconds()
+    {
+        GameSettings.cheatCodeEnteredDebugMenu = false;
+        EngineHost.Build(() => Add<CornerPressCheatCodeController>("cheat"));
+        EngineHost.TouchDown(0, new Vector2(1000, 1500));
+        EngineHost.Run(0.5f);
+        EngineHost.TouchUp(0);
+        EngineHost.TouchDown(0, new Vector2(20, 1500));
+        EngineHost.Run(0.2f);
+        EngineHost.TouchUp(0);
+        EngineHost.Step();
+        Assert.False(GameSettings.cheatCodeEnteredDebugMenu);
+
+        EngineHost.TouchDown(0, new Vector2(20, 1500));
+        EngineHost.Run(0.3f);
+        EngineHost.TouchUp(0);
+        Assert.True(GameSettings.cheatCodeEnteredDebugMenu);
+        EngineHost.Run(5.5f);
+        Assert.True(GameSettings.cheatCodeEnteredDebugMenu);
+        EngineHost.Run(0.6f);
+        Assert.False(GameSettings.cheatCodeEnteredDebugMenu);
+    }
+
+    [Fact]
+    public void AudioManagerPlaysByTheSettingsAndDipsTheMusicWhileSwitching()
+    {
+        AudioManager audio = null;
+        AudioClip main = AudioClip.Create("main", 441000, 1, 44100, false), other = AudioClip.Create("other", 441000, 1, 44100, false);
+        EngineHost.Build(() =>
+        {
+            audio = Add<AudioManager>("sounds");
+            audio.musicSource = Add<AudioSource>("music", audio.gameObject);
+            audio.musicSource.clip = main;
+            Add<AudioSource>("Voiceovers", audio.gameObject);
+        });
+        EngineHost.Step();
+        audio.PlaySound(AudioClip.Create("click", 100, 1, 44100, false));
+        audio.PlayVO(AudioClip.Create("hello", 100, 1, 44100, false));
+        Assert.True(Printed("[audio] sounds play click"));
+        Assert.True(Printed("[audio] Voiceovers play hello"));
+        UserSettings.voiceOverEnabled = false;
+        audio.PlayVO(AudioClip.Create("bye", 100, 1, 44100, false));
+        Assert.False(Printed("play bye"));
+
+        audio.SwitchMusic(other);
+        EngineHost.Run(0.45f);
+        Assert.InRange(audio.musicSource.volume, 0.09f, 0.2f);
+        Assert.Same(main, audio.musicSource.clip);
+        EngineHost.Run(0.1f);
+        Assert.True(Printed("[audio] music play other"));
+        EngineHost.Run(0.6f);
+        Assert.Equal(1f, audio.musicSource.volume, 2);
+        audio.SwitchToMainMusic();
+        EngineHost.Run(0.6f);
+        Assert.Same(main, audio.musicSource.clip);
+        Assert.True(audio.musicSource.isPlaying);
     }
 }
