@@ -159,6 +159,45 @@ public class SettingsTests : EngineTest
     }
 
     [Fact]
+    public void OpeningTheTrayHidesTheSwitchAndMoreAppsButtonsAndClosingBringsThemBack()
+    {
+        SwitchPlayButton.playModeSelected = true;
+        BuildTray();
+        CrossPromoData data = null;
+        MoreAppsButtonView more = null;
+        Collider switchCollider = null;
+        EngineHost.Build(() =>
+        {
+            data = Add<CrossPromoData>("cross promo");
+            data.moreAppsButtonData.imageTexture = new Texture2D(2, 2);
+            more = Add<MoreAppsButtonView>("more apps button");
+            more.iconTexture = Add<UITexture>("icon", more.gameObject);
+            // The toy manager's own Start (rods, device list) is no part of this job.
+            Add<BRILELORManager>("toy manager").enabled = false;
+            SwitchPlayButton button = Add<SwitchPlayButton>("switch");
+            switchCollider = button.gameObject.AddComponent<BoxCollider>();
+            button.gameObject.AddComponent<TweenPosition>();
+            button.toysContent = Add<UITexture>("toys", button.gameObject).gameObject;
+            button.fingerContent = Add<UITexture>("fingers", button.gameObject).gameObject;
+            button.currentMode = Go("current", button.gameObject).transform;
+            button.alternativeMode = Go("alternative", button.gameObject).transform;
+        });
+        data.showMoreApps = true;
+        EngineHost.Run(1.5f);
+        Assert.Equal(more.pushedPosition, more.transform.localPosition);
+        Assert.True(switchCollider.enabled);
+
+        Click(tray.clickablePanel);
+        EngineHost.Run(0.6f);
+        Assert.NotEqual(more.pushedPosition, more.transform.localPosition);
+        Assert.False(switchCollider.enabled);
+        Click(tray.clickablePanel);
+        EngineHost.Run(0.6f);
+        Assert.Equal(more.pushedPosition, more.transform.localPosition);
+        Assert.True(switchCollider.enabled);
+    }
+
+    [Fact]
     public void KeypadTakesTwoDigitsAndEveryProductIsTwoDigitsLong()
     {
         BuildTray();
@@ -583,6 +622,12 @@ public class SettingsTests : EngineTest
         Assert.Equal(1, closed);
         EngineHost.Run(1.1f);
         Assert.Equal(MoreAppsView.State.Pulled, view.state);
+
+        EngineHost.Build(() => Add<CrossPromoData>("cross promo").moreAppsButtonData.imageTexture = new Texture2D(2, 2));
+        OpenSettings();
+        Click(Button(tray, "OpenMoreAppsSection", tray.panelSettingsContainer));
+        Assert.Equal(MoreAppsView.State.IsPushing, view.state);
+        Assert.True(tray.isHidden);
     }
 
     [Fact]
