@@ -352,6 +352,11 @@ public class SettingsTests : EngineTest
         Assert.True(popup.mainPanelGO.activeSelf);
         EngineHost.Run(0.2f);
         Assert.False(popup.mainPanelGO.activeSelf);
+        popup.Show("First", true, 1f);
+        EngineHost.Run(0.5f);
+        popup.Show("Second", false);
+        EngineHost.Run(1f);
+        Assert.True(popup.mainPanelGO.activeSelf);
 
         var answers = new System.Collections.Generic.List<bool>();
         popup.Show("Sure?", true, 1f, true, true, a => answers.Add(a));
