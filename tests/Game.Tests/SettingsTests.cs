@@ -525,22 +525,23 @@ public class SettingsTests : EngineTest
             enGlow = Go("glow", enEntry.gameObject); frGlow = Go("glow", frEntry.gameObject);
             secondary = Button(languages, "ChangeSecondaryToFrench");
         });
+        System.Action<bool> shownInEnglish = english =>
+        {
+            Assert.Equal(english, flags.transform.GetChild(0).gameObject.activeSelf);
+            Assert.Equal(!english, flags.transform.GetChild(1).gameObject.activeSelf);
+            Assert.Equal(english, enGlow.activeSelf);
+            Assert.Equal(!english, frGlow.activeSelf);
+        };
         EngineHost.Step();
         Assert.Equal("An internet connection is required.", text.text);
-        Assert.True(flags.transform.GetChild(0).gameObject.activeSelf);
-        Assert.False(flags.transform.GetChild(1).gameObject.activeSelf);
-        Assert.True(enGlow.activeSelf);
-        Assert.False(frGlow.activeSelf);
+        shownInEnglish(true);
         Assert.Same(en, clip.clip);
         Assert.Same(en, clip2.clip2);
 
         Click(french);
         Assert.Equal("French", Localization.language);
         Assert.Equal("Une connexion Internet est nécessaire.", text.text);
-        Assert.False(flags.transform.GetChild(0).gameObject.activeSelf);
-        Assert.True(flags.transform.GetChild(1).gameObject.activeSelf);
-        Assert.False(enGlow.activeSelf);
-        Assert.True(frGlow.activeSelf);
+        shownInEnglish(false);
         Assert.Same(fr, clip.clip);
         Assert.Same(en, clip2.clip2);
 
