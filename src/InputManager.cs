@@ -141,19 +141,21 @@ public class InputManager : MonoBehaviour
 			}
 			return;
 		}
-		// If only disengagementAsked is true with no touches, Input.touches[0] throws.
+		// With disengagementAsked and no touch down, disengagementAsked is read first so
+		// Input.touches[0] is never read, and the game is left.
 		if(Input.touchCount == 1 || disengagementAsked)
 		{
-			if(Input.touches[0].phase == TouchPhase.Began
+			if(disengagementAsked
+			   || Input.touches[0].phase == TouchPhase.Began
 			   || Input.touches[0].phase == TouchPhase.Stationary
-			   || Input.touches[0].phase == TouchPhase.Moved 
-			   || disengagementAsked)
+			   || Input.touches[0].phase == TouchPhase.Moved)
 			{
 				if(eGameType != eGAMETYPE.WORLD)
 				{
 					// We check if we touched the submarine
 					// If not, it is time to leave the game (electric door UX)
-					if(Input.touches[0].phase == TouchPhase.Began && IsTouchOnSubmarine()
+					if(disengagementAsked
+							|| Input.touches[0].phase == TouchPhase.Began && IsTouchOnSubmarine()
 							|| (fExitGameCounter>0f))
 					{
 						fExitGameCounter += Time.deltaTime;
@@ -166,7 +168,7 @@ public class InputManager : MonoBehaviour
 				} 
 			}
 			// Lifting the finger resets the exit counter.
-			if(Input.touches[0].phase  == TouchPhase.Ended)
+			if(Input.touchCount > 0 && Input.touches[0].phase  == TouchPhase.Ended)
 			{
 				fExitGameCounter = 0.0f;
 			}
