@@ -128,6 +128,8 @@ public class SideGamesSpellingTests : EngineTest
     {
         EngineHost.Run(0.5f);
         Assert.True(game.patient.sadFace.activeSelf);
+        Assert.True(game.worm.GetComponent<FaceControl>().neutralFace.activeSelf);
+        Assert.Equal(20f, game.tray.transform.position.x);
         Assert.Equal(0f, game.skull.GetComponent<SpriteRenderer>().color.a);
         EngineHost.Tap(new Vector2(1024, 768));
         EngineHost.Run(2f);
