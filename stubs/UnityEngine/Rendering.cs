@@ -185,7 +185,7 @@ namespace UnityEngine
         public static int GetMask(params string[] names) { int m = 0; foreach (string n in names) m |= 1 << NameToLayer(n); return m; }
     }
 
-    public class Renderer : Component
+    public abstract class Renderer : Component
     {
         Material[] mats = { new Material(Shader.Find("Sprites/Default")) };
         public bool enabled { get; set; } = true;
