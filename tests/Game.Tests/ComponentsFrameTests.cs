@@ -136,4 +136,72 @@ public class ComponentsFrameTests : EngineTest
         Assert.False(renderer.enabled);
         Assert.Equal(0f, footage.color.a);
     }
+
+    static int Shown(IList<GameObject> frames) { return frames.ToList().FindIndex(f => f.activeSelf); }
+
+    [Fact]
+    public void FrameAnimatorsStepThroughTheirFrames()
+    {
+        GOAnim go = null; USpriteAnim sprite = null; ObjectFrameAnimator objects = null; TextureSwapFromBonePosition swap = null;
+        var sprites = new[] { Sprite.Create(new Texture2D(1, 1) { name = "s0" }, new Rect(0, 0, 1, 1), Vector2.zero), Sprite.Create(new Texture2D(1, 1) { name = "s1" }, new Rect(0, 0, 1, 1), Vector2.zero) };
+        var textures = new List<Texture> { new Texture2D(1, 1) { name = "t0" }, new Texture2D(1, 1) { name = "t1" } };
+        EngineHost.Build(() =>
+        {
+            go = new GameObject("go").AddComponent<GOAnim>();
+            go.pingpong = true;
+            go.sprites = new[] { new GameObject("f0"), new GameObject("f1"), new GameObject("f2") };
+            sprite = new GameObject("sprite").AddComponent<USpriteAnim>();
+            sprite.gameObject.AddComponent<SpriteRenderer>();
+            sprite.sprites = sprites;
+            objects = new GameObject("objects").AddComponent<ObjectFrameAnimator>();
+            objects.frames = new List<GameObject> { new GameObject("o0"), new GameObject("o1") };
+            objects.timePerFrame = 0.1f;
+            swap = new GameObject("swap").AddComponent<TextureSwapFromBonePosition>();
+            swap.rendererToChange = swap.gameObject.AddComponent<MeshRenderer>();
+            swap.rendererToChange.material = new Material(Shader.Find("Unlit"));
+            swap.bone = new GameObject("bone").transform;
+            swap.textures = textures;
+        });
+        var seen = new List<int>(); var names = new List<string>();
+        for (int i = 0; i < 5; i++) { EngineHost.Step(); seen.Add(Shown(go.sprites)); names.Add(sprite.GetComponent<SpriteRenderer>().sprite.name); EngineHost.Run(0.1f); }
+        Assert.Equal(new[] { 0, 1, 2, 1, 0 }, seen);
+        Assert.Equal(new[] { "s0", "s1", "s0", "s1", "s0" }, names);
+        Assert.Equal(-1, Shown(objects.frames));
+        objects.TurnOn();
+        Assert.Equal(1, Shown(objects.frames));
+        EngineHost.Run(0.12f);
+        Assert.Equal(0, Shown(objects.frames));
+        objects.TurnOff();
+        EngineHost.Run(0.5f);
+        Assert.Equal(-1, Shown(objects.frames));
+
+        swap.bone.localPosition = new Vector3(0, 0, 1.9f);
+        EngineHost.Step();
+        Assert.Equal("t1", swap.rendererToChange.material.mainTexture.name);
+        swap.bone.localPosition = new Vector3(0, 0, -3f);
+        EngineHost.Step();
+        Assert.Equal("t0", swap.rendererToChange.material.mainTexture.name);
+    }
+
+    [Fact]
+    public void HingeSoundsOncePerSwingPastItsSpeed()
+    {
+        HingeJointAudio hinge = null;
+        EngineHost.Build(() =>
+        {
+            hinge = new GameObject("hinge").AddComponent<HingeJointAudio>();
+            hinge.gameObject.AddComponent<Rigidbody>();
+            hinge.hingeSound = new List<AudioClip> { Clip("creak") };
+        });
+        var body = hinge.GetComponent<Rigidbody>();
+        body.angularVelocity = new Vector3(0, 0, 7);
+        EngineHost.Run(0.5f);
+        Assert.Equal(1, Count("creak"));
+        Assert.Equal(0.55f, hinge.audioSource.volume, 3);
+        body.angularVelocity = Vector3.zero;
+        EngineHost.Step();
+        body.angularVelocity = new Vector3(0, 0, 4);
+        EngineHost.Step();
+        Assert.Equal(2, Count("creak"));
+    }
 }
