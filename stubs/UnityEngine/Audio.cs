@@ -221,6 +221,8 @@ namespace UnityEngine
         }
     }
 
+    // A particle system always comes with the renderer that draws its particles.
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public class ParticleSystem : Component
     {
         bool playing;
@@ -271,6 +273,8 @@ namespace UnityEngine
         public void Emit(int count) { particleCount += count; EngineHost.Print("[particles] " + name + " emit " + count); }
         IEnumerable<ParticleSystem> Children() { return GetComponentsInChildren<ParticleSystem>(true).Where(p => p != this); }
     }
+
+    public class ParticleSystemRenderer : Renderer { }
 }
 
 namespace UnityEngine.Audio
