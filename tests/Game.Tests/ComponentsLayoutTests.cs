@@ -129,4 +129,23 @@ public class ComponentsLayoutTests : EngineTest
         Assert.Equal(1f, stretch.transform.GetChild(0).lossyScale.x, 3);
         Assert.Equal(1.3334f, keep.transform.localScale.y, 3);
     }
+
+    [Fact]
+    public void ArabicTextComponentsWriteTheFixedText()
+    {
+        Fix3dTextCS mesh = null; FixGUITextCS gui = null; SetArabicTextExample example = null;
+        EngineHost.Build(() =>
+        {
+            mesh = new GameObject("mesh").AddComponent<TextMesh>().gameObject.AddComponent<Fix3dTextCS>();
+            mesh.text = "Hi \u0633\u0644\u0627\u0645 12";
+            gui = new GameObject("gui").AddComponent<GUIText>().gameObject.AddComponent<FixGUITextCS>();
+            gui.text = "Hello";
+            example = new GameObject("example").AddComponent<GUIText>().gameObject.AddComponent<SetArabicTextExample>();
+            example.text = "\u0644\u0627 1";
+        });
+        EngineHost.Step();
+        Assert.Equal("Hi \u0661\u0662 \u0645\u0627\u0644\u0633", mesh.GetComponent<TextMesh>().text);
+        Assert.Equal("Hello", gui.GetComponent<GUIText>().text);
+        Assert.EndsWith("\u0644\u0627 1\n\nWill appear correctly as:\n1 \u0627\u0644", example.GetComponent<GUIText>().text);
+    }
 }
