@@ -75,9 +75,9 @@ public class SimpleNotePlayingMultitouchButton2D : MonoBehaviour {
 
     void Update () {
 
-        // With no finger on the screen the gate always reopens, so the next touch can play the
-        // note again.
-        if(Input.touchCount < 1) {
+        // With no finger on the screen and the mouse up the gate reopens, so the next press can
+        // play the note again.
+        if(Input.touchCount < 1 && !Input.GetMouseButton(0)) {
             inputAlreadyUsed = false;
         }
 

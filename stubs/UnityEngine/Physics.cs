@@ -371,14 +371,19 @@ namespace UnityEngine
     {
         static GameObject pressed;
 
-        internal static GameObject Under(Vector3 screen)
+        // NGUI's camera raycasts 3D colliders (its default event type), so only those get OnPress/OnClick.
+        static bool pressedUI;
+
+        internal static GameObject Under(Vector3 screen) { return Under(screen, out _); }
+        static GameObject Under(Vector3 screen, out bool ui)
         {
+            ui = true;
             foreach (Camera cam in Camera.allCameras.Reverse())
             {
                 RaycastHit[] hits = Physics.RaycastAll(cam.ScreenPointToRay(screen), Mathf.Infinity, cam.cullingMask);
                 if (hits.Length > 0) return hits[0].collider.gameObject;
                 Collider2D c2 = Physics2D.OverlapPoint(cam.ScreenToWorldPoint(screen), cam.cullingMask);
-                if (c2 != null) return c2.gameObject;
+                if (c2 != null) { ui = false; return c2.gameObject; }
             }
             return null;
         }
@@ -387,11 +392,11 @@ namespace UnityEngine
         {
             if (Input.GetMouseButtonDown(0))
             {
-                pressed = Under(Input.mousePosition);
+                pressed = Under(Input.mousePosition, out pressedUI);
                 if (pressed != null)
                 {
                     Messages.Send(pressed, "OnMouseDown", null);
-                    if (pressed != null) Messages.Send(pressed, "OnPress", true);
+                    if (pressed != null && pressedUI) Messages.Send(pressed, "OnPress", true);
                 }
             }
             else if (Input.GetMouseButton(0) && pressed)
@@ -403,11 +408,11 @@ namespace UnityEngine
                 GameObject target = pressed;
                 pressed = null;
                 Messages.Send(target, "OnMouseUp", null);
-                Messages.Send(target, "OnPress", false);
+                if (pressedUI) Messages.Send(target, "OnPress", false);
                 if (target && Under(Input.mousePosition) == target)
                 {
                     Messages.Send(target, "OnMouseUpAsButton", null);
-                    Messages.Send(target, "OnClick", null);
+                    if (pressedUI) Messages.Send(target, "OnClick", null);
                 }
             }
         }

@@ -8,6 +8,8 @@ public class MessageLog : MonoBehaviour
     public List<string> got = new List<string>();
     void Began() { got.Add("Began"); }
     void Done() { got.Add("Done"); }
+    void Pressed(int n) { got.Add("Pressed " + n); }
+    void click() { got.Add("click"); }
 }
 
 /// Tweened sequences and the endless motions built on iTween.
