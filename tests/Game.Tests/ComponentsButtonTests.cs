@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -116,5 +117,97 @@ public class ComponentsButtonTests : EngineTest
         EngineHost.Run(0.3f);
         Assert.NotEqual(45f, hang.transform.eulerAngles.z, 0);
         Assert.NotNull(hang.GetComponent<iTween>());
+    }
+
+    static int Alive<T>() where T : Object { return Object.FindObjectsOfType<T>().Length; }
+
+    [Fact]
+    public void InstantiatorSpawnsWhileEnabledAndSpawnsDestructThemselves()
+    {
+        Instantiator here = null, screen = null;
+        EngineHost.Build(() =>
+        {
+            Cam();
+            var prefab = EngineHost.MakeAsset(new GameObject("spark"));
+            prefab.AddComponent<SelfDestruct>();
+            here = new GameObject("here").AddComponent<Instantiator>();
+            here.transform.position = new Vector3(1, 2, 3);
+            here.prefab = prefab; here.timeBetweenInstantiations = 1;
+            var falling = EngineHost.MakeAsset(new GameObject("drop"));
+            falling.AddComponent<BoxCollider>();
+            screen = new GameObject("screen").AddComponent<Instantiator>();
+            screen.instantiationPlace = Instantiator.Type.OnTheScreen;
+            screen.transform.position = new Vector3(0, 4, 0);
+            screen.prefab = falling; screen.timeBetweenInstantiations = 10;
+            screen.overrideScale = true; screen.scale = 2 * Vector3.one;
+        });
+        EngineHost.Run(0.5f);
+        var spark = Object.FindObjectOfType<SelfDestruct>();
+        Assert.Equal(new Vector3(1, 2, 3), spark.transform.position);
+        var drop = Object.FindObjectOfType<BoxCollider>().transform;
+        Assert.InRange(drop.position.x, -6.67f, 6.67f);
+        Assert.Equal((4f, 2f), (drop.position.y, drop.localScale.x));
+        EngineHost.Run(0.7f);
+        Assert.Equal(2, Alive<SelfDestruct>());
+        EngineHost.Run(0.5f);
+        Assert.Equal(1, Alive<SelfDestruct>());
+        Assert.True(spark == null);
+        here.enabled = false;
+        EngineHost.Run(3f);
+        Assert.Equal(0, Alive<SelfDestruct>());
+    }
+
+    [Fact]
+    public void DemoButtonsDispatchClickAndSwitchBetweenTheTwoScenes()
+    {
+        EngineHost.BuildList.AddRange(new[] { "New Ocean", "Island Environment", "Other" });
+        EngineHost.SceneBuilder = name => { new GameObject("manager").AddComponent<ButtonManager>(); new GameObject("button").AddComponent<Button>(); };
+        EngineHost.StartPlayer();
+        string data = null;
+        Button.instance.addEventListener("click", e => data = (string)e.data);
+        EngineHost.PressGuiButton("click me");
+        EngineHost.Step();
+        Assert.Equal("hello", data);
+        EngineHost.PressGuiButton("Change Scene");
+        EngineHost.Run(0.1f);
+        Assert.Equal("Island Environment", Application.loadedLevelName);
+        EngineHost.PressGuiButton("Change Scene");
+        EngineHost.Run(0.1f);
+        Assert.Equal("New Ocean", Application.loadedLevelName);
+        Application.LoadLevel("Other");
+        EngineHost.Step();
+        EngineHost.PressGuiButton("Change Scene");
+        EngineHost.Run(0.1f);
+        Assert.Equal("Other", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void CubeAlertsTheWebViewDemoWhenItFallsOnTheTarget()
+    {
+        EngineHost.Build(() =>
+        {
+            var demo = new GameObject("demo").AddComponent<UniWebDemo>();
+            demo.webView = demo.gameObject.AddComponent<UniWebView>();
+            var cube = new GameObject("cube").AddComponent<UniWebViewCube>();
+            cube.webViewDemo = demo;
+            cube.gameObject.AddComponent<BoxCollider>();
+            cube.gameObject.AddComponent<Rigidbody>();
+            cube.transform.position = new Vector3(3, 3, 0);
+            new GameObject("Other").AddComponent<BoxCollider>().transform.position = new Vector3(3, 1.5f, 0);
+            new GameObject("Target").AddComponent<BoxCollider>().transform.position = new Vector3(3, -1.5f, 0);
+        });
+        EngineHost.Run(2f);
+        Assert.Equal(1, Count("[web] js alert('The cube hit the target after 0.8"));
+        Assert.Equal(0, Count("again"));
+    }
+
+    [Fact]
+    public void WebViewMessageParsesSchemePathAndUnescapedArguments()
+    {
+        var m = new UniWebViewMessage("game://open/page/?a=1&b=hello%20world&c&a=2");
+        Assert.Equal(("game", "open/page"), (m.scheme, m.path));
+        Assert.Equal(new Dictionary<string, string> { { "a", "2" }, { "b", "hello world" } }, m.args);
+        var bad = new UniWebViewMessage("no scheme");
+        Assert.Null(bad.path);
     }
 }
