@@ -46,9 +46,9 @@ public class ComponentsFrameTests : EngineTest
     }
 
     [Fact]
-    public void SoundsOnFramesPlayEveryEntryListingTheFrame()
+    public void SoundsOnFramesPlayEveryEntryListingTheFrameOnEveryAttachedAnimation()
     {
-        PlaySoundsOnFrames sounds = null;
+        PlaySoundsOnFrames sounds = null, shared = null; AfterEffectAnimation other = null;
         EngineHost.Build(() =>
         {
             var go = new GameObject("anim");
@@ -59,11 +59,19 @@ public class ComponentsFrameTests : EngineTest
                 new SoundFrame { frames = new List<int> { 2 }, sound = new List<AudioClip> { Clip("a") } },
                 new SoundFrame { frames = new List<int> { 2, 3 }, sound = new List<AudioClip> { Clip("b") } },
             };
+            other = Anim(new GameObject("other"), 2);
+            shared = new GameObject("shared").AddComponent<PlaySoundsOnFrames>();
+            shared.ControllingMultipleAEAnimations = true;
+            shared.soundFrameList = new List<SoundFrame> { new SoundFrame { frames = new List<int> { 1 }, sound = new List<AudioClip> { Clip("c") } } };
         });
+        shared.SetNewAnimation(sounds.anim);
+        shared.SetNewAnimation(other);
         sounds.anim.Play(false);
+        other.Play(false);
         EngineHost.Run(0.35f);
         Assert.Equal(1, Count("play a (one-shot)"));
         Assert.Equal(2, Count("play b (one-shot)"));
+        Assert.Equal(2, Count("shared play c (one-shot)"));
     }
 
     [Fact]

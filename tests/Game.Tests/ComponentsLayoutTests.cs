@@ -128,6 +128,10 @@ public class ComponentsLayoutTests : EngineTest
         Assert.Equal(1f, stretch.transform.localScale.y);
         Assert.Equal(1f, stretch.transform.GetChild(0).lossyScale.x, 3);
         Assert.Equal(1.3334f, keep.transform.localScale.y, 3);
+        EngineHost.SetScreen(1360, 1000, 264);
+        var fourThirds = new GameObject("fourThirds").AddComponent<ScaleToScreenSize>();
+        EngineHost.Step();
+        Assert.Equal(Vector3.one, fourThirds.transform.localScale);
     }
 
     [Fact]
