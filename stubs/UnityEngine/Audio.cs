@@ -246,7 +246,10 @@ namespace UnityEngine
         public Color startColor { get; set; } = Color.white;
         public float startSize { get; set; } = 1f;
         public bool playOnAwake { get; set; } = true;
-        public int particleCount { get; private set; }
+        int emitted;
+        float lastEmit;
+        // Emitted particles live for startLifetime.
+        public int particleCount { get { return Time.time - lastEmit < startLifetime ? emitted : 0; } }
         public EmissionModule emission { get { return new EmissionModule { owner = this }; } }
         public MainModule main { get { return new MainModule { owner = this }; } }
         public bool isPlaying { get { return playing && (loop || Time.time - startedAt < duration); } }
@@ -267,10 +270,10 @@ namespace UnityEngine
         public void Pause(bool withChildren = true) { playing = false; }
         public void Clear(bool withChildren = true)
         {
-            particleCount = 0;
+            emitted = 0;
             if (withChildren) foreach (ParticleSystem c in Children()) c.Clear(false);
         }
-        public void Emit(int count) { particleCount += count; EngineHost.Print("[particles] " + name + " emit " + count); }
+        public void Emit(int count) { emitted = particleCount + count; lastEmit = Time.time; EngineHost.Print("[particles] " + name + " emit " + count); }
         IEnumerable<ParticleSystem> Children() { return GetComponentsInChildren<ParticleSystem>(true).Where(p => p != this); }
     }
 

@@ -114,7 +114,7 @@ namespace UnityEngine
 
         internal static void OnComponentAdded(Component c)
         {
-            if (!(c is MonoBehaviour) && !(c is Behaviour)) return;
+            if (!(c is Behaviour) && !(c is ParticleSystem)) return;
             if (deferDepth > 0) pendingAwake.Add(c);
             else Activate(c);
         }
@@ -123,6 +123,12 @@ namespace UnityEngine
         static void Activate(Component c)
         {
             if (c.destroyed || c.go == null || !c.go.activeInHierarchy) return;
+            if (c is ParticleSystem ps)
+            {
+                // A particle system with playOnAwake starts whenever its object becomes active.
+                if (ps.playOnAwake && !ps.isPlaying) ps.Play(false);
+                return;
+            }
             if (!c.awoken)
             {
                 c.awoken = true;
@@ -150,7 +156,7 @@ namespace UnityEngine
             if (nowActive)
             {
                 foreach (Component c in go.components.ToList())
-                    if (c is Behaviour) { if (deferDepth > 0) pendingAwake.Add(c); else Activate(c); }
+                    if (c is Behaviour || c is ParticleSystem) { if (deferDepth > 0) pendingAwake.Add(c); else Activate(c); }
             }
             else
             {
