@@ -45,6 +45,8 @@ public class ShampooController : InteractableObject
 
 	bool				toyHasBeenLifted;
 	float				toyLiftTimer = 1.25f;
+	float				finishedFromDefaultActionTimer = 2f;
+	bool				hasSetNextExaminationStep;
 
 	
     /// <summary>
@@ -199,6 +201,17 @@ public class ShampooController : InteractableObject
 		else if(state == State.Finished || state == State.FinishedFromDefaultAction)
 		{
 			dragging.canDrag = false;
+
+			// As the shower does, the automatic ending moves the step on once, after its timer.
+			if(state == State.FinishedFromDefaultAction)
+			{
+				finishedFromDefaultActionTimer -= Time.deltaTime;
+				if(finishedFromDefaultActionTimer < 0 && !hasSetNextExaminationStep)
+				{
+					hasSetNextExaminationStep = true;
+					examinationController.SetNextExaminationStep();
+				}
+			}
 		}
 		
 	}
@@ -209,7 +222,8 @@ public class ShampooController : InteractableObject
     }
 
     /// <summary>
-    /// Ends the step without calling SetNextExaminationStep, unlike MoveToTrayFinished.
+    /// The automatic ending: Update moves the step on 2 s later, unlike MoveToTrayFinished, which
+    /// does so at once.
     /// </summary>
     void Finish()
     {

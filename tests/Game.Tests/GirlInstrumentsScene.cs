@@ -22,7 +22,7 @@ public class GirlScene
         return go;
     }
 
-    static AudioClip Clip(string name) { return AudioClip.Create(name, 44100, 1, 44100, false); }
+    public static AudioClip Clip(string name) { return AudioClip.Create(name, 44100, 1, 44100, false); }
     static AudioSource Source(GameObject go) { return go.AddComponent<AudioSource>(); }
 
     static EyeMovement Eye(string name)
@@ -49,7 +49,7 @@ public class GirlScene
             var audio = Go("Audio", Vector3.zero);
             Source(audio);
             audio.AddComponent<DoctorAudioManager>();
-            foreach (string n in new[] { "sourceSFXLooped", "Voiceovers", "Voiceovers2" }) Source(Go(n, Vector3.zero, audio.transform));
+            foreach (string n in new[] { "sourceSFXLooped", "Voiceovers", "Voiceovers2" }) Source(Go(n, Vector3.zero, audio.transform)).loop = n == "sourceSFXLooped";
             var lib = audio.AddComponent<AudioLib>();
             lib.sfxListToolUsageCompleted = new List<AudioClip> { Clip("toolDone") };
             lib.voListScaffoldingInstructionsFingerModeLoc = new[] { new LocalizableAudioClip(Clip("instructionsVO")) };
@@ -136,13 +136,8 @@ public class GirlScene
     /// touch scaler and action.
     public T Instrument<T, TKind>(string name, Vector3 pos, InstrumentType type) where T : InstrumentAction where TKind : DoctorInstrument
     {
-        var go = Go(name, pos);
-        go.layer = TouchInput.INTERACTABLE_LAYER;
-        go.AddComponent<BoxCollider>();
-        var kind = go.AddComponent<TKind>();
-        kind.instrumentType = type;
-        kind.spriteRenderers = new SpriteRenderer[0];
-        tray.instruments[(int)type - 1] = kind;
+        var go = Touchable(name, pos);
+        var kind = Kind<TKind>(go, type);
         var controller = go.AddComponent<InstrumentController>();
         controller.dragging = go.AddComponent<Dragging>();
         controller.touchScaler = go.AddComponent<TouchScaler>();
@@ -156,22 +151,26 @@ public class GirlScene
         return action;
     }
 
-    public static TweenSequence Sequence(GameObject target, params (float length, string start, string finish)[] steps)
+    public static GameObject Touchable(string name, Vector3 pos, bool active = true)
     {
-        var seq = Go("Sequence", Vector3.zero).AddComponent<TweenSequence>();
-        seq.steps = new List<TweenSequence.StepInfo>();
-        foreach (var st in steps)
-            seq.steps.Add(new TweenSequence.StepInfo
-            {
-                startEvent = st.start, finishedEvent = st.finish, eventTarget = target, useAutomaticTimeToNextStep = false, timeToNextStep = st.length,
-                tweens = new List<TweenSequence.TweenInfo>(), objectsToEnable = new List<GameObject>(), objectsToDisable = new List<GameObject>(),
-            });
-        return seq;
+        var go = Go(name, pos, null, active);
+        go.layer = TouchInput.INTERACTABLE_LAYER;
+        go.AddComponent<BoxCollider>();
+        return go;
+    }
+
+    public TKind Kind<TKind>(GameObject go, InstrumentType type) where TKind : DoctorInstrument
+    {
+        var kind = go.AddComponent<TKind>();
+        kind.instrumentType = type;
+        kind.spriteRenderers = new SpriteRenderer[0];
+        tray.instruments[(int)type - 1] = kind;
+        return kind;
     }
 
     /// Lets the examination bring in the tray and word, then runs the step's action as the
     /// examination does once the word is spelled (by name).
-    public void Use(string action) { EngineHost.Run(2f); exam.StartCoroutine(action); }
+    public void Use(string action) { EngineHost.Run(2f); exam.StartCoroutine(action); EngineHost.Step(); }
 
     public Vector2 Screen(Vector3 world) { return cam.WorldToScreenPoint(world); }
 
@@ -191,5 +190,32 @@ public class GirlScene
 
     public void Release() { EngineHost.TouchUp(0); EngineHost.Step(); }
 
+    /// Presses at one point, drags to another and holds there.
+    public void Drag(Vector3 from, Vector3 to, float hold = 0f) { Press(from); MoveTo(from, to); if (hold > 0) Hold(to, hold); }
+
     public bool Advanced { get { return exam.currentExaminationStepIndex == 1; } }
+}
+
+/// A tween sequence as the scene sets it: steps of a set length, each sending its start and finish
+/// events to a target and optionally moving an object.
+public static class Sequences
+{
+    public static TweenSequence New()
+    {
+        var seq = GirlScene.Go("Sequence", Vector3.zero).AddComponent<TweenSequence>();
+        seq.steps = new List<TweenSequence.StepInfo>();
+        return seq;
+    }
+
+    public static TweenSequence Then(this TweenSequence seq, float length, GameObject target, string start = null, string finish = null, GameObject move = null, Vector3 to = default(Vector3))
+    {
+        var step = new TweenSequence.StepInfo
+        {
+            startEvent = start, finishedEvent = finish, eventTarget = target, useAutomaticTimeToNextStep = false, timeToNextStep = length,
+            tweens = new List<TweenSequence.TweenInfo>(), objectsToEnable = new List<GameObject>(), objectsToDisable = new List<GameObject>(),
+        };
+        if (move != null) step.tweens.Add(new TweenSequence.TweenInfo { objectToMove = move, usePosition = true, position = to, time = length / 2 });
+        seq.steps.Add(step);
+        return seq;
+    }
 }
