@@ -188,7 +188,8 @@ public class GirlScene
         EngineHost.RunUntil(() => { EngineHost.TouchMove(0, Screen(at)); return false; }, seconds);
     }
 
-    public void Release() { EngineHost.TouchUp(0); EngineHost.Step(); }
+    /// Lifts the finger; the instrument sees it two frames later.
+    public void Release() { EngineHost.TouchUp(0); EngineHost.Run(3 / 60f); }
 
     /// Presses at one point, drags to another and holds there.
     public void Drag(Vector3 from, Vector3 to, float hold = 0f) { Press(from); MoveTo(from, to); if (hold > 0) Hold(to, hold); }

@@ -15,7 +15,7 @@ public class GirlInstrumentsTests : EngineTest
 
     static void Finishes(GirlScene s, float seconds = 8f) { Assert.True(EngineHost.RunUntil(() => s.Advanced, seconds)); }
 
-    static GirlScene TongueDepressor(out TongueDepressorAction action, Action<TongueDepressorAction> tweak = null)
+    internal static GirlScene TongueDepressor(out TongueDepressorAction action, Action<TongueDepressorAction> tweak = null)
     {
         TongueDepressorAction a = null;
         var s = GirlScene.Build(InstrumentType.TongueDepressor, "check", g =>
@@ -435,10 +435,10 @@ public class GirlInstrumentsTests : EngineTest
             }
             Assert.True(a.actionWasSuccessful);
             Assert.True(Printed("play sfx0 (loop)"));
+            Assert.False(a.cleanMouth.activeSelf);
             s.Release();
         }
         Assert.True(a.toothBrushing.totalNumberOfBubbles >= 4);
-        Assert.False(a.cleanMouth.activeSelf);
         Finishes(s);
         Assert.True(a.cleanMouth.activeSelf && a.rottenTooth.activeSelf);
         Assert.False(a.dirtyMouth.activeSelf);
