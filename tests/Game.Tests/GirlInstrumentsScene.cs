@@ -52,7 +52,9 @@ public class GirlScene
             foreach (string n in new[] { "sourceSFXLooped", "Voiceovers", "Voiceovers2" }) Source(Go(n, Vector3.zero, audio.transform)).loop = n == "sourceSFXLooped";
             var lib = audio.AddComponent<AudioLib>();
             lib.sfxListToolUsageCompleted = new List<AudioClip> { Clip("toolDone") };
+            lib.sfxListCorrectSpellMagBoy = new[] { Clip("correct0"), Clip("correct1"), Clip("correct2"), Clip("correct3"), Clip("correct4") };
             lib.voListScaffoldingInstructionsFingerModeLoc = new[] { new LocalizableAudioClip(Clip("instructionsVO")) };
+            lib.voListGoodJobDocLoc = new[] { new LocalizableAudioClip(Clip("goodJobVO")) };
             // Finger mode; the rods' detection and device data play no part in the instruments.
             var rods = Go("Rods", Vector3.zero).AddComponent<BRILELORManager>();
             rods.rods = new List<BRILELORRod>();
@@ -111,25 +113,33 @@ public class GirlScene
             foreach (var f in typeof(GirlExaminationObjects).GetFields())
                 if (f.FieldType == typeof(EyeMovement)) f.SetValue(girl, Eye(f.Name));
 
-            s.step = new ExaminationStep
-            {
-                displayName = stepName,
-                type = ExaminationStepType.GameplayInteraction,
-                instrumentType = type,
-                moveInstrumentBackOnTrayAtStepEnd = false,
-                clearInstrumentOnStepEnd = false,
-                gameObjectsToEnable = new List<GameObject>(),
-                gameObjectsToDisable = new List<GameObject>(),
-                aeGameObjectsToDisable = new List<string>(),
-                difficultyLevels = new List<DifficultyLevel> { new DifficultyLevel { words = new List<MainWordInfo> { new MainWordInfo { targetWord = stepName } } } },
-                patientVOListOnInstrumentUse = new[] { Clip("patientVO") },
-                patientVOListOnInstrumentCompleted = new[] { Clip("patientDoneVO") },
-                sfxListOnInstrumentUse = new[] { Clip("sfx0"), Clip("sfx1"), Clip("sfx2"), Clip("sfx3"), Clip("sfx4"), Clip("sfx5"), Clip("sfx6"), Clip("sfx7") },
-            };
-            exam.examinationSteps = new List<ExaminationStep> { s.step };
+            exam.examinationSteps = new List<ExaminationStep>();
+            s.step = s.Step(type, stepName);
             setup(s);
         });
         return s;
+    }
+
+    /// Adds a gameplay step of the examination, its word being the step's name.
+    public ExaminationStep Step(InstrumentType type, string name)
+    {
+        var step = new ExaminationStep
+        {
+            displayName = name,
+            type = ExaminationStepType.GameplayInteraction,
+            instrumentType = type,
+            moveInstrumentBackOnTrayAtStepEnd = false,
+            clearInstrumentOnStepEnd = false,
+            gameObjectsToEnable = new List<GameObject>(),
+            gameObjectsToDisable = new List<GameObject>(),
+            aeGameObjectsToDisable = new List<string>(),
+            difficultyLevels = new List<DifficultyLevel> { new DifficultyLevel { words = new List<MainWordInfo> { new MainWordInfo { targetWord = name } } } },
+            patientVOListOnInstrumentUse = new[] { Clip("patientVO") },
+            patientVOListOnInstrumentCompleted = new[] { Clip("patientDoneVO") },
+            sfxListOnInstrumentUse = new[] { Clip("sfx0"), Clip("sfx1"), Clip("sfx2"), Clip("sfx3"), Clip("sfx4"), Clip("sfx5"), Clip("sfx6"), Clip("sfx7") },
+        };
+        exam.examinationSteps.Add(step);
+        return step;
     }
 
     /// An instrument as the tray holds it: on the touch layer, draggable, with its controller,

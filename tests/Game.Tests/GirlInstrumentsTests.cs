@@ -15,21 +15,23 @@ public class GirlInstrumentsTests : EngineTest
 
     static void Finishes(GirlScene s, float seconds = 8f) { Assert.True(EngineHost.RunUntil(() => s.Advanced, seconds)); }
 
+    static TongueDepressorAction Depressor(GirlScene g)
+    {
+        g.girl.soreThroatMouthClosed = Go("MouthClosed", Mouth);
+        g.girl.soreThroatMouthOpen = Go("MouthOpen", Mouth, null, false);
+        var a = g.girl.tongueDepressorAction = g.Instrument<TongueDepressorAction, TongueDepressor>("Depressor", Tray, InstrumentType.TongueDepressor);
+        g.girl.tongueDepressorController = a.instrumentController;
+        a.canSkipActionWithSuccess = true;
+        a.startTarget = Go("DepressorStart", new Vector3(-2, -1, 0)).transform;
+        a.front = Go("Front", Tray + new Vector3(0.5f, 0, 0), a.transform).transform;
+        a.tweenSequence = Sequences.New().Then(1f, a.gameObject, move: a.gameObject, to: Mouth + new Vector3(-0.5f, 0, 0)).Then(3f, a.gameObject, finish: "FinishAction");
+        return a;
+    }
+
     internal static GirlScene TongueDepressor(out TongueDepressorAction action, Action<TongueDepressorAction> tweak = null)
     {
         TongueDepressorAction a = null;
-        var s = GirlScene.Build(InstrumentType.TongueDepressor, "check", g =>
-        {
-            g.girl.soreThroatMouthClosed = Go("MouthClosed", Mouth);
-            g.girl.soreThroatMouthOpen = Go("MouthOpen", Mouth, null, false);
-            a = g.girl.tongueDepressorAction = g.Instrument<TongueDepressorAction, TongueDepressor>("Depressor", Tray, InstrumentType.TongueDepressor);
-            g.girl.tongueDepressorController = a.instrumentController;
-            a.canSkipActionWithSuccess = true;
-            a.startTarget = Go("DepressorStart", new Vector3(-2, -1, 0)).transform;
-            a.front = Go("Front", Tray + new Vector3(0.5f, 0, 0), a.transform).transform;
-            a.tweenSequence = Sequences.New().Then(1f, a.gameObject, move: a.gameObject, to: Mouth + new Vector3(-0.5f, 0, 0)).Then(3f, a.gameObject, finish: "FinishAction");
-            tweak?.Invoke(a);
-        });
+        var s = GirlScene.Build(InstrumentType.TongueDepressor, "check", g => { a = Depressor(g); tweak?.Invoke(a); });
         s.Use("Check");
         EngineHost.Run(2.2f);
         action = a;
@@ -62,24 +64,27 @@ public class GirlInstrumentsTests : EngineTest
         Assert.True(Printed("play patientVO"));
     }
 
+    static FlashlightAction Flashlight(GirlScene g)
+    {
+        var a = g.Instrument<FlashlightAction, Flashlight>("Flashlight", Tray, InstrumentType.Flashlight);
+        g.girl.flashlightController = a.instrumentController;
+        a.canSkipActionWithSuccess = true;
+        a.minTarget = Go("BoxMin", new Vector3(0, -1, 0)).transform;
+        a.maxTarget = Go("BoxMax", new Vector3(2, 1, 0)).transform;
+        a.mouthTarget = Go("FlashMouth", Mouth).transform;
+        a.trayTarget = a.instrumentController.trayTarget;
+        a.beamObject = Go("Beam", Mouth, null, false);
+        a.switchObject = Go("Switch", Mouth, null, false);
+        a.soreThroatMonster = Go("Monster", Mouth, null, false);
+        a.bugAudioLoop = GirlScene.Clip("bugLoop");
+        return a;
+    }
+
     [Theory, InlineData(false), InlineData(true)]
     public void FlashlightInTheBoxShowsTheMonsterAndSucceedsAfterTwoAndAHalfSeconds(bool automatic)
     {
         FlashlightAction a = null;
-        var s = GirlScene.Build(InstrumentType.Flashlight, "flashlight", g =>
-        {
-            a = g.Instrument<FlashlightAction, Flashlight>("Flashlight", Tray, InstrumentType.Flashlight);
-            g.girl.flashlightController = a.instrumentController;
-            a.canSkipActionWithSuccess = true;
-            a.minTarget = Go("BoxMin", new Vector3(0, -1, 0)).transform;
-            a.maxTarget = Go("BoxMax", new Vector3(2, 1, 0)).transform;
-            a.mouthTarget = Go("FlashMouth", Mouth).transform;
-            a.trayTarget = a.instrumentController.trayTarget;
-            a.beamObject = Go("Beam", Mouth, null, false);
-            a.switchObject = Go("Switch", Mouth, null, false);
-            a.soreThroatMonster = Go("Monster", Mouth, null, false);
-            a.bugAudioLoop = GirlScene.Clip("bugLoop");
-        });
+        var s = GirlScene.Build(InstrumentType.Flashlight, "flashlight", g => a = Flashlight(g));
         s.Use("UseFlashlight");
         if (automatic)
             EngineHost.Run(3.5f);
@@ -100,29 +105,32 @@ public class GirlInstrumentsTests : EngineTest
         Assert.Equal(Tray, a.transform.position);
     }
 
+    static SprayAction SprayBottle(GirlScene g)
+    {
+        var a = g.girl.sprayAction = g.Instrument<SprayAction, Spray>("Spray", Tray, InstrumentType.Spray);
+        g.girl.sprayController = a.instrumentController;
+        a.canSkipActionWithSuccess = true;
+        a.sprayTarget = Go("SprayTarget", Mouth).transform;
+        a.tip = a.transform;
+        a.minSprayTarget = Go("SprayMin", new Vector3(0, -1, 0)).transform;
+        a.maxSprayTarget = Go("SprayMax", new Vector3(2, 1, 0)).transform;
+        a.sprayParticles = Go("SprayParticles", Mouth).AddComponent<ParticleSystem>();
+        a.sprayBottleNotPressed = Go("BottleUp", Tray, a.transform);
+        a.sprayBottlePressed = Go("BottleDown", Tray, a.transform, false);
+        a.mouthOpen = Go("MouthOpen", Mouth);
+        a.mouthOpenAllBetter = Go("MouthAllBetter", Mouth, null, false);
+        a.mouthHappy = Go("MouthHappy", Mouth, null, false);
+        a.sparkleAnimator = Go("Sparkles", Mouth).AddComponent<ObjectFrameAnimator>();
+        a.sparkleAnimator.frames = new System.Collections.Generic.List<GameObject> { Go("Sparkle0", Mouth), Go("Sparkle1", Mouth) };
+        a.sparkleAnimator.timePerFrame = 0.1f;
+        return a;
+    }
+
     [Theory, InlineData(false), InlineData(true)]
     public void SprayInTheBoxPressesTheBottleAndAfterThreeSecondsTheMouthIsAllBetter(bool automatic)
     {
         SprayAction a = null;
-        var s = GirlScene.Build(InstrumentType.Spray, "spray", g =>
-        {
-            a = g.girl.sprayAction = g.Instrument<SprayAction, Spray>("Spray", Tray, InstrumentType.Spray);
-            g.girl.sprayController = a.instrumentController;
-            a.canSkipActionWithSuccess = true;
-            a.sprayTarget = Go("SprayTarget", Mouth).transform;
-            a.tip = a.transform;
-            a.minSprayTarget = Go("SprayMin", new Vector3(0, -1, 0)).transform;
-            a.maxSprayTarget = Go("SprayMax", new Vector3(2, 1, 0)).transform;
-            a.sprayParticles = Go("SprayParticles", Mouth).AddComponent<ParticleSystem>();
-            a.sprayBottleNotPressed = Go("BottleUp", Tray, a.transform);
-            a.sprayBottlePressed = Go("BottleDown", Tray, a.transform, false);
-            a.mouthOpen = Go("MouthOpen", Mouth);
-            a.mouthOpenAllBetter = Go("MouthAllBetter", Mouth, null, false);
-            a.mouthHappy = Go("MouthHappy", Mouth, null, false);
-            a.sparkleAnimator = Go("Sparkles", Mouth).AddComponent<ObjectFrameAnimator>();
-            a.sparkleAnimator.frames = new System.Collections.Generic.List<GameObject> { Go("Sparkle0", Mouth), Go("Sparkle1", Mouth) };
-            a.sparkleAnimator.timePerFrame = 0.1f;
-        });
+        var s = GirlScene.Build(InstrumentType.Spray, "spray", g => a = SprayBottle(g));
         s.Use("Spray");
         if (automatic)
             EngineHost.Run(3.5f);
@@ -708,5 +716,34 @@ public class GirlInstrumentsTests : EngineTest
         Finishes(s);
         Assert.True(suds.All(x => x == null));
         Assert.False(Shower.isTurnedOn);
+    }
+
+    [Fact]
+    public void TheSoreThroatExaminationPlaysItselfThroughOnceEachWordIsSpelled()
+    {
+        EngineHost.BuildList.AddRange(new[] { "examination", "waitingRoom" });
+        TongueDepressorAction depressor = null;
+        FlashlightAction light = null;
+        SprayAction spray = null;
+        var s = GirlScene.Build(InstrumentType.TongueDepressor, "check", g =>
+        {
+            depressor = Depressor(g);
+            light = Flashlight(g);
+            spray = SprayBottle(g);
+            spray.mouthOpen = g.girl.soreThroatMouthOpen;
+            g.Step(InstrumentType.Flashlight, "light");
+            g.Step(InstrumentType.Spray, "spray");
+        });
+        foreach (int vowel in new[] { 2, 3, 1 })
+        {
+            int step = s.exam.currentExaminationStepIndex;
+            EngineHost.Run(2f);
+            BRILELORManager.instance.OnRodsDetected(new System.Collections.Generic.List<BRILELORFoundRod> { new BRILELORFoundRod(new BRILELORRod(vowel)) });
+            Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex > step, 25f));
+        }
+        Assert.True(depressor.actionWasSuccessful && light.actionWasSuccessful && spray.actionWasSuccessful);
+        Assert.True(spray.mouthOpenAllBetter.activeSelf);
+        Assert.False(s.girl.soreThroatMouthOpen.activeSelf);
+        Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "waitingRoom", 5f));
     }
 }
