@@ -174,13 +174,24 @@ public class GirlScene
         var kind = go.AddComponent<TKind>();
         kind.instrumentType = type;
         kind.spriteRenderers = new SpriteRenderer[0];
+        kind.useStandardInstrumentInteractionSupport = false;
         tray.instruments[(int)type - 1] = kind;
         return kind;
     }
 
-    /// Lets the examination bring in the tray and word, then runs the step's action as the
-    /// examination does once the word is spelled (by name).
-    public void Use(string action) { EngineHost.Run(2f); exam.StartCoroutine(action); EngineHost.Step(); }
+    /// Lets the examination bring in the tray and the word, then spells the word's vowels as the
+    /// rods (or the finger buttons) deliver them; the step's instrument action then starts.
+    public void Spell()
+    {
+        EngineHost.Run(2f);
+        spelledStep = exam.currentExaminationStepIndex;
+        foreach (ToyLetter vowel in exam.currentExaminationStep.difficultyLevels[0].words[0].targetWordToyNrs)
+        {
+            BRILELORManager.instance.OnRodsDetected(new List<BRILELORFoundRod> { new BRILELORFoundRod(new BRILELORRod((int)vowel + 1)) });
+            EngineHost.Step();
+        }
+        EngineHost.Run(3 / 60f);
+    }
 
     public Vector2 Screen(Vector3 world) { return cam.WorldToScreenPoint(world); }
 
@@ -204,7 +215,10 @@ public class GirlScene
     /// Presses at one point, drags to another and holds there.
     public void Drag(Vector3 from, Vector3 to, float hold = 0f) { Press(from); MoveTo(from, to); if (hold > 0) Hold(to, hold); }
 
-    public bool Advanced { get { return exam.currentExaminationStepIndex == 1; } }
+    int spelledStep;
+
+    /// Whether the step whose word was spelled last has ended.
+    public bool Advanced { get { return exam.currentExaminationStepIndex > spelledStep; } }
 }
 
 /// A tween sequence as the scene sets it: steps of a set length, each sending its start and finish

@@ -32,7 +32,7 @@ public class GirlInstrumentsTests : EngineTest
     {
         TongueDepressorAction a = null;
         var s = GirlScene.Build(InstrumentType.TongueDepressor, "check", g => { a = Depressor(g); tweak?.Invoke(a); });
-        s.Use("Check");
+        s.Spell();
         EngineHost.Run(2.2f);
         action = a;
         return s;
@@ -85,7 +85,7 @@ public class GirlInstrumentsTests : EngineTest
     {
         FlashlightAction a = null;
         var s = GirlScene.Build(InstrumentType.Flashlight, "flashlight", g => a = Flashlight(g));
-        s.Use("UseFlashlight");
+        s.Spell();
         if (automatic)
             EngineHost.Run(3.5f);
         else
@@ -131,7 +131,7 @@ public class GirlInstrumentsTests : EngineTest
     {
         SprayAction a = null;
         var s = GirlScene.Build(InstrumentType.Spray, "spray", g => a = SprayBottle(g));
-        s.Use("Spray");
+        s.Spell();
         if (automatic)
             EngineHost.Run(3.5f);
         else
@@ -168,7 +168,7 @@ public class GirlInstrumentsTests : EngineTest
             g.girl.bloodPressureDial = bp.bloodPressureDial;
             g.girl.feverArm = Go("Arm", new Vector3(3, -3, 0));
         });
-        s.Use("CheckBloodPressure");
+        s.Spell();
         EngineHost.Run(2f);
         Vector3 cuffOnArm = bp.transform.position;
         Assert.True(Near(new Vector3(3.8f, -3.67f, 0), cuffOnArm));
@@ -205,13 +205,24 @@ public class GirlInstrumentsTests : EngineTest
             a.mouthTarget = g.girl.thermometerTarget = Go("ThermoTarget", Mouth).transform;
             g.girl.thermometerMiddleTarget = Go("ThermoMiddle", new Vector3(-2, 0, 0)).transform;
             g.girl.thermometerMouth = Go("ThermoMouth", Mouth, null, false);
-            g.girl.feverMouthSad = Go("SadMouth", Mouth, null, !allBetter);
-            g.girl.feverMouthHappy = Go("HappyMouth", Mouth, null, allBetter);
+            g.girl.feverMouthSad = Go("SadMouth", Mouth);
+            g.girl.feverMouthHappy = Go("HappyMouth", Mouth, null, false);
             g.girl.thermometerMercury = Go("Mercury", Tray, a.transform);
             g.girl.thermometerRings = Go("Rings", Mouth).AddComponent<ThermometerRings>();
             g.girl.thermometerRings.ringPrefab = EngineHost.MakeAsset(new GameObject("Ring"));
+            if (!allBetter) return;
+            // As in the fever examination, other steps come first, and the all-better reading is a
+            // later thermometer step.
+            var none = new System.Collections.Generic.List<GameObject>();
+            g.exam.examinationSteps.Insert(0, new ExaminationStep { type = ExaminationStepType.CamMoveOrZoom, gameObjectsToEnable = none, gameObjectsToDisable = none, aeGameObjectsToDisable = new System.Collections.Generic.List<string>() });
+            g.Step(InstrumentType.Thermometer, "thermometer");
         });
-        s.Use(allBetter ? "UseThermometerAllBetter" : "UseThermometer");
+        if (allBetter)
+        {
+            s.Spell();
+            Finishes(s, 15f);
+        }
+        s.Spell();
         if (allBetter)
             EngineHost.Run(2.1f);
         else
@@ -248,7 +259,7 @@ public class GirlInstrumentsTests : EngineTest
         });
         EngineHost.Run(1f);
         Assert.True(s.girl.sweatEmitter.transform.childCount > 0);
-        s.Use("UseSponge");
+        s.Spell();
         if (automatic)
             EngineHost.Run(3f);
         else
@@ -286,7 +297,7 @@ public class GirlInstrumentsTests : EngineTest
             g.girl.feverIrritatedEyes = Go("IrritatedEyes", new Vector3(1, 1, 0));
             g.girl.feverIrritatedEyes.AddComponent<SpriteRenderer>();
         });
-        s.Use("UseMedicine");
+        s.Spell();
         EngineHost.Run(4.8f);
         Assert.Equal(Vector3.one, s.girl.medicineSpoonLiquid.transform.localScale);
         if (automatic)
@@ -330,7 +341,7 @@ public class GirlInstrumentsTests : EngineTest
             reflection.maxTarget = Go("ReflectionMax", new Vector3(3, 0, 0)).transform;
             reflection.frames = Enumerable.Range(0, 8).Select(i => Go("Reflection" + i, Mouth, null, false)).ToList();
         });
-        s.Use("UseMirror");
+        s.Spell();
         EngineHost.Run(2.2f);
         Assert.True(a.openMouth.activeSelf && !a.closedMouth.activeSelf);
         Assert.Equal(new Vector3(-2, -1, 0), a.transform.position);
@@ -376,7 +387,7 @@ public class GirlInstrumentsTests : EngineTest
                 bottomTarget = Go("GunkBottom" + i, p + Vector3.down * 0.3f).transform,
             }).ToList();
         });
-        s.Use("UseDentalPick");
+        s.Spell();
         if (automatic)
             EngineHost.Run(3.4f);
         else
@@ -424,7 +435,7 @@ public class GirlInstrumentsTests : EngineTest
             a.tweenSequence = Sequences.New().Then(1f, a.gameObject, move: a.gameObject, to: Mouth + new Vector3(0, 0.3f, 0))
                 .Then(3f, brushing.gameObject, "BrushOn", "BrushOff").Then(0.5f, a.gameObject, finish: "FinishAction");
         });
-        s.Use("UseToothbrush");
+        s.Spell();
         if (automatic)
         {
             EngineHost.Run(4f);
@@ -466,7 +477,7 @@ public class GirlInstrumentsTests : EngineTest
             a.injectTweenSequence = Sequences.New().Then(1f, a.gameObject, finish: "FinishAction");
             GirlScene.Touchable("NeedlePad", new Vector3(4, 3, 0)).AddComponent<NeedleTouchPad>().needleAction = a;
         });
-        s.Use("UseNeedle");
+        s.Spell();
         if (tapped)
         {
             s.Drag(Tray, target + Vector3.left * 0.3f);
@@ -508,7 +519,7 @@ public class GirlInstrumentsTests : EngineTest
             a.tweenSequence = Sequences.New().Then(0.6f, events.gameObject, finish: "AttachToothToTool", move: a.gameObject, to: target)
                 .Then(1f, a.gameObject, "PlayAudio", "FinishAction", a.gameObject, target + Vector3.up * 2);
         });
-        s.Use("UseToothExtractor");
+        s.Spell();
         if (automatic)
             EngineHost.Run(2.2f);
         else
@@ -560,7 +571,7 @@ public class GirlInstrumentsTests : EngineTest
             a.tweenSequence = Sequences.New().Then(1f, bugs.gameObject, "MoveToFreezePositions", move: a.gameObject, to: centre)
                 .Then(2.5f, bugs.gameObject, "FreezeBugs").Then(0.5f, a.gameObject, "PlayAudio", "FinishAction");
         });
-        s.Use("UseIcePack");
+        s.Spell();
         EngineHost.Run(0.6f);
         Bug[] all = { bugs.bugA, bugs.bugB, bugs.bugC, bugs.bugD };
         Assert.True(all.All(b => b.gameObject.activeSelf));
@@ -601,7 +612,7 @@ public class GirlInstrumentsTests : EngineTest
             v.bugs = at.Select((p, i) => new Vacuum.BugInfo { bugObject = Go("HairBug" + i, p) }).ToList();
             g.step.gameObjectsToEnable.Add(go);
         });
-        s.Use("UseVacuum");
+        s.Spell();
         Assert.True(Printed("play sfx3"));
         Assert.Equal(new Vector3(4, 1, 0), v.transform.position);
         Assert.True(Printed("play sfx0 (loop)"));
@@ -651,7 +662,7 @@ public class GirlInstrumentsTests : EngineTest
             g.girl.shampooTweenSequence.steps[2].startEvent = null;
             g.girl.shampooTweenSequence.steps[2].finishedEvent = "Finish";
         });
-        s.Use("UseShampoo");
+        s.Spell();
         if (automatic)
         {
             EngineHost.Run(5.8f);
@@ -695,7 +706,7 @@ public class GirlInstrumentsTests : EngineTest
             g.girl.showerTweenSequence = Sequences.New().Then(1f, go, "ShowerOn", move: go, to: new Vector3(-2, 3, 0))
                 .Then(1f, go, move: go, to: new Vector3(2, 3, 0)).Then(0.5f, go, "ShowerOff");
         });
-        s.Use("UseShower");
+        s.Spell();
         Assert.True(Shower.isTurnedOn);
         EngineHost.Run(0.1f);
         Assert.True(UnityEngine.Object.FindObjectsOfType<ShowerDrop>().Any(d => d.transform.position.y < 3));
@@ -734,12 +745,10 @@ public class GirlInstrumentsTests : EngineTest
             g.Step(InstrumentType.Flashlight, "light");
             g.Step(InstrumentType.Spray, "spray");
         });
-        foreach (int vowel in new[] { 2, 3, 1 })
+        for (int step = 1; step <= 3; step++)
         {
-            int step = s.exam.currentExaminationStepIndex;
-            EngineHost.Run(2f);
-            BRILELORManager.instance.OnRodsDetected(new System.Collections.Generic.List<BRILELORFoundRod> { new BRILELORFoundRod(new BRILELORRod(vowel)) });
-            Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex > step, 25f));
+            s.Spell();
+            Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == step, 25f));
         }
         Assert.True(depressor.actionWasSuccessful && light.actionWasSuccessful && spray.actionWasSuccessful);
         Assert.True(spray.mouthOpenAllBetter.activeSelf);
