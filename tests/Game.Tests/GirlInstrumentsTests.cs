@@ -59,7 +59,10 @@ public class GirlInstrumentsTests : EngineTest
         }
         Assert.True(s.girl.soreThroatMouthOpen.activeSelf);
         Assert.False(s.girl.soreThroatMouthClosed.activeSelf);
+        Assert.Equal(2.25f, s.cam.orthographicSize, 2);
         Finishes(s);
+        EngineHost.Run(0.5f);
+        Assert.Equal(s.exam.camZoomedInSize, s.cam.orthographicSize, 2);
         Assert.Equal(Tray, a.transform.position);
         Assert.True(Printed("play patientVO"));
     }
@@ -96,11 +99,13 @@ public class GirlInstrumentsTests : EngineTest
             Assert.True(a.actionWasSuccessful);
         }
         Assert.True(a.beamObject.activeSelf && a.soreThroatMonster.activeSelf);
+        Assert.Equal(a.soreThroatMonster, s.girl.soreThroatLeftEye.lookTarget);
         Assert.True(Printed("play bugLoop (loop)"));
         Assert.True(Printed("play sfx0"));
         if (!automatic) s.Release();
         Finishes(s);
         Assert.False(a.beamObject.activeSelf || a.soreThroatMonster.activeSelf);
+        if (automatic) Assert.False(s.girl.soreThroatLeftEye.isActive);
         Assert.True(Printed("play sfx1"));
         Assert.Equal(Tray, a.transform.position);
     }
