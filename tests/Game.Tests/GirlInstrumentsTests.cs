@@ -570,6 +570,10 @@ public class GirlInstrumentsTests : EngineTest
                 bug.freezeTarget = Go("Freeze" + i, centre + new Vector3(i * 0.2f, 0, 0)).transform;
                 bug.iceCube = Go("Ice" + i, centre, bug.transform, false);
                 bug.jumpUpClip = bug.jumpClip2 = bug.jumpClip3 = GirlScene.Clip("bugJump");
+                bug.textureSwapper = bug.gameObject.AddComponent<TextureSwapFromBonePosition>();
+                bug.textureSwapper.rendererToChange = bug.gameObject.AddComponent<MeshRenderer>();
+                bug.textureSwapper.bone = Go("BugBone" + i, centre, bug.transform).transform;
+                bug.textureSwapper.textures = new System.Collections.Generic.List<Texture> { new Texture2D(1, 1), new Texture2D(1, 1) };
                 return bug;
             }).ToArray();
             bugs.bugA = four[0]; bugs.bugB = four[1]; bugs.bugC = four[2]; bugs.bugD = four[3];
@@ -583,7 +587,11 @@ public class GirlInstrumentsTests : EngineTest
         Vector3 before = bugs.bugA.transform.position;
         EngineHost.Run(0.5f);
         Assert.NotEqual(before, bugs.bugA.transform.position);
-        Assert.True(Printed("play bugJump"));
+        int jumps = Count("play bugJump");
+        bugs.bugA.textureSwapper.bone.localPosition = new Vector3(0, 0, 1.5f);
+        EngineHost.Run(2 / 60f);
+        Assert.Equal(bugs.bugA.textureSwapper.textures[1], bugs.bugA.textureSwapper.rendererToChange.material.mainTexture);
+        Assert.True(Count("play bugJump") > jumps);
         if (automatic)
             EngineHost.Run(4.5f);
         else
@@ -606,6 +614,7 @@ public class GirlInstrumentsTests : EngineTest
     public void VacuumSucksUpEachBugItIsDraggedOverAndFinishesWhenAllAreGone(bool automatic)
     {
         Vacuum v = null;
+        TMPro.TextMeshPro letter = null;
         Vector3[] at = { new Vector3(0, 0, 0), new Vector3(2, -2, 0) };
         var s = Hair("vacuum", InstrumentType.None, g =>
         {
@@ -616,9 +625,13 @@ public class GirlInstrumentsTests : EngineTest
             v.pushedPosition = Go("VacuumIn", new Vector3(4, 1, 0)).transform;
             v.bugs = at.Select((p, i) => new Vacuum.BugInfo { bugObject = Go("HairBug" + i, p) }).ToList();
             g.step.gameObjectsToEnable.Add(go);
+            letter = Go("VacuumLetter", Vector3.zero).AddComponent<TMPro.TextMeshPro>();
+            letter.text = "u";
+            letter.gameObject.AddComponent<VacuumVowel>();
         });
         s.Spell();
         Assert.True(Printed("play sfx3"));
+        Assert.Equal(VowelsConstants.ColorFromToyId(5), letter.color);
         Assert.Equal(new Vector3(4, 1, 0), v.transform.position);
         Assert.True(Printed("play sfx0 (loop)"));
         if (automatic)
