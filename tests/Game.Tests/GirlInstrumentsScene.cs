@@ -223,7 +223,7 @@ public class GirlScene
 
 /// A tween sequence as the scene sets it: steps of a set length, each sending its start and finish
 /// events to a target and optionally moving an object.
-public static class Sequences
+public static class GirlSequences
 {
     public static TweenSequence New()
     {

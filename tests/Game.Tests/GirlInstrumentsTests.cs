@@ -24,7 +24,7 @@ public class GirlInstrumentsTests : EngineTest
         a.canSkipActionWithSuccess = true;
         a.startTarget = Go("DepressorStart", new Vector3(-2, -1, 0)).transform;
         a.front = Go("Front", Tray + new Vector3(0.5f, 0, 0), a.transform).transform;
-        a.tweenSequence = Sequences.New().Then(1f, a.gameObject, move: a.gameObject, to: Mouth + new Vector3(-0.5f, 0, 0)).Then(3f, a.gameObject, finish: "FinishAction");
+        a.tweenSequence = GirlSequences.New().Then(1f, a.gameObject, move: a.gameObject, to: Mouth + new Vector3(-0.5f, 0, 0)).Then(3f, a.gameObject, finish: "FinishAction");
         return a;
     }
 
@@ -260,7 +260,7 @@ public class GirlInstrumentsTests : EngineTest
             a.sweatEmitter = g.girl.sweatEmitter = Go("Sweat", forehead).AddComponent<SweatEmitter>();
             a.sweatEmitter.shouldEmit = true;
             a.sweatEmitter.sweatPrefab1 = a.sweatEmitter.sweatPrefab2 = a.sweatEmitter.sweatPrefab3 = EngineHost.MakeAsset(new GameObject("SweatDrop"));
-            a.tweenSequence = Sequences.New().Then(1f, a.gameObject, move: a.gameObject, to: forehead).Then(3f, a.gameObject, finish: "FinishAction");
+            a.tweenSequence = GirlSequences.New().Then(1f, a.gameObject, move: a.gameObject, to: forehead).Then(3f, a.gameObject, finish: "FinishAction");
         });
         EngineHost.Run(1f);
         Assert.True(s.girl.sweatEmitter.transform.childCount > 0);
@@ -340,7 +340,7 @@ public class GirlInstrumentsTests : EngineTest
             a.openMouth = Go("DonutMouthOpen", Mouth, null, false);
             a.sprites = new SpriteRenderer[0];
             a.audioClips = new[] { GirlScene.Clip("mirrorSound") };
-            a.tweenSequence = Sequences.New().Then(1f, a.gameObject, move: a.gameObject, to: Mouth).Then(3f, a.gameObject, finish: "FinishAction");
+            a.tweenSequence = GirlSequences.New().Then(1f, a.gameObject, move: a.gameObject, to: Mouth).Then(3f, a.gameObject, finish: "FinishAction");
             reflection = a.gameObject.AddComponent<MirrorAnimator>();
             reflection.minTarget = Go("ReflectionMin", new Vector3(-1, 0, 0)).transform;
             reflection.maxTarget = Go("ReflectionMax", new Vector3(3, 0, 0)).transform;
@@ -437,7 +437,7 @@ public class GirlInstrumentsTests : EngineTest
             a.dirtyMouth = Go("DirtyMouth", Mouth);
             a.cleanMouth = Go("CleanMouth", Mouth, null, false);
             a.rottenTooth = Go("RottenTooth", Mouth, null, false);
-            a.tweenSequence = Sequences.New().Then(1f, a.gameObject, move: a.gameObject, to: Mouth + new Vector3(0, 0.3f, 0))
+            a.tweenSequence = GirlSequences.New().Then(1f, a.gameObject, move: a.gameObject, to: Mouth + new Vector3(0, 0.3f, 0))
                 .Then(3f, brushing.gameObject, "BrushOn", "BrushOff").Then(0.5f, a.gameObject, finish: "FinishAction");
         });
         s.Spell();
@@ -478,8 +478,8 @@ public class GirlInstrumentsTests : EngineTest
             a = g.Instrument<NeedleAction, DoctorInstrument>("Needle", Tray, InstrumentType.Needle);
             g.girl.needleController = a.instrumentController;
             a.needleTarget = Go("NeedleTarget", target).transform;
-            a.tweenSequence = Sequences.New().Then(1f, a.gameObject, finish: "WaitForInjection", move: a.gameObject, to: target + Vector3.right * 0.2f);
-            a.injectTweenSequence = Sequences.New().Then(1f, a.gameObject, finish: "FinishAction");
+            a.tweenSequence = GirlSequences.New().Then(1f, a.gameObject, finish: "WaitForInjection", move: a.gameObject, to: target + Vector3.right * 0.2f);
+            a.injectTweenSequence = GirlSequences.New().Then(1f, a.gameObject, finish: "FinishAction");
             GirlScene.Touchable("NeedlePad", new Vector3(4, 3, 0)).AddComponent<NeedleTouchPad>().needleAction = a;
         });
         s.Spell();
@@ -521,7 +521,7 @@ public class GirlInstrumentsTests : EngineTest
             events.rottenTooth = tooth;
             events.tool = a.gameObject;
             events.toothRenderer = tooth.AddComponent<SpriteRenderer>();
-            a.tweenSequence = Sequences.New().Then(0.6f, events.gameObject, finish: "AttachToothToTool", move: a.gameObject, to: target)
+            a.tweenSequence = GirlSequences.New().Then(0.6f, events.gameObject, finish: "AttachToothToTool", move: a.gameObject, to: target)
                 .Then(1f, a.gameObject, "PlayAudio", "FinishAction", a.gameObject, target + Vector3.up * 2);
         });
         s.Spell();
@@ -577,7 +577,7 @@ public class GirlInstrumentsTests : EngineTest
                 return bug;
             }).ToArray();
             bugs.bugA = four[0]; bugs.bugB = four[1]; bugs.bugC = four[2]; bugs.bugD = four[3];
-            a.tweenSequence = Sequences.New().Then(1f, bugs.gameObject, "MoveToFreezePositions", move: a.gameObject, to: centre)
+            a.tweenSequence = GirlSequences.New().Then(1f, bugs.gameObject, "MoveToFreezePositions", move: a.gameObject, to: centre)
                 .Then(2.5f, bugs.gameObject, "FreezeBugs").Then(0.5f, a.gameObject, "PlayAudio", "FinishAction");
         });
         s.Spell();
@@ -675,7 +675,7 @@ public class GirlInstrumentsTests : EngineTest
             shampoo.minSudTransform = Go("SudMin", new Vector3(-1, 1, 0)).transform;
             shampoo.maxSudTransform = Go("SudMax", new Vector3(3, 3, 0)).transform;
             shampoo.trayTransform = Go("ShampooTray", Tray).transform;
-            g.girl.shampooTweenSequence = Sequences.New().Then(1.5f, suds.gameObject, "EmitOn", move: go, to: new Vector3(0, 2, 0))
+            g.girl.shampooTweenSequence = GirlSequences.New().Then(1.5f, suds.gameObject, "EmitOn", move: go, to: new Vector3(0, 2, 0))
                 .Then(1.5f, suds.gameObject, move: go, to: new Vector3(2, 2, 0)).Then(0.5f, go, "Finish");
             g.girl.shampooTweenSequence.steps[2].startEvent = null;
             g.girl.shampooTweenSequence.steps[2].finishedEvent = "Finish";
@@ -721,7 +721,7 @@ public class GirlInstrumentsTests : EngineTest
             suds = new[] { -2f, 2f }.Select(x => Go("Suds" + x, new Vector3(x, 1, 0)).AddComponent<Suds>()).ToArray();
             foreach (Suds sud in suds) sud.canBeDestroyedByShower = true;
             ShampooController.numberOfSuds = 2;
-            g.girl.showerTweenSequence = Sequences.New().Then(1f, go, "ShowerOn", move: go, to: new Vector3(-2, 3, 0))
+            g.girl.showerTweenSequence = GirlSequences.New().Then(1f, go, "ShowerOn", move: go, to: new Vector3(-2, 3, 0))
                 .Then(1f, go, move: go, to: new Vector3(2, 3, 0)).Then(0.5f, go, "ShowerOff");
         });
         s.Spell();
