@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// The girl's examination room as its scene holds it for one instrument step: camera, touch input
 /// (layer 20 objects, layer 21 reference plane), audio, the examination controller with its face
-/// parts and tray, and one gameplay step of the given instrument.
+/// parts and tray, and a gameplay step of the given instrument (Step adds more).
 public class GirlScene
 {
     public Camera cam;
