@@ -406,8 +406,8 @@ namespace UnityEngine
                 Messages.Send(target, "OnPress", false);
                 if (target && Under(Input.mousePosition) == target)
                 {
-                    Messages.Send(target, "OnMouseUpAsButton", null);
-                    Messages.Send(target, "OnClick", null);
+                    // One click per object: Unity's mouse message where the object takes it, else NGUI's OnClick.
+                    if (!Messages.Send(target, "OnMouseUpAsButton", null)) Messages.Send(target, "OnClick", null);
                 }
             }
         }

@@ -62,3 +62,110 @@ public class LaunchModeTests : EngineTest
         Assert.Equal(0, chosen);
     }
 }
+
+public class LaunchUnlockTests : EngineTest
+{
+    BRILELORManager toys;
+    UnlockScreen unlock;
+    int succeeded, aborted;
+
+    public LaunchUnlockTests()
+    {
+        BRILELORUtils.OverrideDPI(160f);
+        EngineHost.Build(() =>
+        {
+            Camera();
+            toys = Toys();
+            unlock = Unlock(toys);
+        });
+        EngineHost.Step();
+        toys.withRods = true;
+        unlock.GoToScreen(() => succeeded++, () => aborted++);
+        EngineHost.Step();
+    }
+
+    void Toy(int n, float dpi = 200f, bool lift = true)
+    {
+        PlaceToy(toys, n, dpi);
+        EngineHost.Run(0.1f);
+        if (lift) { LiftToys(); EngineHost.Run(0.1f); }
+    }
+
+    [Fact]
+    public void ToysThreeTwoOneUnlockAndCalibrateThenATapContinues()
+    {
+        Toy(3);
+        Assert.True(Printed("play rod3"));
+        Toy(2);
+        Assert.True(Printed("play rod2"));
+        Toy(1, lift: false);
+        Assert.True(Printed("play rod1"));
+        Assert.True(Printed("[analytics] event Menu " + GAConstants.ACT_UNLOCK_TOYS));
+        Assert.True(PlayerPrefs.HasKey("GAME_UNLOCKED"));
+        Assert.Equal(200f, PlayerPrefs.GetFloat("DevicePPI"), 1);
+        Assert.True(unlock.unlocked.gameObject.activeSelf);
+        Assert.Equal(0, succeeded);
+
+        LiftToys(); // the hand leaving the screen ends a tap anywhere
+        EngineHost.Step();
+        Assert.Equal(1, succeeded);
+        Assert.Equal(0, aborted);
+    }
+
+    [Fact]
+    public void AWrongToyOrTwoToysAreAMistakeAndRestartListensAgain()
+    {
+        Toy(2, 160f);
+        Assert.True(Printed("play rod_mistake"));
+        Assert.True(unlock.restart.activeSelf);
+        Toy(3);
+        Assert.False(Printed("play rod3"));
+
+        Click(unlock.restart);
+        Assert.False(unlock.restart.activeSelf);
+        EngineHost.Run(0.7f);
+        Toy(3);
+        Assert.True(Printed("play rod3"));
+
+        EngineHost.Printed.Clear();
+        PlaceToy(toys, 1, 160f);
+        PlaceToy(toys, 2, 160f, 3);
+        EngineHost.Run(0.1f);
+        Assert.True(Printed("play rod_mistake"));
+        Assert.False(PlayerPrefs.HasKey("GAME_UNLOCKED"));
+    }
+
+    [Fact]
+    public void InfoShowsThePopupOfflineAndGoesThroughTheParentGateOnline()
+    {
+        ControllerPopup popup = null;
+        Rentaza.ParentGateController gate = null;
+        EngineHost.Build(() =>
+        {
+            popup = Obj("popup").AddComponent<ControllerPopup>();
+            popup.mainPanelGO = Obj("panel", popup.transform);
+            popup.closeButtonGO = Obj("close", popup.transform);
+            popup.okButtonGO = Obj("ok", popup.transform);
+            popup.labelBody = Obj("body", popup.transform).AddComponent<UILabel>();
+            popup.panelBG = Obj("bg", popup.transform).AddComponent<UIWidget>();
+            gate = Obj("gate").AddComponent<Rentaza.ParentGateController>();
+            gate.parentGatePrefab = EngineHost.MakeAsset(Obj("gateView"));
+            gate.parentGatePrefab.AddComponent<Rentaza.ParentGateView>();
+            var web = Obj("web").AddComponent<ControllerWebView>();
+            web.mainPanelGO = Obj("webPanel", web.transform);
+            web.headerLabel = Obj("header", web.transform).AddComponent<UILabel>();
+        });
+        EngineHost.Step();
+
+        EngineHost.InternetReachable = false;
+        Click(unlock.info);
+        Assert.True(popup.mainPanelGO.activeSelf);
+        Assert.Equal(Localization.Get("InternetConnectionRequired"), popup.labelBody.text);
+        Assert.Null(gate.GetComponentInChildren<Rentaza.ParentGateView>());
+
+        EngineHost.InternetReachable = true;
+        Click(unlock.info);
+        gate.GetComponentInChildren<Rentaza.ParentGateView>().Success();
+        Assert.True(Printed("[web] load " + RentazaConstants.instance.moreInfoURL));
+    }
+}

@@ -31,16 +31,17 @@ public static class LaunchScene
         var m = Obj("BRILELORManager").AddComponent<BRILELORManager>();
         m.useNewMethod = true;
         m.rods = new List<BRILELORRod>();
-        for (int n = 1; n <= 3; n++) m.rods.Add(new BRILELORRod { number = n, name = "" + n, p1 = Vector2.zero, p2 = new Vector2(40 * n, 0), p3 = new Vector2(0, 25 + 5 * n) });
+        Vector2[] thirdPoints = { new Vector2(20, 34.64f), new Vector2(0, 20), new Vector2(0, 90) };
+        for (int n = 1; n <= 3; n++) m.rods.Add(new BRILELORRod { number = n, name = "" + n, p1 = Vector2.zero, p2 = new Vector2(40 * n, 0), p3 = thirdPoints[n - 1] });
         return m;
     }
 
-    /// Places toy n with its three points at the given dots per inch, around (600, 600).
+    /// Places toy n with its three points at the given dots per inch.
     public static void PlaceToy(BRILELORManager m, int n, float dpi, int firstFinger = 0)
     {
         BRILELORRod rod = m.rods.First(r => r.number == n);
         Vector2[] ps = { rod.p1, rod.p2, rod.p3 };
-        for (int i = 0; i < 3; i++) EngineHost.TouchDown(firstFinger + i, new Vector2(600, 600) + ps[i] * dpi / 25.4f);
+        for (int i = 0; i < 3; i++) EngineHost.TouchDown(firstFinger + i, new Vector2(300 + 250 * firstFinger, 400) + ps[i] * dpi / 25.4f);
     }
 
     public static void LiftToys(int fingers = 3)
