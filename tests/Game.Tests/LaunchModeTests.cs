@@ -169,3 +169,67 @@ public class LaunchUnlockTests : EngineTest
         Assert.True(Printed("[web] load " + RentazaConstants.instance.moreInfoURL));
     }
 }
+
+public class LaunchSwitchTests : EngineTest
+{
+    SwitchPlayButton button;
+    UnlockScreen unlock;
+
+    void Build()
+    {
+        BRILELORUtils.OverrideDPI(160f);
+        EngineHost.Build(() =>
+        {
+            Camera();
+            Audio();
+            unlock = Unlock(Toys());
+            ModeChoice();
+            var go = Obj("SwitchPlayButton", null, 5, -4, true);
+            go.AddComponent<AudioSource>();
+            go.AddComponent<TweenPosition>().to = new Vector3(5, -4, 0);
+            button = go.AddComponent<SwitchPlayButton>();
+            button.toysContent = Obj("toys", go.transform);
+            button.fingerContent = Obj("fingers", go.transform);
+            button.toysContent.AddComponent<UITexture>();
+            button.fingerContent.AddComponent<UITexture>();
+            button.currentMode = Obj("current", go.transform, 5, -4).transform;
+            button.alternativeMode = Obj("alternative", go.transform, 6, -4).transform;
+            button.sounds = new System.Collections.Generic.List<AudioClip> { Clip("switch") };
+        });
+        EngineHost.Step();
+    }
+
+    [Fact]
+    public void UnlockedAClickFlipsTheModeWithItsAnimationAndSound()
+    {
+        PlayerPrefs.SetInt("PlayModeSelected", 1);
+        PlayerPrefs.SetInt("GAME_UNLOCKED", 0);
+        Build();
+        Assert.Equal(button.alternativeMode.position, button.toysContent.transform.position);
+        EngineHost.Run(1.3f);
+        Assert.True(button.GetComponent<Collider>().enabled);
+
+        Click(button.gameObject);
+        Assert.Equal(1, PlayerPrefs.GetInt("PlayMode"));
+        Assert.True(Printed("play switch"));
+        EngineHost.Run(1f);
+        Assert.Equal(button.currentMode.localPosition, button.toysContent.transform.localPosition);
+        Assert.Equal(Color.white, button.toysContent.GetComponent<UITexture>().color);
+    }
+
+    [Fact]
+    public void LockedAClickOpensTheUnlockScreenAndOnlyAChosenModeShowsTheButton()
+    {
+        PlayerPrefs.SetInt("PlayModeSelected", 1);
+        Build();
+        EngineHost.Run(1.3f);
+        Click(button.gameObject);
+        Assert.Equal(0, PlayerPrefs.GetInt("PlayMode"));
+        Assert.True(unlock.open);
+        Assert.False(button.GetComponent<Collider>().enabled);
+
+        EngineHost.Reset();
+        Build();
+        Assert.False(button.gameObject.activeSelf);
+    }
+}
