@@ -99,6 +99,101 @@ public static class LaunchScene
         return u;
     }
 
+    static LocalizableAudioClip[] Lines(string name) { return new[] { new LocalizableAudioClip(Clip(name, 2f)) }; }
+
+    public static AudioLib Voices()
+    {
+        var lib = Obj("AudioLib").AddComponent<AudioLib>();
+        lib.voListWaitingRoomWelcomeLoc = Lines("vo_welcome");
+        lib.voListWaitingRoomWaitingForSelectionLoc = Lines("vo_waiting_for_selection");
+        lib.voListWaitingRoomAfterSelectionLoc = Lines("vo_after_selection");
+        lib.voListWaitingRoomXrayBoyNoseHoseOnSelection = new[] { Clip("vo_boy_nose_hose") };
+        lib.voListWaitingRoomXrayBoyBrokenRibsOnSelection = new[] { Clip("vo_boy_broken_ribs") };
+        lib.voListWaitingRoomGeneralPatientXRayBoyOnSelection = new[] { Clip("vo_boy_general") };
+        return lib;
+    }
+
+    /// The persistent UI: home buttons, mode buttons and one panel per listed state.
+    public static ControllerUI UI(params UIState[] panels)
+    {
+        var ui = Obj("ControllerUI").AddComponent<ControllerUI>();
+        ui.ingameHomeButton1 = Obj("home1", ui.transform, -6, 4, true).AddComponent<UIButton>();
+        ui.ingameHomeButton2 = Obj("home2", ui.transform, -6, 3, true).AddComponent<UIButton>();
+        ui.ingameHomeButton2UITexture = ui.ingameHomeButton2.gameObject.AddComponent<UITexture>();
+        ui.openModeMenuButtonFingers = Obj("modeFingers", ui.transform);
+        ui.openModeMenuButtoToys = Obj("modeToys", ui.transform);
+        ui.firstPlayRods = new GameObject[0];
+        ui.reminderRods = new[] { Obj("reminderRod", ui.transform) };
+        ui.UIMenusInfo = panels.Select(st => new MenuInfo { uiState = st, mainPanelGO = Obj("panel_" + st, ui.transform) }).ToList();
+        return ui;
+    }
+
+    public static CurtainController Curtain()
+    {
+        var c = Obj("Curtain").AddComponent<CurtainController>();
+        var anim = Obj("curtainLeft", c.transform).AddComponent<Animation>();
+        foreach (string clip in new[] { "curtainDeformWhileMovingOut", "curtainDeformWhileMovingIn" }) anim.AddClip(new AnimationClip { name = clip }, clip);
+        c.curtainAnims = new[] { anim };
+        c.curtainCam = Obj("curtainCam", c.transform).AddComponent<UnityEngine.Camera>();
+        c.loadingIconStethoscope = Obj("stethoscope", c.transform).AddComponent<SpriteRenderer>();
+        c.sfxCurtainOpen = Clip("curtain_open");
+        c.sfxCurtainClose = Clip("curtain_close");
+        return c;
+    }
+
+    /// A blank After Effects prefab registered under a Resources path.
+    static string AEPrefab(string path)
+    {
+        var go = new GameObject(path);
+        go.AddComponent<AfterEffectAnimation>().composition = new AECompositionTemplate { totalFrames = 30, frameDuration = 1f / 30f };
+        EngineHost.RegisterResource(path, EngineHost.MakeAsset(go));
+        return path;
+    }
+
+    static Patient Seated(int p, Transform room)
+    {
+        var patient = new Patient { bringCurtainInXFramesBeforeEnd = 5, chairXPositions = new List<float> { -10, 0, 10 }, AEOverrideInRenderers = new List<SpriteRenderer>() };
+        patient.containerTransform = Obj("patient" + p, room).transform;
+        for (int e = 0; e < 4; e++)
+        {
+            string path = "AE/patient" + p + "_exam" + e;
+            var play = new WaitingRoomAEAnimPlayInfo { startFrame = 1, endFrame = 30, afterEffectAnimationPathWaiting = AEPrefab(path + "_waiting"), afterEffectAnimationPathSelected = AEPrefab(path + "_selected") };
+            patient.examinations.Add(new Examination { waitingRoomAEAnimPlayInfoIdle = { play }, waitingRoomAEAnimPlayInfoTransitionToGameplay = { play } });
+        }
+        return patient;
+    }
+
+    /// The waiting-room scene with the persistent objects a first launch brings along.
+    public static WaitingRoomController WaitingRoom()
+    {
+        Camera();
+        Audio();
+        Voices();
+        if (BRILELORManager.instance == null) Toys();
+        ModeChoice();
+        Unlock(BRILELORManager.instance);
+        UI(UIState.idle, UIState.titlescreen, UIState.showingInstructionsWithRods);
+        Curtain();
+        var w = Obj("WaitingRoomController").AddComponent<WaitingRoomController>();
+        Transform room = w.transform;
+        w.titleLogo = Obj("titleLogo", room, 0, 10);
+        w.cuffWithPlayButton = Obj("cuff", room, 0, -10);
+        w.titlescreenElementsContainer = Obj("titleElements", room);
+        w.titlescreenUIContainer = Obj("titleUI", room);
+        w.magazineStacks = Enumerable.Range(0, 3).Select(i => Obj("magazines" + i, room).AddComponent<SpriteRenderer>()).ToList();
+        w.sfxPressPlay = Clip("press_play");
+        w.bgMusicClips = new List<AudioClip> { Clip("waiting_room_music", 60f) };
+        w.aeAnimationMagazineBoy = Obj("magazineBoy", room).AddComponent<AfterEffectAnimation>();
+        w.waterTankFX = Obj("waterTank", room);
+        w.magazineFrontTransform = Obj("magazineFront", room).transform;
+        w.bloodPressureCuff = Obj("bpCuff", room);
+        w.bloodPressurePump = Obj("bpPump", room);
+        w.bloodPressureDial = Obj("bpDial", room).AddComponent<RadialDial>();
+        w.playbuttonArrow = Obj("playArrow", room);
+        w.patients = Enumerable.Range(0, 3).Select(p => Seated(p, room)).ToList();
+        return w;
+    }
+
     /// Taps the middle of an object as the main camera shows it.
     public static void Click(GameObject go)
     {
