@@ -98,8 +98,8 @@ public class AudioLib : MonoBehaviour
   }
 
 	/// <summary>
-	/// Acts only for patient index 0. The clip depends on which patient has examination 1: patient
-	/// 0 gives the nose-hose line, else patient 2 gives the broken-ribs line, else a general line.
+	/// Acts only for patient index 0, the x-ray boy. The clip depends on his examination: 1 gives
+	/// the nose-hose line, 2 the broken-ribs line, any other a general line.
 	/// </summary>
 	public void PlayVOWaitingRoomPatientOnSelection()
 	{
@@ -111,7 +111,7 @@ public class AudioLib : MonoBehaviour
 			{
 				targetClip = GetRandomClipFromList(voListWaitingRoomXrayBoyNoseHoseOnSelection);
 			}
-			else if (WaitingRoomController.instance.patients[2].examinationIndex == 1)
+			else if (WaitingRoomController.instance.patients[0].examinationIndex == 2)
 			{
 				targetClip = GetRandomClipFromList(voListWaitingRoomXrayBoyBrokenRibsOnSelection);
 			}

@@ -119,6 +119,8 @@ public static class LaunchScene
         var ui = Obj("ControllerUI").AddComponent<ControllerUI>();
         ui.ingameHomeButton1 = Obj("home1", ui.transform, -6, 4, true).AddComponent<UIButton>();
         ui.ingameHomeButton2 = Obj("home2", ui.transform, -6, 3, true).AddComponent<UIButton>();
+        ui.ingameHomeButton1.onClick.Add(new EventDelegate(ui, "HandleIngameHomeButton1Press"));
+        ui.ingameHomeButton2.onClick.Add(new EventDelegate(ui, "HandleIngameHomeButton2Press"));
         ui.ingameHomeButton2UITexture = ui.ingameHomeButton2.gameObject.AddComponent<UITexture>();
         ui.openModeMenuButtonFingers = Obj("modeFingers", ui.transform);
         ui.openModeMenuButtoToys = Obj("modeToys", ui.transform);
@@ -158,7 +160,9 @@ public static class LaunchScene
         {
             string path = "AE/patient" + p + "_exam" + e;
             var play = new WaitingRoomAEAnimPlayInfo { startFrame = 1, endFrame = 30, afterEffectAnimationPathWaiting = AEPrefab(path + "_waiting"), afterEffectAnimationPathSelected = AEPrefab(path + "_selected") };
-            patient.examinations.Add(new Examination { waitingRoomAEAnimPlayInfoIdle = { play }, waitingRoomAEAnimPlayInfoTransitionToGameplay = { play } });
+            // The magazine boy stands up within his idle animation.
+            var standUp = p == 1 ? new WaitingRoomAEAnimPlayInfo { startFrame = 1, endFrame = 30 } : play;
+            patient.examinations.Add(new Examination { waitingRoomAEAnimPlayInfoIdle = { play }, waitingRoomAEAnimPlayInfoTransitionToGameplay = { standUp } });
         }
         return patient;
     }

@@ -15,8 +15,21 @@ public class LaunchWaitingRoomTests : EngineTest
         EngineHost.SceneBuilder = scene =>
         {
             if (scene == "waitingRoom") room = WaitingRoom();
-            else if (scene.StartsWith("patient")) { Camera(); Audio(); }
+            else if (scene.StartsWith("patient")) Examination();
         };
+    }
+
+    /// A patient scene's camera, sounds and examination, as far as leaving it needs them.
+    static void Examination()
+    {
+        Camera();
+        Audio();
+        Voices();
+        var exam = Obj("Examination").AddComponent<ExaminationController>();
+        exam.wordWithBlanks = Obj("wordWithBlanks", exam.transform).AddComponent<TMPro.TextMeshPro>();
+        exam.xRayVision = Obj("xRayVision", exam.transform);
+        ModeChoice();
+        Unlock(BRILELORManager.instance);
     }
 
     void Enter(bool modeChosen = true)
@@ -72,5 +85,100 @@ public class LaunchWaitingRoomTests : EngineTest
         Assert.True(ModeSelectionScreen.instance.open);
         Assert.Equal(WaitingRoomController.State.modeSelection, room.currentState);
         Assert.False(Printed("play vo_welcome"));
+    }
+
+    [Fact]
+    public void APickedPatientStandsUpThenTheCurtainClosesAndOpensInItsScene()
+    {
+        ReachWaitingRoom();
+        int exam = room.patients[2].examinationIndex;
+        room.HandlePatientButtonPress(2);
+        Assert.Equal(2, GameSettings.patientIndex);
+        Assert.Equal(exam, GameSettings.examinationIndex);
+        Assert.True(Printed("[analytics] event Menu " + DoctorGAConstants.ACT_START_PATIENT + " " + DoctorGAConstants.LABEL_GIRL));
+        Assert.True(Printed("play vo_after_selection"));
+
+        EngineHost.Run(0.5f);
+        Assert.InRange(room.patients[2].afterEffectAnimation_Selected.currentFrame, 5, 20);
+        EngineHost.Run(0.5f);
+        Assert.True(CurtainController.instance.isShowing);
+        Assert.True(Printed("play curtain_close"));
+        Assert.Equal("waitingRoom", Application.loadedLevelName);
+        EngineHost.Printed.Clear();
+        Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "patient_3", 3f));
+        Assert.True(GameSettings.beenToWaitingRoom);
+        EngineHost.Run(2f);
+        Assert.True(Printed("play curtain_open"));
+        Assert.False(CurtainController.instance.isShowing);
+    }
+
+    [Fact]
+    public void HomeButtonsLeaveTheExaminationForTheWaitingRoomWithoutTheTitleAndFromThereToTheTitle()
+    {
+        ReachWaitingRoom();
+        room.HandlePatientButtonPress(1);
+        Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "patient_2_proto tongue", 6f));
+        ControllerUI ui = ControllerUI.instance;
+        ui.OnSwitchedToIngame(); // as the examination's start does
+        Click(ui.ingameHomeButton1.gameObject);
+        Assert.True(ui.ingameHomeButton2.gameObject.activeSelf);
+        Click(ui.ingameHomeButton2.gameObject);
+        Assert.True(Printed("[analytics] event Menu " + DoctorGAConstants.ACT_LEAVE_PATIENT + " " + DoctorGAConstants.LABEL_TONGUE));
+        Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "waitingRoom", 3f));
+
+        EngineHost.Run(1f);
+        Assert.Equal(WaitingRoomController.State.waitingRoom, room.currentState);
+        Assert.False(room.titlescreenElementsContainer.activeSelf);
+        Assert.True(EngineHost.RunUntil(() => ui.ingameHomeButton2.gameObject.activeSelf, 3f));
+        Click(ui.ingameHomeButton2.gameObject);
+        Assert.Equal(WaitingRoomController.State.titlescreen, room.currentState);
+        Assert.True(room.titlescreenElementsContainer.activeSelf);
+        Assert.True(CurtainController.instance.isShowing);
+    }
+
+    [Fact]
+    public void VoiceLinesWelcomeThenWaitingForSelectionThenThePickedBoysLine()
+    {
+        PlayerPrefs.SetInt("patient_0_lastPlayedIndex", 1);
+        PlayerPrefs.SetInt("patient_2_lastPlayedIndex", 3);
+        Enter();
+        TapTitle();
+        Assert.True(EngineHost.RunUntil(() => Printed("play vo_welcome"), 2f));
+        float welcomed = Time.time;
+        EngineHost.Run(7.2f);
+        Assert.False(Printed("vo_waiting_for_selection"));
+        EngineHost.Run(0.5f);
+        Assert.True(Printed("vo_waiting_for_selection"));
+
+        room.HandlePatientButtonPress(0);
+        Assert.True(Printed("play vo_boy_broken_ribs"));
+        Assert.False(Printed("vo_after_selection"));
+        EngineHost.Run(0.7f);
+        Assert.True(Printed("play vo_after_selection"));
+    }
+}
+
+public class LaunchCurtainTests : EngineTest
+{
+    [Fact]
+    public void KeptAcrossScenesItOpensAfterAPatientSceneLoadsAndClosesOnRequest()
+    {
+        Scenes.Install();
+        CurtainController curtain = null;
+        EngineHost.Build(() => curtain = Curtain());
+        EngineHost.Step();
+        curtain.ScrollCurtainIn(2f);
+        Assert.True(curtain.isShowing);
+        Assert.True(Printed("play curtain_close"));
+
+        Application.LoadLevel("freeMemory");
+        EngineHost.Run(2f);
+        Assert.True(curtain.isShowing);
+        Application.LoadLevel("patient_1_proto");
+        EngineHost.Run(0.5f);
+        Assert.True(Printed("play curtain_open"));
+        EngineHost.Run(1.5f);
+        Assert.False(curtain.isShowing);
+        Assert.Same(curtain, CurtainController.instance);
     }
 }
