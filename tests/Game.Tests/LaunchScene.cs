@@ -183,6 +183,7 @@ public static class LaunchScene
         w.titleLogo = Obj("titleLogo", room, 0, 10);
         w.cuffWithPlayButton = Obj("cuff", room, 0, -10);
         w.titlescreenElementsContainer = Obj("titleElements", room);
+        w.titlescreenElementsContainer.SetActive(false);
         w.titlescreenUIContainer = Obj("titleUI", room);
         w.magazineStacks = Enumerable.Range(0, 3).Select(i => Obj("magazines" + i, room).AddComponent<SpriteRenderer>()).ToList();
         w.sfxPressPlay = Clip("press_play");

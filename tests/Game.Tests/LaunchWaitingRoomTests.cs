@@ -19,7 +19,7 @@ public class LaunchWaitingRoomTests : EngineTest
         };
     }
 
-    /// A patient scene's camera, sounds and examination, as far as leaving it needs them.
+    /// A patient scene's camera, sounds, menus and the tongue examination, as far as leaving it needs them.
     static void Examination()
     {
         Camera();
@@ -27,7 +27,7 @@ public class LaunchWaitingRoomTests : EngineTest
         Voices();
         var exam = Obj("Examination").AddComponent<ExaminationController>();
         exam.wordWithBlanks = Obj("wordWithBlanks", exam.transform).AddComponent<TMPro.TextMeshPro>();
-        exam.xRayVision = Obj("xRayVision", exam.transform);
+        exam.patientType = PatientType.TongueBoy;
         ModeChoice();
         Unlock(BRILELORManager.instance);
     }
