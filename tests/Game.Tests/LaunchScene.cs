@@ -126,6 +126,8 @@ public static class LaunchScene
         ui.openModeMenuButtoToys = Obj("modeToys", ui.transform);
         ui.firstPlayRods = new GameObject[0];
         ui.reminderRods = new[] { Obj("reminderRod", ui.transform) };
+        ui.playButtonCircle = Obj("playCircle", ui.transform);
+        ui.playButtonArrow = Obj("playArrow", ui.transform);
         ui.UIMenusInfo = panels.Select(st => new MenuInfo { uiState = st, mainPanelGO = Obj("panel_" + st, ui.transform) }).ToList();
         return ui;
     }

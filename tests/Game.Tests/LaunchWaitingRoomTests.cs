@@ -182,3 +182,45 @@ public class LaunchCurtainTests : EngineTest
         Assert.Same(curtain, CurtainController.instance);
     }
 }
+
+public class LaunchUITests : EngineTest
+{
+    ControllerUI ui;
+
+    public LaunchUITests()
+    {
+        EngineHost.Build(() => { Camera(); Toys(); ui = UI(UIState.idle, UIState.titlescreen, UIState.showingInstructionsWithRods); });
+        EngineHost.Step();
+    }
+
+    GameObject Panel(UIState state) { return ui.UIMenusInfo.Find(m => m.uiState == state).mainPanelGO; }
+
+    [Fact]
+    public void ShowMenuShowsTheMatchingPanelAndTheRodReminderFiveSecondsLater()
+    {
+        ui.ShowMenu(UIState.titlescreen);
+        Assert.True(Panel(UIState.titlescreen).activeSelf);
+        Assert.False(Panel(UIState.idle).activeSelf);
+
+        ui.ShowMenu(UIState.showingInstructionsWithRods);
+        Assert.False(Panel(UIState.titlescreen).activeSelf);
+        EngineHost.Run(4.9f);
+        Assert.False(Panel(UIState.showingInstructionsWithRods).activeSelf);
+        EngineHost.Run(0.2f);
+        Assert.True(Panel(UIState.showingInstructionsWithRods).activeSelf);
+        Assert.True(ui.reminderRods[0].transform.localPosition.y > 100);
+        EngineHost.Run(1f);
+        Assert.Equal(0f, ui.reminderRods[0].transform.localPosition.y, 1);
+    }
+
+    [Fact]
+    public void LeavingTheRodInstructionsCancelsTheReminder()
+    {
+        ui.ShowMenu(UIState.showingInstructionsWithRods);
+        EngineHost.Run(3f);
+        ui.ShowMenu(UIState.idle);
+        EngineHost.Run(3f);
+        Assert.False(Panel(UIState.showingInstructionsWithRods).activeSelf);
+        Assert.True(Panel(UIState.idle).activeSelf);
+    }
+}
