@@ -11,7 +11,6 @@ public class LaunchLoadingTests : EngineTest
 
     public LaunchLoadingTests()
     {
-        BRILELORUtils.OverrideDPI(264f);
         Scenes.Install();
         EngineHost.SceneBuilder = scene => { if (scene == "loading") BuildLoading(); };
         Application.LoadLevel("loading");

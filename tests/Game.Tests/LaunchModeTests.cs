@@ -12,7 +12,6 @@ public class LaunchModeTests : EngineTest
 
     public LaunchModeTests()
     {
-        BRILELORUtils.OverrideDPI(160f);
         EngineHost.Build(() =>
         {
             Camera();
@@ -71,7 +70,6 @@ public class LaunchUnlockTests : EngineTest
 
     public LaunchUnlockTests()
     {
-        BRILELORUtils.OverrideDPI(160f);
         EngineHost.Build(() =>
         {
             Camera();
@@ -177,7 +175,6 @@ public class LaunchSwitchTests : EngineTest
 
     void Build()
     {
-        BRILELORUtils.OverrideDPI(160f);
         EngineHost.Build(() =>
         {
             Camera();

@@ -25,9 +25,11 @@ public static class LaunchScene
         cam.transform.position = new Vector3(0, 0, -10);
     }
 
-    /// The toy detection, kept across scenes, knowing toys 1 to 3 (triangles in millimetres whose shapes differ).
+    /// The toy detection, kept across scenes, knowing toys 1 to 3 (triangles in millimetres whose shapes differ),
+    /// on a device whose screen density (160 dpi) is already known, so no density list is fetched.
     public static BRILELORManager Toys()
     {
+        BRILELORUtils.OverrideDPI(160f);
         var m = Obj("BRILELORManager").AddComponent<BRILELORManager>();
         m.useNewMethod = true;
         m.rods = new List<BRILELORRod>();
@@ -110,6 +112,8 @@ public static class LaunchScene
         lib.voListWaitingRoomXrayBoyNoseHoseOnSelection = new[] { Clip("vo_boy_nose_hose") };
         lib.voListWaitingRoomXrayBoyBrokenRibsOnSelection = new[] { Clip("vo_boy_broken_ribs") };
         lib.voListWaitingRoomGeneralPatientXRayBoyOnSelection = new[] { Clip("vo_boy_general") };
+        lib.sfxListExaminationCompleted = new List<AudioClip> { Clip("examination_completed") };
+        lib.voListAllBetterLoc = Lines("vo_all_better");
         return lib;
     }
 

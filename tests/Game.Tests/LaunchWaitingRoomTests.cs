@@ -10,7 +10,6 @@ public class LaunchWaitingRoomTests : EngineTest
     public LaunchWaitingRoomTests()
     {
         GameSettings.beenToWaitingRoom = false;
-        BRILELORUtils.OverrideDPI(160f);
         Scenes.Install();
         EngineHost.SceneBuilder = scene =>
         {
