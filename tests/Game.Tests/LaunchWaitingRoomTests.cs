@@ -76,7 +76,7 @@ public class LaunchWaitingRoomTests : EngineTest
     }
 
     [Fact]
-    public void WithoutAChosenModeTheTapOpensTheModeChoice()
+    public void WithoutAChosenModeTheTapOpensTheModeChoiceAndPatientsCannotBePicked()
     {
         Enter(modeChosen: false);
         TapTitle();
@@ -84,6 +84,8 @@ public class LaunchWaitingRoomTests : EngineTest
         Assert.True(ModeSelectionScreen.instance.open);
         Assert.Equal(WaitingRoomController.State.modeSelection, room.currentState);
         Assert.False(Printed("play vo_welcome"));
+        room.HandlePatientButtonPress(0);
+        Assert.False(Printed(DoctorGAConstants.ACT_START_PATIENT));
     }
 
     [Fact]
