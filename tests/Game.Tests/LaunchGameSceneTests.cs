@@ -4,8 +4,10 @@ using Xunit;
 using static LaunchScene;
 
 /// A patient scene's root with two examinations, each of one After Effects step.
-public class LaunchGameSceneTests : EngineTest
+public class LaunchGameSceneTests : EngineTest, System.IDisposable
 {
+    public void Dispose() { GameSettings.examinationIndex = 0; }
+
     static ExaminationController Exam(string name)
     {
         var exam = Obj(name).AddComponent<ExaminationController>();

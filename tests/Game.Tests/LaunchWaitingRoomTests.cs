@@ -3,7 +3,7 @@ using Xunit;
 using static LaunchScene;
 
 /// The waiting room from a first launch: title, cuff, mode choice, patients, curtain and voice lines.
-public class LaunchWaitingRoomTests : EngineTest
+public class LaunchWaitingRoomTests : EngineTest, System.IDisposable
 {
     WaitingRoomController room;
 
@@ -17,6 +17,8 @@ public class LaunchWaitingRoomTests : EngineTest
             else if (scene.StartsWith("patient")) Examination();
         };
     }
+
+    public void Dispose() { GameSettings.beenToWaitingRoom = false; GameSettings.examinationIndex = GameSettings.patientIndex = 0; }
 
     /// A patient scene's camera, sounds, menus and the tongue examination, as far as leaving it needs them.
     static void Examination()
