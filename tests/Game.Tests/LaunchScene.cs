@@ -46,9 +46,9 @@ public static class LaunchScene
         for (int i = 0; i < 3; i++) EngineHost.TouchDown(firstFinger + i, new Vector2(300 + 250 * firstFinger, 400) + ps[i] * dpi / 25.4f);
     }
 
-    public static void LiftToys(int fingers = 3)
+    public static void LiftToys()
     {
-        for (int i = 0; i < fingers; i++) EngineHost.TouchUp(i);
+        for (int i = 0; i < 3; i++) EngineHost.TouchUp(i);
     }
 
     public static AudioManager Audio()

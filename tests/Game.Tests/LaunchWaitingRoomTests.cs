@@ -147,7 +147,6 @@ public class LaunchWaitingRoomTests : EngineTest, System.IDisposable
         Enter();
         TapTitle();
         Assert.True(EngineHost.RunUntil(() => Printed("play vo_welcome"), 2f));
-        float welcomed = Time.time;
         EngineHost.Run(7.2f);
         Assert.False(Printed("vo_waiting_for_selection"));
         EngineHost.Run(0.5f);
