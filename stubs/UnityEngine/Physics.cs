@@ -411,8 +411,8 @@ namespace UnityEngine
                 if (pressedUI) Messages.Send(target, "OnPress", false);
                 if (target && Under(Input.mousePosition) == target)
                 {
-                    Messages.Send(target, "OnMouseUpAsButton", null);
-                    if (pressedUI) Messages.Send(target, "OnClick", null);
+                    // One click per object: Unity's mouse message where the object takes it, else NGUI's OnClick.
+                    if (!Messages.Send(target, "OnMouseUpAsButton", null) && pressedUI) Messages.Send(target, "OnClick", null);
                 }
             }
         }
