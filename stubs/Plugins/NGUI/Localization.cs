@@ -67,6 +67,30 @@ public static class Localization
         return key;
     }
 
+    /// <summary>
+    /// The languages of the table, in its column order.
+    /// </summary>
+    public static string[] knownLanguages
+    {
+        get
+        {
+            Load();
+            return mLanguages;
+        }
+    }
+
+    /// <summary>
+    /// Every key with its text in each known language.
+    /// </summary>
+    public static Dictionary<string, string[]> dictionary
+    {
+        get
+        {
+            Load();
+            return mDictionary;
+        }
+    }
+
     public static bool Exists(string key)
     {
         Load();
