@@ -21,4 +21,38 @@ public class ExaminationTests : EngineTest
         Assert.Equal(0, s.exam.currentExaminationStepIndex);
         Assert.NotNull(GameObject.Find("aeIntro(Clone)"));
     }
+
+    [Fact]
+    public void AfterEffectStepTogglesMovesPlaysItsRangeAndAdvancesOnCompleteOrEarlyFrame()
+    {
+        ExaminationStep first = AE("aeFirst", 5, 20), second = AE("aeSecond", 1, 30, 10), last = AE("aeLast", 1, 10);
+        FillClips(first);
+        GameObject shown = new GameObject("shown"), hidden = new GameObject("hidden");
+        shown.SetActive(false);
+        first.gameObjectsToEnable.Add(shown);
+        first.gameObjectsToDisable.Add(hidden);
+        first.camPos = new Vector2(1, 2);
+        first.camPosTweenTime = 0.5f;
+        ExaminationScene s = Build(PatientType.Normal, false, first, second, last);
+        EngineHost.Step();
+        AfterEffectAnimation anim = GameObject.Find("aeFirst(Clone)").GetComponent<AfterEffectAnimation>();
+
+        Assert.True(shown.activeSelf);
+        Assert.False(hidden.activeSelf);
+        Assert.True(Printed("Voiceovers2 play patientVOListOnStepStart"));
+        Assert.True(Printed("play sfxListOnStepStart"));
+        EngineHost.Run(0.55f);
+        Assert.True(Printed("Voiceovers play assistantVOListOnStepStartLoc"));
+        Assert.Equal(new Vector3(1, 2, -10), s.cam.transform.position);
+        Assert.InRange(anim.currentFrame, 6, 20);
+
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 1f));
+        Assert.Equal(20, anim.currentFrame);
+        anim = GameObject.Find("aeSecond(Clone)").GetComponent<AfterEffectAnimation>();
+        Assert.True(EngineHost.RunUntil(() => anim.currentFrame == 20, 2f));
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 2, 0.1f));
+        Assert.True(Printed("play sfxListExaminationCompleted"));
+        EngineHost.Run(2.6f);
+        Assert.True(Printed("Voiceovers play voListAllBetterLoc"));
+    }
 }
