@@ -55,4 +55,25 @@ public class ExaminationTests : EngineTest
         EngineHost.Run(2.6f);
         Assert.True(Printed("Voiceovers play voListAllBetterLoc"));
     }
+
+    [Fact]
+    public void ZoomInShowsTheXrayPanelAndOverlayZoomsTheCameraThenAdvances()
+    {
+        ExaminationScene s = Build(PatientType.Normal, false, Step(ExaminationStepType.ZoomInAtExaminationStart), AE("aeNext", 1, 100), AE("aeEnd", 1, 10));
+        EngineHost.Step();
+        Assert.True(s.patient.sadFace.activeSelf);
+        Assert.Equal(s.exam.trayTargetOut.position, s.tray.transform.position);
+
+        EngineHost.Run(1.5f);
+        Assert.True(s.exam.xrayPanel.activeSelf);
+        Assert.True(Printed("play sfxScanStartList"));
+        Assert.Equal(0, s.exam.currentExaminationStepIndex);
+        EngineHost.Run(1.2f);
+        Assert.True(s.exam.xRayVision.activeSelf);
+        Assert.Equal(s.exam.xrayPanelTargetIn.position, s.exam.xrayPanel.transform.position);
+        Assert.Equal(1, s.exam.currentExaminationStepIndex);
+        EngineHost.Run(1.3f);
+        Assert.Equal(s.exam.camZoomedInSize, s.cam.orthographicSize, 3);
+        Assert.Equal(s.exam.camZoomedInPos, (Vector2)s.cam.transform.position);
+    }
 }
