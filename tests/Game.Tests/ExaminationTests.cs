@@ -76,4 +76,38 @@ public class ExaminationTests : EngineTest
         Assert.Equal(s.exam.camZoomedInSize, s.cam.orthographicSize, 3);
         Assert.Equal(s.exam.camZoomedInPos, (Vector2)s.cam.transform.position);
     }
+
+    static ExaminationScene Puzzle(bool withRods, string word = "tooth")
+    {
+        ExaminationScene s = Build(PatientType.Normal, withRods, Step(ExaminationStepType.GameplayInteraction, InstrumentType.BoneBandage, word), AE("aeEnd", 1, 10));
+        EngineHost.Run(2f);
+        return s;
+    }
+
+    [Fact]
+    public void WordPuzzleFillsTheBlanksVowelByVowelAndCountsWrongLetters()
+    {
+        ExaminationScene s = Puzzle(false);
+        Assert.Equal("t}}th", s.exam.word.text);
+        Assert.Equal(s.exam.trayTargetIn.position, s.tray.transform.position);
+        Assert.Equal(s.exam.wordTargetIn.position.y, s.exam.word.transform.position.y, 3);
+        Assert.True(s.instruments[InstrumentType.BoneBandage].gameObject.activeSelf);
+        Assert.True(s.tray.vowelsTray.activeSelf);
+        Assert.True(s.tray.shadowOnTopFingerModeTray.activeSelf);
+        Assert.True(s.fingers.letters.All(l => l.gameObject.activeSelf));
+
+        s.Finger(1);
+        Assert.Equal(1, s.exam.nbMistakes);
+        Assert.True(Printed("play sfxWrongReplyGeneral"));
+        Assert.Equal("t}}th", s.exam.word.text);
+        EngineHost.Run(0.5f);
+        s.Finger(4);
+        Assert.Equal("to}th", s.exam.word.text);
+        EngineHost.Run(0.5f);
+        s.Finger(4);
+        Assert.Equal("tooth", s.exam.word.text);
+        EngineHost.Run(0.6f);
+        Assert.False(s.tray.vowelsTray.activeSelf);
+        Assert.Null(s.instruments[InstrumentType.BoneBandage].transform.parent);
+    }
 }
