@@ -72,6 +72,7 @@ public class ExaminationScene
 
         toys = Add<BRILELORManager>("toys");
         toys.rods = Enumerable.Range(1, 5).Select(n => new BRILELORRod(n)).ToList();
+        toys.fingerModeType = BRILELORManager.FingerModeType.EmulateExternally; // the finger buttons stand for the toys
 
         DoctorAudioManager audio = Add<AudioSource>("audio").gameObject.AddComponent<DoctorAudioManager>();
         foreach (string n in new[] { "Voiceovers", "Voiceovers2", "sourceSFXLooped" })

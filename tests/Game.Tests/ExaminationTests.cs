@@ -110,4 +110,34 @@ public class ExaminationTests : EngineTest
         Assert.False(s.tray.vowelsTray.activeSelf);
         Assert.Null(s.instruments[InstrumentType.BoneBandage].transform.parent);
     }
+
+    [Fact]
+    public void ToyLettersAndDebouncedFingerButtonsAnswerAndModeSwitchSwapsTheTray()
+    {
+        ExaminationScene s = Puzzle(true);
+        Assert.True(s.tray.vowelsTrayToyModeContainer.activeSelf);
+        Assert.True(s.tray.shadowOnTop.activeSelf);
+        Assert.False(s.fingers.letters[3].gameObject.activeSelf);
+        Assert.Equal(2.5f, GameSettings.waitForUserToPickUpInstrumentDuration);
+        Toy(4);
+        Assert.Equal("to}th", s.exam.word.text);
+
+        s.toys.withRods = false;
+        s.exam.OnModeSelected();
+        Assert.False(s.tray.vowelsTrayToyModeContainer.activeSelf);
+        Assert.True(s.tray.vowelsTrayFingerModeContainer.activeSelf);
+        Assert.False(s.tray.shadowOnTop.activeSelf);
+        Assert.True(s.tray.shadowOnTopFingerModeTray.activeSelf);
+        Assert.Equal(3.5f, GameSettings.waitForUserToPickUpInstrumentDuration);
+
+        s.Finger(1);
+        EngineHost.Run(0.22f);
+        Assert.True(s.fingers.lettersTextMeshes[0].transform.localScale.x > 1.4f);
+        s.Finger(1);
+        Assert.Equal(1, s.exam.nbMistakes);
+        EngineHost.Run(0.5f);
+        Assert.Equal(1f, s.fingers.lettersTextMeshes[0].transform.localScale.x, 3);
+        s.Finger(4);
+        Assert.Equal("tooth", s.exam.word.text);
+    }
 }
