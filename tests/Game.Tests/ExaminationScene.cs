@@ -134,8 +134,10 @@ public class ExaminationScene
         // The tray's instruments, one slot per instrument type in enum order.
         foreach (ExaminationStep step in steps.Where(st => st.instrumentType != InstrumentType.None))
         {
-            DoctorInstrument instrument = Add<DoctorInstrument>(step.instrumentType + "", tray.transform, new Vector3(-2, -3, 0));
+            DoctorInstrument instrument = Add<DoctorInstrument>(step.instrumentType + "", tray.transform);
+            instrument.transform.localPosition = new Vector3(-2, 0, 0);
             instrument.instrumentType = step.instrumentType;
+            instrument.enticeRotationController = instrument.gameObject.AddComponent<Wobbly>();
             instrument.targetIn = exam.bandageTarget;
             instrument.dragScaleContainer = instrument.transform;
             instrument.gameObject.AddComponent<BoxCollider2D>();

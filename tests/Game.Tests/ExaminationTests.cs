@@ -140,4 +140,41 @@ public class ExaminationTests : EngineTest
         s.Finger(4);
         Assert.Equal("tooth", s.exam.word.text);
     }
+
+    [Fact]
+    public void InstrumentShakesThenPlaysByItselfAfterTheWait()
+    {
+        ExaminationScene s = Puzzle(true, "cut");
+        DoctorInstrument bandage = s.instruments[InstrumentType.BoneBandage];
+        Toy(5);
+        EngineHost.Run(0.5f);
+        Assert.NotEqual(0f, bandage.transform.localEulerAngles.z);
+        EngineHost.Run(2f);
+        Assert.False(bandage.hasReachedInPosition);
+        EngineHost.Run(2f);
+        Assert.True(bandage.hasReachedInPosition);
+        Assert.Equal(s.exam.bandageTarget.position, bandage.transform.position);
+    }
+
+    [Fact]
+    public void TouchPausesTheInstrumentAndReachingTheTargetResumesIt()
+    {
+        ExaminationScene s = Puzzle(true, "cut");
+        DoctorInstrument bandage = s.instruments[InstrumentType.BoneBandage];
+        Toy(5);
+        Vector3 onTray = bandage.transform.position;
+        EngineHost.TouchDown(0, s.Screen(bandage));
+        EngineHost.Run(4f);
+        Assert.True(s.exam.playbackStopped);
+        Assert.Equal(onTray, bandage.transform.position);
+
+        EngineHost.TouchMove(0, s.Screen(s.exam.bandageTarget));
+        EngineHost.Step();
+        Assert.True(bandage.hasReachedInPosition);
+        Assert.False(s.exam.playbackStopped);
+        EngineHost.TouchUp(0);
+        EngineHost.Step();
+        Assert.True(Printed("play sfxListToolUsageCompleted"));
+        Assert.NotNull(GameObject.Find("completeSparkle(Clone)"));
+    }
 }
