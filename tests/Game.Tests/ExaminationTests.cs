@@ -79,7 +79,7 @@ public class ExaminationTests : EngineTest
 
     static ExaminationScene Puzzle(bool withRods, string word = "tooth")
     {
-        ExaminationScene s = Build(PatientType.Normal, withRods, Step(ExaminationStepType.GameplayInteraction, InstrumentType.BoneBandage, word), AE("aeEnd", 1, 10));
+        ExaminationScene s = Build(PatientType.Normal, withRods, Step(ExaminationStepType.GameplayInteraction, InstrumentType.BoneBandage, word), AE("aeNext", 1, 10), AE("aeEnd", 1, 10));
         EngineHost.Run(2f);
         return s;
     }
@@ -176,5 +176,32 @@ public class ExaminationTests : EngineTest
         EngineHost.Step();
         Assert.True(Printed("play sfxListToolUsageCompleted"));
         Assert.NotNull(GameObject.Find("completeSparkle(Clone)"));
+    }
+
+    [Fact]
+    public void StepEndRunsOnceSavesProgressReturnsTheInstrumentAndGoesOn()
+    {
+        ExaminationScene s = Puzzle(true, "cut");
+        DoctorInstrument bandage = s.instruments[InstrumentType.BoneBandage];
+        bandage.canBeDraggedWhenTargeReached = true;
+        Vector3 onTray = bandage.transform.position;
+        Toy(5);
+        EngineHost.TouchDown(0, s.Screen(bandage));
+        EngineHost.Step();
+        EngineHost.TouchMove(0, s.Screen(s.exam.bandageTarget));
+        EngineHost.Step();
+        EngineHost.TouchMove(0, s.Screen(s.exam.bandageTarget) + Vector2.one);
+        EngineHost.Step();
+        Assert.True(Printed("play sfxListToolUsageCompleted"));
+        Assert.NotNull(GameObject.Find("completeSparkle(Clone)"));
+        EngineHost.TouchUp(0);
+        s.exam.SetNextExaminationStep();
+        EngineHost.Run(1f);
+        Assert.Equal(onTray, bandage.transform.position);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 3f));
+        Assert.Same(s.tray.transform, bandage.transform.parent);
+        Assert.Equal(1, PlayerPrefs.GetInt("examination_exam_stepIndex_0_word_cut_playCount"));
+        Assert.Single(EngineHost.Printed, l => l.Contains("play sfxListToolUsageCompleted"));
+        Assert.False(bandage.gameObject.activeSelf);
     }
 }
