@@ -204,4 +204,37 @@ public class ExaminationTests : EngineTest
         Assert.Single(EngineHost.Printed, l => l.Contains("play sfxListToolUsageCompleted"));
         Assert.False(bandage.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void ZoomOutReturnsTheCameraAndSmilesThenTheLastStepLeavesForTheWaitingRoom()
+    {
+        ExaminationScene s = Build(PatientType.Normal, true, Step(ExaminationStepType.ZoomInAtExaminationStart),
+            Step(ExaminationStepType.GameplayInteraction, InstrumentType.BoneBandage, "cut"), AE("aeNext", 1, 10), AE("aeEnd", 1, 10));
+        EngineHost.Run(5f);
+        Assert.Equal(s.exam.camZoomedInSize, s.cam.orthographicSize, 3);
+        Toy(5);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 2, 15f));
+        Assert.True(s.patient.smileFace.activeSelf);
+        Assert.False(s.exam.xRayVision.activeSelf);
+        EngineHost.Run(1.4f);
+        Assert.Equal(5f, s.cam.orthographicSize, 3);
+        Assert.Equal(Vector2.zero, (Vector2)s.cam.transform.position);
+
+        Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "waitingRoom", 10f));
+        Assert.Equal(0, PlayerPrefs.GetInt("patient_0_lastPlayedIndex", -1));
+        Assert.True(Printed("play sfxCurtainClose"));
+        Assert.Equal(1, GameSettings.examinationIndex);
+    }
+
+    [Fact]
+    public void HomeButtonLeavesForTheWaitingRoomBehindTheCurtain()
+    {
+        ExaminationScene s = Puzzle(false);
+        s.exam.TriggerSwitchToWaitingRoom();
+        EngineHost.Run(2.2f);
+        Assert.True(Printed("play sfxCurtainClose"));
+        Assert.NotEqual("waitingRoom", Application.loadedLevelName);
+        EngineHost.Run(0.2f);
+        Assert.Equal("waitingRoom", Application.loadedLevelName);
+    }
 }
