@@ -18,6 +18,7 @@ public class ExaminationScene
     public FaceControl patient;
     public Camera cam;
     public CurtainController curtain;
+    public ExaminationVOController vo;
     public Dictionary<InstrumentType, DoctorInstrument> instruments = new Dictionary<InstrumentType, DoctorInstrument>();
 
     /// A gameplay step (with words) or another kind of step; the lists empty, as Unity leaves them.
@@ -145,6 +146,12 @@ public class ExaminationScene
         }
         for (int t = 1; t <= instruments.Keys.Select(k => (int)k).DefaultIfEmpty(0).Max(); t++)
             tray.instruments.Add(instruments.TryGetValue((InstrumentType)t, out DoctorInstrument d) ? d : null);
+
+        // Spoken prompts of two examinations: intro, closing line and one clip per word of the steps.
+        vo = Add<ExaminationVOController>("vo");
+        for (int i = 0; i < 2; i++)
+            vo.examinations.Add(Serialized(new Examination { introVOs = new List<AudioClip> { Clip("intro" + i) }, extroVOs = new List<AudioClip> { Clip("extro" + i, 2f) },
+                ExaminationWordVOs = steps.SelectMany(st => st.difficultyLevels).SelectMany(l => l.words).Select(w => new ExaminationWordVOInfo { targetWord = w.targetWord, targetClip = Clip("vo_" + w.targetWord) }).ToList() }));
 
         DoctorGameEngine engine = Add<DoctorGameEngine>("engine");
         engine.Examinations.Add(new DoctorGameEngine.Examination { examinationController = exam });

@@ -237,4 +237,24 @@ public class ExaminationTests : EngineTest
         EngineHost.Run(0.2f);
         Assert.Equal("waitingRoom", Application.loadedLevelName);
     }
+
+    [Fact]
+    public void SpokenPromptsPlayTheIntroTheWordHalfASecondLaterItsRepeatAndTheExtro()
+    {
+        ExaminationScene s = Puzzle(false, "cut");
+        GameSettings.examinationIndex = 1;
+        s.vo.Init();
+        EngineHost.Run(0.15f);
+        Assert.True(Printed("play intro1"));
+        s.vo.PlayVO("c{u}t");
+        EngineHost.Run(0.45f);
+        Assert.False(Printed("play vo_cut"));
+        EngineHost.Run(0.1f);
+        Assert.True(Printed("play vo_cut"));
+        EngineHost.Printed.Clear();
+        s.vo.RepeatVO();
+        Assert.True(Printed("play vo_cut"));
+        Assert.Equal(2f, s.vo.PlayExtroVO());
+        Assert.True(Printed("play extro1"));
+    }
 }
