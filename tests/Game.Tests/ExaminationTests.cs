@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Medvedya.SpriteDeformerTools;
 using static ExaminationScene;
 
 public class ExaminationTests : EngineTest
@@ -256,5 +257,93 @@ public class ExaminationTests : EngineTest
         Assert.True(Printed("play vo_cut"));
         Assert.Equal(2f, s.vo.PlayExtroVO());
         Assert.True(Printed("play extro1"));
+    }
+
+    /// The tongue boy's scene: a tongue with one knot more than the word's letters, and the letters.
+    static Tongue TongueBoy(string word, out ExaminationScene s, params ExaminationStep[] before)
+    {
+        s = Build(PatientType.TongueBoy, true, before.Concat(new[] { Step(ExaminationStepType.GameplayInteraction, InstrumentType.TongueBoy, word), AE("aeNext", 1, 100), AE("aeEnd", 1, 10) }).ToArray());
+        Tongue tongue = null;
+        EngineHost.Build(() =>
+        {
+            tongue = Add<Tongue>("tongue");
+            SpriteDeformerStatic deformer = Add<SpriteDeformerStatic>("tongueSprite");
+            for (int k = 0; k <= word.Length; k++)
+            {
+                TongueKnotController knot = Add<TongueKnotController>("knot" + k, null, new Vector3(-3 + 1.5f * k, -2, 0));
+                knot.knotNumber = k;
+                knot.spriteDeformerTongue = deformer;
+                knot.gameObject.AddComponent<SpriteRenderer>();
+                knot.gameObject.AddComponent<BoxCollider2D>();
+                deformer.points.Add(new SpritePoint { name = "knot" + k });
+                tongue.tongueKnotControllers.Add(knot);
+            }
+            foreach (char c in word)
+            {
+                TongueLetter letter = Add<TongueLetter>("letter" + c);
+                letter.letterText = c + "";
+                letter.textMesh = Add<TMPro.TextMeshPro>("text", letter.transform);
+                letter.shadow = Add<SpriteRenderer>("shadow", letter.transform);
+                letter.vowel = c.IsVowel();
+                letter.toy = VowelsConstants.CharToToyId(c);
+                tongue.letters.Add(letter);
+            }
+        });
+        return tongue;
+    }
+
+    [Fact]
+    public void TongueBoyLettersHangBlankedPopInAndARodRevealsTheMatchingOnesThenAdvancesOnce()
+    {
+        Tongue tongue = TongueBoy("tooth", out ExaminationScene s);
+        EngineHost.Step();
+        TongueLetter o = tongue.letters[1];
+        Assert.Same(tongue.tongueKnotControllers[2].transform, o.transform.parent);
+        Assert.Equal("_", o.textMesh.text);
+        Assert.False(o.shadow.enabled);
+        Assert.Equal(Vector3.zero, o.transform.localScale);
+        EngineHost.Run(2f);
+        Assert.Equal(Vector3.one, tongue.letters[4].transform.localScale);
+
+        Toy(4);
+        Assert.True(tongue.letters.Where(l => l.vowel).All(l => l.found && l.textMesh.text == "o" && l.shadow.enabled));
+        Assert.True(Printed("play sfxListCorrectSpellMagBoy"));
+        Assert.Equal("tooth", s.exam.word.text);
+        EngineHost.Run(0.5f);
+        Assert.True(Printed("play vo_tooth"));
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 4f));
+        EngineHost.Run(1f);
+        Assert.Equal(1, s.exam.currentExaminationStepIndex);
+        Assert.Equal(1, PlayerPrefs.GetInt("examination_exam_stepIndex_0_word_tooth_playCount"));
+    }
+
+    [Fact]
+    public void DraggingATongueKnotMovesItsDeformPointAndTaps()
+    {
+        Tongue tongue = TongueBoy("cut", out ExaminationScene s);
+        EngineHost.Step();
+        TongueKnotController knot = tongue.tongueKnotControllers[1];
+        SpritePoint point = knot.spriteDeformerTongue.points[1];
+        Vector2 before = point.offset2d;
+        Vector2 at = s.Screen(knot);
+        EngineHost.TouchDown(0, at);
+        EngineHost.Step();
+        Assert.True(Printed("play sfxListMagBoyTapTongue"));
+        EngineHost.TouchMove(0, at + new Vector2(0, 30));
+        EngineHost.Step();
+        EngineHost.Step();
+        Assert.True(knot.transform.position.y > -2f);
+        Assert.NotEqual(before, point.offset2d);
+    }
+
+    [Fact]
+    public void GameManagerTonguePopsTheLettersAfterFiveAndAHalfSeconds()
+    {
+        Tongue tongue = TongueBoy("cut", out ExaminationScene s, AE("aeIntro", 1, 300));
+        EngineHost.Build(() => Add<GameManagerTongue>("gameManager"));
+        EngineHost.Run(5.4f);
+        Assert.Equal(Vector3.zero, tongue.letters[0].transform.localScale);
+        EngineHost.Run(0.8f);
+        Assert.Equal(Vector3.one, tongue.letters[0].transform.localScale);
     }
 }
