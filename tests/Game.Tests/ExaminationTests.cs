@@ -346,4 +346,54 @@ public class ExaminationTests : EngineTest
         EngineHost.Run(0.8f);
         Assert.Equal(Vector3.one, tongue.letters[0].transform.localScale);
     }
+
+    [Fact]
+    public void PatientEyesFollowTheCurrentInstrumentBlinkAndFacesSwitch()
+    {
+        ExaminationScene s = Build(PatientType.Normal, true, Step(ExaminationStepType.GameplayInteraction, InstrumentType.BoneBandage, "cut"), AE("aeNext", 1, 10), AE("aeEnd", 1, 10));
+        DoctorInstrument bandage = s.instruments[InstrumentType.BoneBandage];
+        Eye eye = null;
+        EyeMovement other = null;
+        EngineHost.Build(() =>
+        {
+            s.patient.gameObject.AddComponent<EyesTargetCurrentInstrument>();
+            eye = Add<Eye>("eye", s.patient.transform);
+            eye.pupil = new GameObject("pupil").transform;
+            eye.pupil.SetParent(eye.transform, false);
+            other = Add<EyeMovement>("otherEye");
+            other.pupil = new GameObject("otherPupil").transform;
+            other.pupil.SetParent(other.transform, false);
+            other.isActive = true;
+            other.radius = 0.2f;
+            other.lookTarget = bandage.gameObject;
+            other.blinking = new EyeMovement.Blinking { useBlinking = true, blinkMinInterval = 1, blinkMaxInterval = 1, blinkObject = new GameObject("eyelid") };
+        });
+        EngineHost.Run(2f);
+        Assert.Same(bandage.transform, s.patient.eyesTarget);
+        Assert.True(eye.pupil.localPosition.y < 0);
+        Assert.True(other.pupil.localPosition.x < 0 && other.pupil.localPosition.y < 0);
+
+        Assert.True(EngineHost.RunUntil(() => other.blinking.blinkObject.activeSelf, 1.1f));
+        EngineHost.Run(0.15f);
+        Assert.False(other.blinking.blinkObject.activeSelf);
+        Assert.True(EngineHost.RunUntil(() => other.blinking.blinkObject.activeSelf, 1f));
+
+        s.patient.SetFace(FaceControl.Face.Worried);
+        Assert.True(s.patient.worriedFace.activeSelf);
+        Assert.False(s.patient.neutralFace.activeSelf || s.patient.sadFace.activeSelf || s.patient.smileFace.activeSelf);
+    }
+
+    [Fact]
+    public void ToyHintsAreHiddenAtStart()
+    {
+        ToysHints hints = null;
+        EngineHost.Build(() =>
+        {
+            hints = Add<ToysHints>("toysHints");
+            hints.toys = new[] { Add<SpriteRenderer>("toy", hints.transform).gameObject.AddComponent<AlphaTweenable>() };
+        });
+        EngineHost.Step();
+        Assert.Equal(0f, hints.toys[0].GetComponent<SpriteRenderer>().color.a);
+        Assert.Equal(Vector3.one * 1.4f, hints.toys[0].transform.localScale);
+    }
 }
