@@ -396,4 +396,80 @@ public class ExaminationTests : EngineTest
         Assert.Equal(0f, hints.toys[0].GetComponent<SpriteRenderer>().color.a);
         Assert.Equal(Vector3.one * 1.4f, hints.toys[0].transform.localScale);
     }
+
+    [Theory]
+    [InlineData(false, true, "o")]
+    [InlineData(true, true, "aeiou")]
+    [InlineData(true, false, "")]
+    public void TrayShowsTheNeededLetterForANewWordAndAllOrNoneForAWordPlayedBefore(bool played, bool withRods, string shown)
+    {
+        if (played)
+            PlayerPrefs.SetInt("examination_exam_stepIndex_0_word_tooth_playCount", 1);
+        ExaminationScene s = Build(PatientType.Normal, withRods, Step(ExaminationStepType.GameplayInteraction, InstrumentType.BoneBandage, "tooth"), AE("aeNext", 1, 10), AE("aeEnd", 1, 10));
+        EngineHost.Run(1.8f);
+        Assert.Equal(shown, string.Concat(s.vowels.vowels.Where(v => v.gameObject.activeSelf).Select(v => v.name.Last())));
+    }
+
+    [Fact]
+    public void VowelsMustComeInTheWordsOrder()
+    {
+        ExaminationScene s = Puzzle(true, "toe");
+        Toy(2);
+        Assert.Equal(1, s.exam.nbMistakes);
+        Assert.Equal("t}{", s.exam.word.text);
+        Toy(4);
+        Assert.Equal("to{", s.exam.word.text);
+        Toy(2);
+        Assert.Equal("toe", s.exam.word.text);
+    }
+
+    [Fact]
+    public void MistakesShowTheNeededLetterTheSecondGivesHintsAndTheCountStartsOverEachStep()
+    {
+        PlayerPrefs.SetInt("examination_exam_stepIndex_0_word_cut_playCount", 1);
+        ExaminationScene s = Build(PatientType.Normal, true, Step(ExaminationStepType.GameplayInteraction, InstrumentType.BoneBandage, "cut"),
+            Step(ExaminationStepType.GameplayInteraction, InstrumentType.Cork, "pot"), AE("aeNext", 1, 10), AE("aeEnd", 1, 10));
+        EngineHost.Run(5f);
+        Assert.True(s.vowels.vowels.All(v => v.gameObject.activeSelf));
+        Toy(1);
+        Assert.Equal(new[] { "vowelu" }, s.vowels.vowels.Where(v => v.gameObject.activeSelf).Select(v => v.name));
+        Assert.Equal(0f, s.vowels.vowels[4].transform.localEulerAngles.z);
+        Toy(2);
+        Assert.Equal(2, s.exam.nbMistakes);
+        Assert.NotEqual(0f, s.vowels.vowels[4].transform.localEulerAngles.z);
+        EngineHost.Run(1.9f);
+        Assert.True(Printed("play voListScaffoldingInstructionsToyModeOnWrongAnswerLoc"));
+
+        s.exam.CompleteCurrentStep();
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 3f));
+        Assert.Equal(0, s.exam.nbMistakes);
+    }
+
+    [Fact]
+    public void HintsAfterFiveSecondsWobbleTheNeededLetterAndLightItsFingerButton()
+    {
+        ExaminationScene s = Puzzle(true);
+        EngineHost.Run(4.5f);
+        Assert.Equal(0f, s.vowels.vowels[3].transform.localEulerAngles.z);
+        EngineHost.Run(0.5f);
+        Assert.NotEqual(0f, s.vowels.vowels[3].transform.localEulerAngles.z);
+        Assert.Equal(new[] { 0.5f, 0.5f, 0.5f, 1f, 0.5f }, s.fingers.lettersTextMeshes.Select(t => t.color.a));
+    }
+
+    [Fact]
+    public void DifficultyStaysUntilEveryWordOfTheLevelWasPlayedAndIsRandomOnceAllAre()
+    {
+        ExaminationStep partly = Step(ExaminationStepType.GameplayInteraction, InstrumentType.BoneBandage, "cut", "pot");
+        partly.difficultyLevels.Add(Level("tooth"));
+        ExaminationStep all = Step(ExaminationStepType.GameplayInteraction, InstrumentType.Cork, "cut");
+        all.difficultyLevels.Add(Level("toe"));
+        foreach (string key in new[] { "0_word_cut", "1_word_cut", "1_word_toe" })
+            PlayerPrefs.SetInt("examination_exam_stepIndex_" + key + "_playCount", 2);
+        Build(PatientType.Normal, true, partly, all, AE("aeNext", 1, 10), AE("aeEnd", 1, 10));
+        EngineHost.Step();
+        Assert.Equal(0, partly.currentDifficultyIndex);
+        Assert.Equal(2, all.difficultyLevels[1].words[0].playCount);
+        Assert.True(all.difficultyLevels.All(l => l.completed));
+        Assert.InRange(all.currentDifficultyIndex, 0, 1);
+    }
 }
