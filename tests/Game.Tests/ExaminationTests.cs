@@ -472,4 +472,28 @@ public class ExaminationTests : EngineTest
         Assert.True(all.difficultyLevels.All(l => l.completed));
         Assert.InRange(all.currentDifficultyIndex, 0, 1);
     }
+
+    [Fact]
+    public void OtherPatientsOnlyZoomTheCameraIn()
+    {
+        ExaminationScene s = Build(PatientType.OutsideProblemsGirl, false, Step(ExaminationStepType.ZoomInAtExaminationStart), AE("aeNext", 1, 100), AE("aeEnd", 1, 10));
+        s.exam.xrayPanel.SetActive(false);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 1.3f));
+        Assert.False(s.exam.xrayPanel.activeSelf);
+        EngineHost.Run(2.1f);
+        Assert.Equal(s.exam.camZoomedInSize, s.cam.orthographicSize, 3);
+        Assert.Equal(s.exam.camZoomedInPos, (Vector2)s.cam.transform.position);
+    }
+
+    [Fact]
+    public void VowelsTrayOpensOnTheLeftForItsMode()
+    {
+        ExaminationScene s = Build(PatientType.Normal, false, Step(ExaminationStepType.GameplayInteraction, InstrumentType.BoneBandage, "cut"), AE("aeNext", 1, 10), AE("aeEnd", 1, 10));
+        s.exam.vowelsTrayPosition = VowelsTrayPosition.Left;
+        s.tray.vowelsTrayTargetInOnLeftFingerMode.localPosition = new Vector3(-5, 1, 0);
+        EngineHost.Run(2.3f);
+        Assert.Equal(s.tray.vowelsTrayTargetInOnLeftFingerMode.position, s.tray.vowelsTray.transform.position);
+        Assert.True(s.tray.shadowOnLeft.activeSelf);
+        Assert.False(s.tray.shadowOnTopFingerModeTray.activeSelf);
+    }
 }
