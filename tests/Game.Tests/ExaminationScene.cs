@@ -56,7 +56,8 @@ public class ExaminationScene
         GameSettings.examinationIndex = GameSettings.patientIndex = GameSettings.examinationIndexPatient0 = 0;
         GameSettings.waitForUserPickingUpInstrument = false;
         GameSettings.currentScaffoldingType = 2;
-        // The toys' screen calibration ran earlier in the session (the manager is kept across scenes).
+        // The toys' screen calibration ran earlier in the session (the manager is kept across scenes),
+        // so its start fetches no device list.
         typeof(BRILELORUtils).GetField("_actualDPI", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 160f);
         PlayerPrefs.SetInt(BRILELORManager.PLAY_MODE_KEY, withRods ? 1 : 0);
         EngineHost.BuildList.AddRange(new[] { "examination", "waitingRoom" });
@@ -209,6 +210,7 @@ public class ExaminationScene
 
     public Vector2 Screen(Component c) { return cam.WorldToScreenPoint(c.transform.position); }
 
+    /// A toy letter put on the screen, through the toys manager's own emulation of a detected rod.
     public static void Toy(int number) { BRILELORManager.instance.EmulateToy(number); EngineHost.Run(0.3f); }
 
     public void Finger(int letter) { EngineHost.Tap(Screen(fingers.letters[letter - 1])); }
