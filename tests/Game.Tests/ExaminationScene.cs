@@ -18,6 +18,7 @@ public class ExaminationScene
     public FaceControl patient;
     public Camera cam;
     public CurtainController curtain;
+    public ExaminationVOController vo;
     public Dictionary<InstrumentType, DoctorInstrument> instruments = new Dictionary<InstrumentType, DoctorInstrument>();
 
     /// A gameplay step (with words) or another kind of step; the lists empty, as Unity leaves them.
@@ -55,7 +56,8 @@ public class ExaminationScene
         GameSettings.examinationIndex = GameSettings.patientIndex = GameSettings.examinationIndexPatient0 = 0;
         GameSettings.waitForUserPickingUpInstrument = false;
         GameSettings.currentScaffoldingType = 2;
-        // The toys' screen calibration ran earlier in the session (the manager is kept across scenes).
+        // The toys' screen calibration ran earlier in the session (the manager is kept across scenes),
+        // so its start fetches no device list.
         typeof(BRILELORUtils).GetField("_actualDPI", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 160f);
         PlayerPrefs.SetInt(BRILELORManager.PLAY_MODE_KEY, withRods ? 1 : 0);
         EngineHost.BuildList.AddRange(new[] { "examination", "waitingRoom" });
@@ -72,6 +74,7 @@ public class ExaminationScene
 
         toys = Add<BRILELORManager>("toys");
         toys.rods = Enumerable.Range(1, 5).Select(n => new BRILELORRod(n)).ToList();
+        toys.fingerModeType = BRILELORManager.FingerModeType.EmulateExternally; // the finger buttons stand for the toys
 
         DoctorAudioManager audio = Add<AudioSource>("audio").gameObject.AddComponent<DoctorAudioManager>();
         foreach (string n in new[] { "Voiceovers", "Voiceovers2", "sourceSFXLooped" })
@@ -133,8 +136,10 @@ public class ExaminationScene
         // The tray's instruments, one slot per instrument type in enum order.
         foreach (ExaminationStep step in steps.Where(st => st.instrumentType != InstrumentType.None))
         {
-            DoctorInstrument instrument = Add<DoctorInstrument>(step.instrumentType + "", tray.transform, new Vector3(-2, -3, 0));
+            DoctorInstrument instrument = Add<DoctorInstrument>(step.instrumentType + "", tray.transform);
+            instrument.transform.localPosition = new Vector3(-2, 0, 0);
             instrument.instrumentType = step.instrumentType;
+            instrument.enticeRotationController = instrument.gameObject.AddComponent<Wobbly>();
             instrument.targetIn = exam.bandageTarget;
             instrument.dragScaleContainer = instrument.transform;
             instrument.gameObject.AddComponent<BoxCollider2D>();
@@ -142,6 +147,12 @@ public class ExaminationScene
         }
         for (int t = 1; t <= instruments.Keys.Select(k => (int)k).DefaultIfEmpty(0).Max(); t++)
             tray.instruments.Add(instruments.TryGetValue((InstrumentType)t, out DoctorInstrument d) ? d : null);
+
+        // Spoken prompts of two examinations: intro, closing line and one clip per word of the steps.
+        vo = Add<ExaminationVOController>("vo");
+        for (int i = 0; i < 2; i++)
+            vo.examinations.Add(Serialized(new Examination { introVOs = new List<AudioClip> { Clip("intro" + i) }, extroVOs = new List<AudioClip> { Clip("extro" + i, 2f) },
+                ExaminationWordVOs = steps.SelectMany(st => st.difficultyLevels).SelectMany(l => l.words).Select(w => new ExaminationWordVOInfo { targetWord = w.targetWord, targetClip = Clip("vo_" + w.targetWord) }).ToList() }));
 
         DoctorGameEngine engine = Add<DoctorGameEngine>("engine");
         engine.Examinations.Add(new DoctorGameEngine.Examination { examinationController = exam });
@@ -199,6 +210,7 @@ public class ExaminationScene
 
     public Vector2 Screen(Component c) { return cam.WorldToScreenPoint(c.transform.position); }
 
+    /// A toy letter put on the screen, through the toys manager's own emulation of a detected rod.
     public static void Toy(int number) { BRILELORManager.instance.EmulateToy(number); EngineHost.Run(0.3f); }
 
     public void Finger(int letter) { EngineHost.Tap(Screen(fingers.letters[letter - 1])); }
