@@ -58,7 +58,7 @@ public class ExaminationScene
         GameSettings.currentScaffoldingType = 2;
         // The toys' screen calibration ran earlier in the session (the manager is kept across scenes),
         // so its start fetches no device list.
-        typeof(BRILELORUtils).GetField("_actualDPI", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 160f);
+        BRILELORUtils.OverrideDPI(160f);
         PlayerPrefs.SetInt(BRILELORManager.PLAY_MODE_KEY, withRods ? 1 : 0);
         EngineHost.BuildList.AddRange(new[] { "examination", "waitingRoom" });
         var s = new ExaminationScene();
