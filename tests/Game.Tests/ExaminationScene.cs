@@ -19,6 +19,8 @@ public class ExaminationScene
     public Camera cam;
     public CurtainController curtain;
     public Dictionary<InstrumentType, DoctorInstrument> instruments = new Dictionary<InstrumentType, DoctorInstrument>();
+    /// The instrument classes the next Build puts on the tray (DoctorInstrument for types not listed).
+    public static readonly Dictionary<InstrumentType, Type> Kinds = new Dictionary<InstrumentType, Type>();
 
     /// A gameplay step (with words) or another kind of step; the lists empty, as Unity leaves them.
     public static ExaminationStep Step(ExaminationStepType type, InstrumentType instrument = InstrumentType.None, params string[] words)
@@ -61,6 +63,7 @@ public class ExaminationScene
         EngineHost.BuildList.AddRange(new[] { "examination", "waitingRoom" });
         var s = new ExaminationScene();
         EngineHost.Build(() => s.Make(patientType, steps));
+        Kinds.Clear();
         return s;
     }
 
@@ -134,7 +137,10 @@ public class ExaminationScene
         // The tray's instruments, one slot per instrument type in enum order.
         foreach (ExaminationStep step in steps.Where(st => st.instrumentType != InstrumentType.None))
         {
-            DoctorInstrument instrument = Add<DoctorInstrument>(step.instrumentType + "", tray.transform, new Vector3(-2, -3, 0));
+            GameObject slot = new GameObject(step.instrumentType + "");
+            slot.transform.SetParent(tray.transform, false);
+            slot.transform.position = new Vector3(-2, -3, 0);
+            DoctorInstrument instrument = Serialized((DoctorInstrument)slot.AddComponent(Kinds.TryGetValue(step.instrumentType, out Type kind) ? kind : typeof(DoctorInstrument)));
             instrument.instrumentType = step.instrumentType;
             instrument.targetIn = exam.bandageTarget;
             instrument.dragScaleContainer = instrument.transform;
