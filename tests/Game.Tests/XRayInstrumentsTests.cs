@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static ExaminationScene;
@@ -78,5 +79,78 @@ public class XRayInstrumentsTests : EngineTest
         Assert.True(Printed("play sfxUse1"));
         EngineHost.TouchUp(0);
         Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+    }
+
+    [Fact]
+    public void ScissorsCutTheBladesNearThemAndCompleteWhenAllAreCutAndTheFingerIsUp()
+    {
+        ExaminationScene s = Ready<Scissors>(InstrumentType.Scissors, (sc, t) =>
+        {
+            t.canBeDraggedWhenTargeReached = true;
+            t.scissorLeft = Add<Wobbly>("left", t.transform);
+            t.scissorRight = Add<Wobbly>("right", t.transform);
+            sc.exam.grass = Add<Grass>("grass", At("grassParent", Vector3.zero));
+            sc.exam.grass.herbs.AddRange(new[] { At("blade0", new Vector3(2.5f, 0, 0)), At("blade1", new Vector3(3.5f, 0, 0)) }.Select(b => b.gameObject));
+        });
+        Scissors scissors = (Scissors)s.instruments[InstrumentType.Scissors];
+        Drag(s, scissors, new Vector2(2, 0), new Vector2(2.4f, 0));
+        Assert.False(s.exam.grass.herbs[0].activeSelf);
+        Assert.True(s.exam.grass.herbs[1].activeSelf);
+        Drag(s, scissors, new Vector2(3.5f, 0.1f));
+        Assert.True(s.exam.grass.isFullyCut);
+        EngineHost.Run(0.5f);
+        Assert.Equal(0, s.exam.currentExaminationStepIndex);
+        EngineHost.TouchUp(0);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+    }
+
+    [Fact]
+    public void SwabTipOnTheDirtWipesATenthEveryQuarterSecondAndCleanCompletes()
+    {
+        SpriteRenderer tipDirt = null;
+        ExaminationScene s = Ready<Swab>(InstrumentType.CottonSwab, (sc, t) =>
+        {
+            t.canBeDraggedWhenTargeReached = true;
+            t.dirt = sc.exam.cottonSwabDirtToClean = Add<BoxCollider2D>("_0007_dirt_to_clean", null, new Vector3(2, 1, 0)).gameObject;
+            t.dirtRenderer = t.dirt.AddComponent<SpriteRenderer>();
+            t.swabTip = At("tip", new Vector3(-2, -2, 0), t.transform);
+            t.swabTip.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            t.swabTip.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+            SwabTipTriggerHandler handler = t.swabTip.gameObject.AddComponent<SwabTipTriggerHandler>();
+            handler.swab = t;
+            handler.myTargetTipDirt = tipDirt = Add<SpriteRenderer>("tipDirt", t.swabTip);
+            tipDirt.color = new Color(1, 1, 1, 0);
+        });
+        Swab swab = (Swab)s.instruments[InstrumentType.CottonSwab];
+        Drag(s, swab, new Vector2(2, 0));
+        Assert.True(swab.hasReachedInPosition);
+        EngineHost.Step();
+        EngineHost.Step();
+        Assert.Equal(0.9f, swab.dirtRenderer.color.a, 3);
+        Assert.Equal(0.1f, tipDirt.color.a, 3);
+        Assert.True(Printed("play sfxUse0"));
+        EngineHost.Run(0.2f);
+        Assert.Equal(0.9f, swab.dirtRenderer.color.a, 3);
+        EngineHost.Run(3f);
+        Assert.True(swab.dirtRenderer.color.a <= 0);
+        Assert.Equal(0, s.exam.currentExaminationStepIndex);
+        EngineHost.TouchUp(0);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+    }
+
+    [Fact]
+    public void BandageDroppedOnTheWoundCoversItThenZoomsOut()
+    {
+        ExaminationScene s = Ready<Bandage>(InstrumentType.BoneBandage, (sc, t) => { });
+        DoctorInstrument bandage = s.instruments[InstrumentType.BoneBandage];
+        Drag(s, bandage, new Vector2(2, 0));
+        Assert.True(bandage.hasReachedInPosition);
+        EngineHost.TouchUp(0);
+        EngineHost.Step();
+        Assert.True(s.exam.alreadyTriggeredInstrumentActionCompleteEffectThisStep);
+        Assert.False(s.exam.word.gameObject.activeSelf);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 10f));
+        Assert.True(Printed("play sfxScanStop"));
+        Assert.True(s.patient.smileFace.activeSelf);
     }
 }
