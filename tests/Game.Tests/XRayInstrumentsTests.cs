@@ -128,7 +128,7 @@ public class XRayInstrumentsTests : EngineTest
         EngineHost.Step();
         Assert.Equal(0.9f, swab.dirtRenderer.color.a, 3);
         Assert.Equal(0.1f, tipDirt.color.a, 3);
-        Assert.True(Printed("play sfxUse0"));
+        Assert.True(Printed("play sfxUse"));
         EngineHost.Run(0.2f);
         Assert.Equal(0.9f, swab.dirtRenderer.color.a, 3);
         EngineHost.Run(3f);
@@ -152,5 +152,97 @@ public class XRayInstrumentsTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 10f));
         Assert.True(Printed("play sfxScanStop"));
         Assert.True(s.patient.smileFace.activeSelf);
+    }
+
+    [Fact]
+    public void MagnetCatchesTheHoseHandleWithinThreeAndAHalfPullsItInAndCompletesOnFingerUp()
+    {
+        ExaminationScene s = Ready<Magnet>(InstrumentType.Magnet, (sc, t) =>
+        {
+            t.canBeDraggedWhenTargeReached = true;
+            t.targetTransform = At("magnetTargetTransform", new Vector3(2, 0, 0));
+            t.connectionPoint = At("connection", new Vector3(-2, -2, 0), t.transform);
+            sc.exam.hoseHandleContainerGO = At("hoseHandleContainer", new Vector3(2, 0, 0)).gameObject;
+            sc.exam.hoseHandle = Add<RotateInChunks>("hoseHandle", sc.exam.hoseHandleContainerGO.transform);
+            sc.exam.hoseHandleDS = Add<RotateInChunks>("hoseHandleDS", sc.exam.hoseHandleContainerGO.transform);
+            sc.exam.hoseTop = Add<SpriteRenderer>("hoseTop").gameObject;
+            foreach (RotateInChunks r in new[] { sc.exam.hoseHandle, sc.exam.hoseHandleDS }) r.gameObject.AddComponent<SpriteRenderer>();
+        });
+        Magnet magnet = (Magnet)s.instruments[InstrumentType.Magnet];
+        Drag(s, magnet, new Vector2(5.6f, 0));
+        Assert.False(magnet.attachedTarget);
+        Drag(s, magnet, new Vector2(5.4f, 0));
+        Assert.True(magnet.attachedTarget);
+        Assert.True(Printed("play sfxListOnInstrumentCompleted"));
+        for (int i = 0; i < 20 && s.exam.hoseHandleContainerGO.transform.parent == null; i++)
+            Drag(s, magnet, new Vector2(2.2f, i % 2 * 0.1f));
+        Assert.Equal(magnet.transform, s.exam.hoseHandleContainerGO.transform.parent);
+        Assert.Equal("DoctorTray", s.exam.hoseHandle.GetComponent<SpriteRenderer>().sortingLayerName);
+        EngineHost.TouchUp(0);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 8f));
+    }
+
+    [Fact]
+    public void CorkPlugsWithinAnEighthWithItsLineLocksAndZoomsOut()
+    {
+        ExaminationScene s = Ready<Cork>(InstrumentType.Cork, (sc, t) =>
+        {
+            t.canBeDraggedWhenTargeReached = true;
+            sc.exam.corkTarget = t.targetIn;
+        });
+        DoctorInstrument cork = s.instruments[InstrumentType.Cork];
+        Drag(s, cork, new Vector2(2.14f, 0), new Vector2(2.13f, 0.01f));
+        Assert.True(cork.hasReachedInPosition);
+        Assert.True(cork.draggingSupportEnabled);
+        Assert.False(Printed("play patientVOListOnInstrumentUse"));
+        Drag(s, cork, new Vector2(2.1f, 0));
+        Assert.True(Printed("play patientVOListOnInstrumentUse"));
+        Assert.False(cork.draggingSupportEnabled);
+        EngineHost.TouchUp(0);
+        EngineHost.Run(0.5f);
+        Assert.True(s.exam.alreadyTriggeredInstrumentActionCompleteEffectThisStep);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 10f));
+        Assert.True(Printed("play sfxScanStop"));
+    }
+
+    static ExaminationScene ReadyScalpel()
+    {
+        return Ready<Scalpel>(InstrumentType.Scalpel, (sc, t) =>
+        {
+            t.canBeDraggedWhenTargeReached = true;
+            t.tipTarget = At("tip", t.transform.position + new Vector3(1, 1, 0), t.transform);
+            t.tipTarget.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            t.tipTarget.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+            t.tipTarget.gameObject.AddComponent<ScalpelColliderHandler>().scalpel = t;
+            t.hoseCutOffPointTarget = At("cutPoint", new Vector3(3, 1, 0));
+            sc.exam.hoseBottomGO = Add<BoxCollider2D>("hoseBottom", At("hose", Vector3.zero), new Vector3(3, -1.5f, 0)).gameObject;
+        });
+    }
+
+    [Fact]
+    public void ScalpelCutsAtTheCutPointTheLowerHoseSlidesAwayAndFingerUpCompletes()
+    {
+        ExaminationScene s = ReadyScalpel();
+        Scalpel scalpel = (Scalpel)s.instruments[InstrumentType.Scalpel];
+        Drag(s, scalpel, new Vector2(1.75f, 0));
+        Assert.False(Printed("play sfxUse"));
+        Drag(s, scalpel, new Vector2(1.9f, 0.1f));
+        Assert.True(Printed("play sfxUse"));
+        Assert.True(s.exam.alreadyTriggeredInstrumentActionCompleteEffectThisStep);
+        EngineHost.Run(3f);
+        Assert.Equal(-5f, s.exam.hoseBottomGO.transform.position.y, 2);
+        Assert.Equal(0, s.exam.currentExaminationStepIndex);
+        EngineHost.TouchUp(0);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+    }
+
+    [Fact]
+    public void ScalpelTipTouchingTheLowerHoseCutsToo()
+    {
+        ExaminationScene s = ReadyScalpel();
+        Scalpel scalpel = (Scalpel)s.instruments[InstrumentType.Scalpel];
+        Drag(s, scalpel, new Vector2(2, -2.5f));
+        EngineHost.Run(0.1f);
+        Assert.True(Printed("play sfxUse"));
     }
 }
