@@ -35,6 +35,11 @@ public class XRayInstrumentsTests : EngineTest
     {
         EngineHost.TouchDown(0, s.Screen(d));
         EngineHost.Step();
+        Move(s, points);
+    }
+
+    static void Move(ExaminationScene s, params Vector2[] points)
+    {
         foreach (Vector2 p in points)
         {
             EngineHost.TouchMove(0, s.cam.WorldToScreenPoint(p));
@@ -244,5 +249,43 @@ public class XRayInstrumentsTests : EngineTest
         Drag(s, scalpel, new Vector2(2, -2.5f));
         EngineHost.Run(0.1f);
         Assert.True(Printed("play sfxUse"));
+    }
+
+    [Fact]
+    public void WrenchTurnsTheHoseHandlesSetsTheCrankVolumeSwitchesTheWaterAndCompletesAfterFourSeconds()
+    {
+        ExaminationScene s = Ready<Wrench>(InstrumentType.Wrench, (sc, t) =>
+        {
+            t.canBeDraggedWhenTargeReached = true;
+            t.wrench = Add<Wobbly>("wrenchSprite", t.transform);
+            t.crankLoop = Clip("crankLoop");
+            t.hoseHandle = At("hoseHandle", Vector3.zero);
+            t.hoseHandleShadow = At("hoseHandleShadow", Vector3.zero);
+            sc.exam.waterFlowSlowGO = new GameObject("waterSlow");
+            sc.exam.waterFlowFastGO = Add<NoseHoseWaterflowSFXTrigger>("waterFast").gameObject;
+            sc.exam.waterFlowFastGO.GetComponent<NoseHoseWaterflowSFXTrigger>().sfxWaterflow = Clip("sfxWaterflow");
+        });
+        Wrench wrench = (Wrench)s.instruments[InstrumentType.Wrench];
+        Drag(s, wrench, new Vector2(2, 0));
+        Assert.True(wrench.hasReachedInPosition);
+        float reached = Time.time;
+        // The finger circles the wrench at 6 degrees a frame.
+        Func<int, Vector2> around = i => new Vector2(2 + 1.5f * Mathf.Cos(i * 6 * Mathf.Deg2Rad), 1.5f * Mathf.Sin(i * 6 * Mathf.Deg2Rad));
+        for (int i = 1; i <= 20; i++) Move(s, around(i));
+        Assert.Equal(120f, wrench.transform.eulerAngles.z, 1);
+        Assert.Equal(120f, wrench.hoseHandle.eulerAngles.z, 1);
+        Assert.True(Printed("sourceSFXLooped play crankLoop"));
+        Assert.Equal(0.6f, DoctorAudioManager.instance.sourceSFXLooped.volume, 2);
+        Assert.True(s.exam.waterFlowFastGO.activeSelf);
+        s.exam.waterFlowFastGO.SendMessage("TriggerWaterSFX");
+        Assert.True(Printed("play sfxWaterflow"));
+        for (int i = 21; i <= 70; i++) Move(s, around(i));
+        Assert.False(s.exam.waterFlowFastGO.activeSelf);
+        Assert.Equal(0, s.exam.currentExaminationStepIndex);
+        for (int i = 71; i <= 250 && s.exam.currentExaminationStepIndex == 0; i++) Move(s, around(i));
+        Assert.True(wrench.triggeredCompleteStep);
+        Assert.InRange(Time.time - reached, 4f, 4.2f);
+        EngineHost.TouchUp(0);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
     }
 }
