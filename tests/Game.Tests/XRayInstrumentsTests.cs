@@ -13,7 +13,7 @@ public class XRayInstrumentsTests : EngineTest
         Kinds[type] = typeof(T);
         ExaminationStep step = Step(ExaminationStepType.GameplayInteraction, type, "pinch");
         FillClips(step);
-        step.sfxListOnInstrumentUse = new[] { Clip("sfxUse0"), Clip("sfxUse1") };
+        step.sfxListOnInstrumentUse = Enumerable.Range(0, 5).Select(i => Clip("sfxUse" + i)).ToArray();
         ExaminationScene s = Build(PatientType.Normal, false, step, Extro());
         setup(s, (T)s.instruments[type]);
         EngineHost.Run(2f);
@@ -287,5 +287,128 @@ public class XRayInstrumentsTests : EngineTest
         Assert.InRange(Time.time - reached, 4f, 4.2f);
         EngineHost.TouchUp(0);
         Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+    }
+
+    [Fact]
+    public void SyringePopsTheBalloonWithinItsReachTheRibFallsAndTouchingTheTrayCompletes()
+    {
+        ExaminationScene s = Ready<Syringe>(InstrumentType.Syringe, (sc, t) =>
+        {
+            t.canBeDraggedWhenTargeReached = true;
+            Refs(sc.exam, null, "balloon", "balloonString", "balloon_DS", "balloonPop", "floatingRib", "floatingRibRibCageBottomTarget");
+            sc.exam.balloon.transform.position = new Vector3(2, 0, 0);
+            t.targetTransform = sc.exam.balloon.transform;
+            t.connectionPoint = At("connection", t.transform.position, t.transform);
+            Refs(sc.exam.floatingRib, sc.exam.floatingRib.transform, "neutralFace", "sadFace", "smileFace", "worriedFace");
+            sc.exam.floatingRib.gameObject.AddComponent<Wobbly>();
+            sc.exam.floatingRib.transform.parent = sc.exam.balloon.transform;
+            sc.exam.floatingRibRibCageBottomTarget.position = new Vector3(1, -2, 0);
+        });
+        Syringe syringe = (Syringe)s.instruments[InstrumentType.Syringe];
+        Drag(s, syringe, new Vector2(4, 0));
+        Assert.True(s.exam.balloon.activeSelf);
+        Move(s, new Vector2(3.9f, 0));
+        Assert.False(s.exam.balloon.activeSelf);
+        Assert.Null(s.exam.floatingRib.transform.parent);
+        EngineHost.Run(2f);
+        Assert.True(s.exam.floatingRib.worriedFace.activeSelf);
+        Assert.Equal(new Vector3(1, -2, 0), s.exam.floatingRib.transform.position);
+        Assert.Equal(0, s.exam.currentExaminationStepIndex);
+        Move(s, s.tray.transform.position, s.tray.transform.position + Vector3.right * 0.1f);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+    }
+
+    [Fact]
+    public void BigBandagePlaysTheWrapThenZoomsOut()
+    {
+        ExaminationScene s = Ready<BigBandage>(InstrumentType.BigBandage, (sc, t) =>
+        {
+            t.canBeDraggedWhenTargeReached = true;
+            Refs(sc.exam, null, "bigBandageAnimation", "bandageWrap1", "bandageWrap2", "bandageWrap3", "bandageWrap4");
+            Serialized(sc.exam.bigBandageAnimation.gameObject.AddComponent<DoctorInstrument>());
+            sc.exam.bigBandageAnimation.gameObject.SetActive(false);
+        });
+        DoctorInstrument bandage = s.instruments[InstrumentType.BigBandage];
+        Drag(s, bandage, new Vector2(2, 0), new Vector2(2.1f, 0));
+        EngineHost.Run(2f);
+        Assert.False(bandage.gameObject.activeSelf);
+        Assert.True(s.exam.bigBandageAnimation.gameObject.activeSelf);
+        EngineHost.TouchUp(0);
+        EngineHost.Run(1.5f);
+        Assert.True(Printed("play sfxUse"));
+        Assert.True(s.exam.alreadyTriggeredInstrumentActionCompleteEffectThisStep);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 20f));
+        Assert.False(s.exam.bandageWrap1.activeSelf);
+    }
+
+    [Fact]
+    public void ClampClampsTheCrackedBoneAndStopsTheArmAnimation()
+    {
+        ExaminationScene s = Ready<Clamp>(InstrumentType.Clamp, (sc, t) =>
+        {
+            Refs(sc.exam, null, "tromBONE_Bell_Music", "tromBONE_Slide", "healed_Bone_Arm", "tromBONE_Slide_CRACKED");
+            sc.exam.musicNoteAnimators.AddRange(Enumerable.Range(1, 4).Select(i => Add<Animator>("note" + i)));
+        });
+        s.exam.StartCoroutine("AnimateTromboneArm");
+        EngineHost.Run(0.5f);
+        Assert.True(s.exam.tromBONE_Bell_Music.activeSelf);
+        DoctorInstrument clamp = s.instruments[InstrumentType.Clamp];
+        Drag(s, clamp, new Vector2(2, 0));
+        EngineHost.TouchUp(0);
+        EngineHost.Run(0.3f);
+        Assert.True(Printed("play sfxUse4"));
+        Assert.Null(clamp.transform.parent);
+        Assert.False(s.exam.tromBONE_Bell_Music.activeSelf);
+        EngineHost.Run(2f);
+        Assert.True(s.exam.musicNoteAnimators.All(a => !a.gameObject.activeSelf));
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+    }
+
+    [Fact]
+    public void HammerTouchingTheBoneSwingsAndCracksItWithSmokeAndFingerUpAfterASecondCompletes()
+    {
+        ExaminationScene s = Ready<Hammer>(InstrumentType.Hammer, (sc, t) =>
+        {
+            t.canBeDraggedWhenTargeReached = true;
+            t.hammerWobbly = Add<Wobbly>("hammerHead", t.transform, t.transform.position);
+            t.hammerWobbly.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            t.hammerWobbly.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+            t.hammerWobbly.gameObject.AddComponent<HammerColliderHandler>().hammer = t;
+            Refs(sc.exam, null, "tromBONE_Slide", "tromBONE_Slide_CRACKED", "tromBONE_OL_01", "smokePuffParticleSystem");
+            sc.exam.tromBONE_OL_01.AddComponent<BoxCollider2D>();
+            sc.exam.tromBONE_OL_01.name = "TromBONE_OL_01";
+            sc.exam.tromBONE_OL_01.transform.position = new Vector3(4, 0, 0);
+            sc.exam.tromBONE_Slide_CRACKED.SetActive(false);
+            sc.exam.smokePuffParticleSystem.gameObject.SetActive(false);
+            Add<Smoke>("smoke", sc.exam.smokePuffParticleSystem.transform);
+        });
+        Hammer hammer = (Hammer)s.instruments[InstrumentType.Hammer];
+        Drag(s, hammer, new Vector2(2, 0), new Vector2(2.1f, 0));
+        Move(s, new Vector2(4, 0));
+        EngineHost.Run(0.9f);
+        Assert.False(s.exam.tromBONE_Slide_CRACKED.activeSelf);
+        EngineHost.Run(0.2f);
+        Assert.True(s.exam.tromBONE_Slide_CRACKED.activeSelf);
+        Assert.False(s.exam.tromBONE_Slide.activeSelf);
+        Assert.True(s.exam.smokePuffParticleSystem.gameObject.activeSelf);
+        Assert.True(Printed("play sfxUse"));
+        Assert.Equal(0, s.exam.currentExaminationStepIndex);
+        EngineHost.TouchUp(0);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+    }
+
+    [Fact]
+    public void PinsPinTheBoneThenZoomOut()
+    {
+        ExaminationScene s = Ready<Pins>(InstrumentType.Pins, (sc, t) => Refs(sc.exam, t.transform, "smallPin", "largePin"));
+        DoctorInstrument pins = s.instruments[InstrumentType.Pins];
+        Drag(s, pins, new Vector2(2, 0));
+        EngineHost.TouchUp(0);
+        EngineHost.Run(4.5f);
+        Assert.Null(s.exam.smallPin.transform.parent);
+        Assert.Equal(new Vector3(5.972f, -0.22f, 0), s.exam.smallPin.transform.position);
+        Assert.Equal(new Vector3(5.32f, 0.32f, 0), s.exam.largePin.transform.position);
+        Assert.True(Printed("play sfxUse0") && Printed("play sfxUse1"));
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 10f));
     }
 }
