@@ -411,4 +411,38 @@ public class XRayInstrumentsTests : EngineTest
         Assert.True(Printed("play sfxUse0") && Printed("play sfxUse1"));
         Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 10f));
     }
+
+    [Fact]
+    public void ForcepsGrabTheFloatingRibAndSnapItIntoTheRibCageWithANeutralFace()
+    {
+        ExaminationScene s = Ready<Forceps>(InstrumentType.Forceps, (sc, t) =>
+        {
+            sc.exam.displayName = "xrayBoyBrokenRibs";
+            t.canBeDraggedWhenTargeReached = true;
+            sc.exam.examinationSteps[0].instrumentTargets.AddRange(new[] { "pose0", "pose1" }.Select(n => Add<InstrumentTargetController>(n)));
+            Transform tip = At("tipColliderRibCageFloatingRibConnectionArea", t.transform.position, t.transform);
+            tip.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            tip.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+            tip.gameObject.AddComponent<ForcepsColliderHandler>().forceps = t;
+            sc.exam.floatingRib = Add<FaceControl>("OP_Floating_Rib", null, new Vector3(4, 0, 0));
+            Refs(sc.exam.floatingRib, sc.exam.floatingRib.transform, "neutralFace", "sadFace", "smileFace", "worriedFace");
+            sc.exam.floatingRib.gameObject.AddComponent<BoxCollider2D>();
+            Add<FloatingRibTriggerHandler>("ribCageArea", null, new Vector3(8, 0, 0)).gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        });
+        Forceps forceps = (Forceps)s.instruments[InstrumentType.Forceps];
+        Drag(s, forceps, new Vector2(2, 0), new Vector2(2.1f, 0), new Vector2(4, 0));
+        EngineHost.Step();
+        Assert.Equal(forceps.transform, s.exam.floatingRib.transform.parent);
+        Assert.True(Printed("play sfxUse1"));
+        EngineHost.Run(0.55f);
+        Assert.True(forceps.alreadyAttachedTarget);
+        Move(s, new Vector2(8, 0));
+        EngineHost.Run(0.5f);
+        Assert.Null(s.exam.floatingRib.transform.parent);
+        Assert.True(s.exam.floatingRib.neutralFace.activeSelf);
+        Assert.Equal(new Vector3(-0.73f, -2.46f, 0), s.exam.floatingRib.transform.position);
+        Assert.True(Printed("play sfxUse2"));
+        EngineHost.TouchUp(0);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+    }
 }
