@@ -445,4 +445,58 @@ public class XRayInstrumentsTests : EngineTest
         EngineHost.TouchUp(0);
         Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
     }
+
+    [Fact]
+    public void OlderFlashlightWithinItsReachLightsUpShowsTheMonsterAndEndsTheStepFiveSecondsLater()
+    {
+        ExaminationScene s = Ready<Flashlight>(InstrumentType.Flashlight, (sc, t) =>
+        {
+            t.canBeDraggedWhenTargeReached = true;
+            t.targetTransform = At("mouth", new Vector3(2, 0, 0));
+            t.LightGO = new GameObject("light");
+            t.LightGO.SetActive(false);
+            Refs(sc.exam, null, "patientEye");
+            GirlExaminationObjects girl = sc.exam.girlExaminationObjects = new GirlExaminationObjects();
+            foreach (string n in new[] { "flashlightOff", "flashlightOn", "soreThroatMouthOpen", "soreThroatMouthOpenWithMonster", "soreThroatLeftEye",
+                "soreThroatRightEye", "soreThroatLeftEyelid", "soreThroatRightEyelid", "soreThroatLeftEyebrow", "soreThroatRightEyebrow" })
+            {
+                System.Reflection.FieldInfo f = typeof(GirlExaminationObjects).GetField(n);
+                GameObject go = new GameObject(n);
+                f.SetValue(girl, f.FieldType == typeof(GameObject) ? go : f.FieldType == typeof(Transform) ? go.transform : (object)go.AddComponent(f.FieldType));
+                if (f.GetValue(girl) is EyeMovement eye) { eye.pupil = At("pupil", Vector3.zero, go.transform); eye.blinking = new EyeMovement.Blinking(); }
+            }
+            sc.exam.girlExaminationObjects.soreThroatMouthOpenWithMonster.SetActive(false);
+        });
+        Flashlight flashlight = (Flashlight)s.instruments[InstrumentType.Flashlight];
+        Drag(s, flashlight, new Vector2(4.53f, 0));
+        Assert.False(flashlight.LightGO.activeSelf);
+        Move(s, new Vector2(4.5f, 0));
+        Assert.True(flashlight.LightGO.activeSelf);
+        Assert.True(s.exam.girlExaminationObjects.soreThroatMouthOpenWithMonster.activeSelf);
+        EngineHost.TouchUp(0);
+        EngineHost.Run(5f);
+        Assert.False(flashlight.alreadyTriggeredNextStepAfterDoneWithThis);
+        EngineHost.Run(0.2f);
+        Assert.True(flashlight.alreadyTriggeredNextStepAfterDoneWithThis);
+    }
+
+    [Fact]
+    public void OlderSprayWithinItsReachSpraysAndEndsTheStepAfterFiveAndAHalfSeconds()
+    {
+        ExaminationScene s = Ready<Spray>(InstrumentType.Spray, (sc, t) =>
+        {
+            t.canBeDraggedWhenTargeReached = true;
+            t.targetTransform = At("throat", new Vector3(2, 0, 0));
+        });
+        Spray spray = (Spray)s.instruments[InstrumentType.Spray];
+        Drag(s, spray, new Vector2(4.53f, 0));
+        Assert.False(spray.attachedTarget);
+        Move(s, new Vector2(4.5f, 0));
+        Assert.True(spray.attachedTarget);
+        Assert.False(spray.draggingSupportEnabled);
+        EngineHost.TouchUp(0);
+        EngineHost.Run(5.7f);
+        Assert.False(spray.alreadyTriggeredNextStepAfterDoneWithThis);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+    }
 }
