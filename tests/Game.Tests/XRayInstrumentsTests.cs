@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 using static ExaminationScene;
 
 public class XRayInstrumentsTests : EngineTest
@@ -498,5 +499,65 @@ public class XRayInstrumentsTests : EngineTest
         EngineHost.Run(5.7f);
         Assert.False(spray.alreadyTriggeredNextStepAfterDoneWithThis);
         Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+    }
+
+    [Fact]
+    public void AFixedInstrumentDroppedShortOfItsTargetStaysThereAndReleaseResumesTheAction()
+    {
+        ExaminationScene s = Ready<Bandage>(InstrumentType.BoneBandage, (sc, t) => { });
+        DoctorInstrument bandage = s.instruments[InstrumentType.BoneBandage];
+        Drag(s, bandage, new Vector2(2.2f, 0));
+        Assert.False(bandage.hasReachedInPosition);
+        Assert.True(bandage.checkAgainOnTouchEnd);
+        EngineHost.Run(1f);
+        Assert.InRange(Vector2.Distance(new Vector2(2.2f, 0), bandage.transform.position), 0f, 0.01f);
+        EngineHost.TouchUp(0);
+        EngineHost.Step();
+        Assert.False(bandage.hasReachedInPosition);
+        EngineHost.Run(2f);
+        Assert.True(bandage.hasReachedInPosition);
+        Assert.Equal(s.exam.bandageTarget.position, bandage.transform.position);
+    }
+
+    [Fact]
+    public void TouchingTheInstrumentPausesAutomaticPlayAndATapElsewhereResumesIt()
+    {
+        ExaminationScene s = Ready<Bandage>(InstrumentType.BoneBandage, (sc, t) => { });
+        DoctorInstrument bandage = s.instruments[InstrumentType.BoneBandage];
+        EngineHost.Run(3.5f + 0.5f);
+        Vector3 start = bandage.transform.position;
+        Assert.NotEqual(bandage.positionOnTray, (Vector2)start);
+        EngineHost.TouchDown(0, s.Screen(bandage));
+        EngineHost.Step();
+        Vector3 paused = bandage.transform.position;
+        EngineHost.Run(2f);
+        Assert.Equal(paused, bandage.transform.position);
+        Assert.False(bandage.hasReachedInPosition);
+        EngineHost.TouchUp(0);
+        EngineHost.Step();
+        EngineHost.Tap(s.cam.WorldToScreenPoint(new Vector3(-6, 0, 0)));
+        EngineHost.Run(2f);
+        Assert.True(bandage.hasReachedInPosition);
+        Assert.True(s.exam.alreadyTriggeredInstrumentActionCompleteEffectThisStep);
+    }
+
+    [Fact]
+    public void CompletionEffectPlaysOnceAStepAndTheStepAdvancesOnceThoughBothReleaseAndUpdateEndIt()
+    {
+        ExaminationScene s = Ready<Scissors>(InstrumentType.Scissors, (sc, t) =>
+        {
+            t.canBeDraggedWhenTargeReached = true;
+            t.scissorLeft = Add<Wobbly>("left", t.transform);
+            t.scissorRight = Add<Wobbly>("right", t.transform);
+            sc.exam.grass = Add<Grass>("grass", At("grassParent", Vector3.zero));
+            sc.exam.grass.herbs.Add(At("blade", new Vector3(2.5f, 0, 0)).gameObject);
+        });
+        Drag(s, s.instruments[InstrumentType.Scissors], new Vector2(2, 0), new Vector2(2.4f, 0));
+        EngineHost.Run(1f);
+        Assert.Single(Object.FindObjectsOfType<Transform>().Where(t => t.name == "completeSparkle(Clone)"));
+        EngineHost.TouchUp(0);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+        EngineHost.Run(1f);
+        Assert.Equal(1, PlayerPrefs.GetInt("examination_exam_stepIndex_0_word_pinch_playCount"));
     }
 }
