@@ -11,16 +11,22 @@ public class XRayInstrumentsTests : EngineTest
     /// After Effects step; `setup` wires what the scene holds for the instrument before the first frame.
     static ExaminationScene Ready<T>(InstrumentType type, Action<ExaminationScene, T> setup) where T : DoctorInstrument
     {
-        Kinds[type] = typeof(T);
-        ExaminationStep step = Step(ExaminationStepType.GameplayInteraction, type, "pinch");
-        FillClips(step);
-        step.sfxListOnInstrumentUse = Enumerable.Range(0, 5).Select(i => Clip("sfxUse" + i)).ToArray();
-        ExaminationScene s = Build(PatientType.Normal, false, step, Extro());
+        ExaminationScene s = Build(PatientType.Normal, false, Gameplay<T>(type), Extro());
         setup(s, (T)s.instruments[type]);
         EngineHost.Run(2f);
         s.Finger(3);
         EngineHost.Run(0.6f);
         return s;
+    }
+
+    /// A gameplay step for the instrument, answered with the i button; the tray gets the instrument's class.
+    static ExaminationStep Gameplay<T>(InstrumentType type) where T : DoctorInstrument
+    {
+        Kinds[type] = typeof(T);
+        ExaminationStep step = Step(ExaminationStepType.GameplayInteraction, type, "pinch");
+        FillClips(step);
+        step.sfxListOnInstrumentUse = Enumerable.Range(0, 5).Select(i => Clip("sfxUse" + i)).ToArray();
+        return step;
     }
 
     /// The closing After Effects step, whose animation the scene holds.
@@ -56,19 +62,37 @@ public class XRayInstrumentsTests : EngineTest
         return t;
     }
 
+    static void WireTweezer(ExaminationScene sc, Tweezer t)
+    {
+        t.canBeDraggedWhenTargeReached = true;
+        t.worm = sc.exam.worm;
+        t.worm.transform.position = t.targetIn.position;
+        t.worm.AddComponent<Wobbly>();
+        Refs(t.worm.AddComponent<FaceControl>(), t.worm.transform, "neutralFace", "sadFace", "smileFace", "worriedFace");
+        t.targetWormHeadphone = t.worm.transform;
+        t.tip = At("tip", t.transform.position, t.transform);
+        t.wormBottom = new GameObject("wormBottom");
+    }
+
+    static void WireSwab(ExaminationScene sc, Swab t)
+    {
+        t.canBeDraggedWhenTargeReached = true;
+        Serialized(t.gameObject.AddComponent<WanderAround>());
+        t.dirt = sc.exam.cottonSwabDirtToClean = Add<BoxCollider2D>("_0007_dirt_to_clean", null, new Vector3(2, 1, 0)).gameObject;
+        t.dirtRenderer = t.dirt.AddComponent<SpriteRenderer>();
+        t.swabTip = At("tip", new Vector3(-2, -2, 0), t.transform);
+        t.swabTip.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        t.swabTip.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+        SwabTipTriggerHandler handler = t.swabTip.gameObject.AddComponent<SwabTipTriggerHandler>();
+        handler.swab = t;
+        handler.myTargetTipDirt = t.swabTip1Dirt = Add<SpriteRenderer>("tipDirt", t.swabTip);
+        t.swabTip1Dirt.color = new Color(1, 1, 1, 0);
+    }
+
     [Fact]
     public void TweezerAttachesTheWormStretchesItAndPopsItAtTwoAndAQuarter()
     {
-        ExaminationScene s = Ready<Tweezer>(InstrumentType.Tweezer, (sc, t) =>
-        {
-            t.canBeDraggedWhenTargeReached = true;
-            t.worm = sc.exam.worm;
-            t.worm.transform.position = t.targetIn.position;
-            t.worm.AddComponent<Wobbly>();
-            t.targetWormHeadphone = t.worm.transform;
-            t.tip = At("tip", t.transform.position, t.transform);
-            t.wormBottom = new GameObject("wormBottom");
-        });
+        ExaminationScene s = Ready<Tweezer>(InstrumentType.Tweezer, WireTweezer);
         Tweezer tweezer = (Tweezer)s.instruments[InstrumentType.Tweezer];
         Drag(s, tweezer, new Vector2(2, 0), new Vector2(2.05f, 0));
         Assert.True(tweezer.hasReachedInPosition);
@@ -113,27 +137,14 @@ public class XRayInstrumentsTests : EngineTest
     [Fact]
     public void SwabTipOnTheDirtWipesATenthEveryQuarterSecondAndCleanCompletes()
     {
-        SpriteRenderer tipDirt = null;
-        ExaminationScene s = Ready<Swab>(InstrumentType.CottonSwab, (sc, t) =>
-        {
-            t.canBeDraggedWhenTargeReached = true;
-            t.dirt = sc.exam.cottonSwabDirtToClean = Add<BoxCollider2D>("_0007_dirt_to_clean", null, new Vector3(2, 1, 0)).gameObject;
-            t.dirtRenderer = t.dirt.AddComponent<SpriteRenderer>();
-            t.swabTip = At("tip", new Vector3(-2, -2, 0), t.transform);
-            t.swabTip.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-            t.swabTip.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
-            SwabTipTriggerHandler handler = t.swabTip.gameObject.AddComponent<SwabTipTriggerHandler>();
-            handler.swab = t;
-            handler.myTargetTipDirt = tipDirt = Add<SpriteRenderer>("tipDirt", t.swabTip);
-            tipDirt.color = new Color(1, 1, 1, 0);
-        });
+        ExaminationScene s = Ready<Swab>(InstrumentType.CottonSwab, WireSwab);
         Swab swab = (Swab)s.instruments[InstrumentType.CottonSwab];
         Drag(s, swab, new Vector2(2, 0));
         Assert.True(swab.hasReachedInPosition);
         EngineHost.Step();
         EngineHost.Step();
         Assert.Equal(0.9f, swab.dirtRenderer.color.a, 3);
-        Assert.Equal(0.1f, tipDirt.color.a, 3);
+        Assert.Equal(0.1f, swab.swabTip1Dirt.color.a, 3);
         Assert.True(Printed("play sfxUse"));
         EngineHost.Run(0.2f);
         Assert.Equal(0.9f, swab.dirtRenderer.color.a, 3);
@@ -559,5 +570,32 @@ public class XRayInstrumentsTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
         EngineHost.Run(1f);
         Assert.Equal(1, PlayerPrefs.GetInt("examination_exam_stepIndex_0_word_pinch_playCount"));
+    }
+
+    [Fact]
+    public void AWholeXrayExaminationPlaysItselfFromZoomInToTheWaitingRoomOnceEachWordIsSpelled()
+    {
+        ExaminationScene s = Build(PatientType.Normal, false, Step(ExaminationStepType.ZoomInAtExaminationStart), Gameplay<Tweezer>(InstrumentType.Tweezer),
+            Gameplay<Swab>(InstrumentType.CottonSwab), Gameplay<Bandage>(InstrumentType.BoneBandage), Extro());
+        WireTweezer(s, (Tweezer)s.instruments[InstrumentType.Tweezer]);
+        WireSwab(s, (Swab)s.instruments[InstrumentType.CottonSwab]);
+        Refs(s.exam, null, "tweezerTarget", "tweezerTargetHalfOut", "tweezerTargetOut", "wormHeadPivot", "swabTarget");
+        s.exam.tweezerTarget.position = new Vector3(2, 0, 0);
+        s.exam.tweezerTargetHalfOut.position = new Vector3(3, 0, 0);
+        s.exam.tweezerTargetOut.position = new Vector3(9, 0, 0);
+        s.exam.swabTarget.position = new Vector3(2, 1, 0);
+        for (int step = 1; step <= 3; step++)
+        {
+            Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == step, 30f));
+            EngineHost.Run(2f);
+            s.Finger(3);
+        }
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 4, 30f));
+        Assert.Equal(new Vector3(9, 0, 0), s.instruments[InstrumentType.Tweezer].transform.position);
+        Assert.Equal(0f, s.exam.cottonSwabDirtToClean.GetComponent<SpriteRenderer>().color.a);
+        Assert.Equal(s.exam.bandageTarget.position, s.instruments[InstrumentType.BoneBandage].transform.position);
+        Assert.True(s.patient.smileFace.activeSelf);
+        Assert.True(EngineHost.RunUntil(() => Printed("[scene] load waitingRoom"), 30f));
+        Assert.Equal(1, GameSettings.examinationIndex);
     }
 }
