@@ -598,4 +598,40 @@ public class XRayInstrumentsTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => Printed("[scene] load waitingRoom"), 30f));
         Assert.Equal(1, GameSettings.examinationIndex);
     }
+
+    [Fact]
+    public void ForcepsOnTheTromboneGrabTheCrackedSlideWhichFallsWhenDropped()
+    {
+        ExaminationScene s = Ready<Forceps>(InstrumentType.Forceps, (sc, t) =>
+        {
+            sc.exam.displayName = "xrayBoyTrombone";
+            t.canBeDraggedWhenTargeReached = true;
+            t.sfxPluckBone = Clip("sfxPluckBone");
+            sc.exam.examinationSteps[0].instrumentTargets.AddRange(new[] { "pose0", "pose1" }.Select(n => Add<InstrumentTargetController>(n)));
+            Transform tip = At("tip", t.transform.position, t.transform);
+            tip.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            tip.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+            tip.gameObject.AddComponent<ForcepsColliderHandler>().forceps = t;
+            sc.exam.tromBONE_Slide_CRACKED = Add<BoxCollider2D>("TromBONE_Slide_CRACKED", null, new Vector3(4, 0, 0)).gameObject;
+            sc.exam.tromBONE_Slide_CRACKED.AddComponent<Rigidbody2D>().isKinematic = true;
+            sc.exam.tromBONE_OL_01 = new GameObject("TromBONE_OL_01");
+        });
+        Forceps forceps = (Forceps)s.instruments[InstrumentType.Forceps];
+        GameObject slide = s.exam.tromBONE_Slide_CRACKED;
+        Drag(s, forceps, new Vector2(2, 0), new Vector2(2.1f, 0), new Vector2(4, 0));
+        EngineHost.Step();
+        Assert.Equal(forceps.transform, slide.transform.parent);
+        Assert.Equal(slide.transform, s.exam.tromBONE_OL_01.transform.parent);
+        Assert.True(Printed("play sfxPluckBone"));
+        EngineHost.Run(2f);
+        Assert.Equal(forceps.transform, slide.transform.parent);
+        EngineHost.TouchUp(0);
+        EngineHost.Run(0.7f);
+        Assert.Null(slide.transform.parent);
+        Assert.False(slide.GetComponent<Rigidbody2D>().isKinematic);
+        Assert.False(slide.GetComponent<Collider2D>().enabled);
+        EngineHost.Run(0.5f);
+        Assert.True(slide.transform.position.y < -0.5f);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+    }
 }
