@@ -2476,8 +2476,6 @@ public class ExaminationController : MonoBehaviour {
     StartCoroutine(SwitchToManualNeedleUsageCoroutine());
   }
   IEnumerator SwitchToManualNeedleUsageCoroutine() {
-    StopAllCoroutines();
-
     girlExaminationObjects.needleSequence.PlayFromIndex(1);
     yield return new WaitForSeconds(girlExaminationObjects.needleSequence.lengthOfEntireAnimation + 0.1f);
     

@@ -458,6 +458,21 @@ public class XRayInstrumentsTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
     }
 
+    /// The girl's examination objects the older instruments use, each a new object of its name, and the patient's eye.
+    static GirlExaminationObjects Girl(ExaminationScene sc, params string[] names)
+    {
+        Refs(sc.exam, null, "patientEye");
+        GirlExaminationObjects girl = sc.exam.girlExaminationObjects = new GirlExaminationObjects();
+        foreach (string n in names)
+        {
+            System.Reflection.FieldInfo f = typeof(GirlExaminationObjects).GetField(n);
+            GameObject go = new GameObject(n);
+            f.SetValue(girl, f.FieldType == typeof(GameObject) ? go : f.FieldType == typeof(Transform) ? go.transform : (object)go.AddComponent(f.FieldType));
+            if (f.GetValue(girl) is EyeMovement eye) { eye.pupil = At("pupil", Vector3.zero, go.transform); eye.blinking = new EyeMovement.Blinking(); }
+        }
+        return girl;
+    }
+
     [Fact]
     public void OlderFlashlightWithinItsReachLightsUpShowsTheMonsterAndEndsTheStepFiveSecondsLater()
     {
@@ -467,16 +482,8 @@ public class XRayInstrumentsTests : EngineTest
             t.targetTransform = At("mouth", new Vector3(2, 0, 0));
             t.LightGO = new GameObject("light");
             t.LightGO.SetActive(false);
-            Refs(sc.exam, null, "patientEye");
-            GirlExaminationObjects girl = sc.exam.girlExaminationObjects = new GirlExaminationObjects();
-            foreach (string n in new[] { "flashlightOff", "flashlightOn", "soreThroatMouthOpen", "soreThroatMouthOpenWithMonster", "soreThroatLeftEye",
-                "soreThroatRightEye", "soreThroatLeftEyelid", "soreThroatRightEyelid", "soreThroatLeftEyebrow", "soreThroatRightEyebrow" })
-            {
-                System.Reflection.FieldInfo f = typeof(GirlExaminationObjects).GetField(n);
-                GameObject go = new GameObject(n);
-                f.SetValue(girl, f.FieldType == typeof(GameObject) ? go : f.FieldType == typeof(Transform) ? go.transform : (object)go.AddComponent(f.FieldType));
-                if (f.GetValue(girl) is EyeMovement eye) { eye.pupil = At("pupil", Vector3.zero, go.transform); eye.blinking = new EyeMovement.Blinking(); }
-            }
+            Girl(sc, "flashlightOff", "flashlightOn", "soreThroatMouthOpen", "soreThroatMouthOpenWithMonster", "soreThroatLeftEye",
+                "soreThroatRightEye", "soreThroatLeftEyelid", "soreThroatRightEyelid", "soreThroatLeftEyebrow", "soreThroatRightEyebrow");
             sc.exam.girlExaminationObjects.soreThroatMouthOpenWithMonster.SetActive(false);
         });
         Flashlight flashlight = (Flashlight)s.instruments[InstrumentType.Flashlight];
@@ -633,5 +640,37 @@ public class XRayInstrumentsTests : EngineTest
         EngineHost.Run(0.5f);
         Assert.True(slide.transform.position.y < -0.5f);
         Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+    }
+
+    [Fact]
+    public void OlderNeedleWithinItsReachPlaysTheInjectionFromItsSecondStepThenEndsTheStep()
+    {
+        GameObject injection = new GameObject("injection");
+        ExaminationScene s = Ready<Needle>(InstrumentType.Needle, (sc, t) =>
+        {
+            t.canBeDraggedWhenTargeReached = true;
+            t.targetTransform = At("arm", new Vector3(2, 0, 0));
+            GirlExaminationObjects girl = Girl(sc, "donutLeftEye", "donutRightEye");
+            GameObject sequence = new GameObject("needleSequence");
+            sequence.SetActive(false);
+            girl.needleSequence = sequence.AddComponent<TweenSequence>();
+            girl.needleSequence.steps = new System.Collections.Generic.List<TweenSequence.StepInfo> { Serialized(new TweenSequence.StepInfo()), Serialized(new TweenSequence.StepInfo()) };
+            girl.needleSequence.steps[1].objectsToEnable.Add(injection);
+            sequence.SetActive(true);
+            injection.SetActive(false);
+        });
+        Needle needle = (Needle)s.instruments[InstrumentType.Needle];
+        Drag(s, needle, new Vector2(4.2f, 0));
+        Assert.False(needle.attachedTarget);
+        Move(s, new Vector2(4.15f, 0));
+        Assert.True(needle.attachedTarget);
+        EngineHost.TouchUp(0);
+        EngineHost.Run(0.9f);
+        Assert.False(injection.activeSelf);
+        EngineHost.Run(0.2f);
+        Assert.True(injection.activeSelf);
+        Assert.False(needle.alreadyTriggeredNextStepAfterDoneWithThis);
+        EngineHost.Run(1.1f);
+        Assert.True(needle.alreadyTriggeredNextStepAfterDoneWithThis);
     }
 }
