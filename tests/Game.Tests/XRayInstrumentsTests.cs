@@ -89,6 +89,41 @@ public class XRayInstrumentsTests : EngineTest
         t.swabTip1Dirt.color = new Color(1, 1, 1, 0);
     }
 
+    static void WireMagnet(ExaminationScene sc, Magnet t)
+    {
+        t.canBeDraggedWhenTargeReached = true;
+        t.targetTransform = At("magnetTargetTransform", new Vector3(2, 0, 0));
+        t.connectionPoint = At("connection", new Vector3(-2, -2, 0), t.transform);
+        sc.exam.hoseHandleContainerGO = At("hoseHandleContainer", new Vector3(2, 0, 0)).gameObject;
+        sc.exam.hoseHandle = Add<RotateInChunks>("hoseHandle", sc.exam.hoseHandleContainerGO.transform);
+        sc.exam.hoseHandleDS = Add<RotateInChunks>("hoseHandleDS", sc.exam.hoseHandleContainerGO.transform);
+        sc.exam.hoseTop = Add<SpriteRenderer>("hoseTop").gameObject;
+        foreach (RotateInChunks r in new[] { sc.exam.hoseHandle, sc.exam.hoseHandleDS }) r.gameObject.AddComponent<SpriteRenderer>();
+    }
+
+    static void WireScalpel(ExaminationScene sc, Scalpel t)
+    {
+        t.canBeDraggedWhenTargeReached = true;
+        t.tipTarget = At("tip", t.transform.position + new Vector3(1, 1, 0), t.transform);
+        t.tipTarget.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        t.tipTarget.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+        t.tipTarget.gameObject.AddComponent<ScalpelColliderHandler>().scalpel = t;
+        t.hoseCutOffPointTarget = At("cutPoint", new Vector3(3, 1, 0));
+        sc.exam.hoseBottomGO = Add<BoxCollider2D>("hoseBottom", At("hose", Vector3.zero), new Vector3(3, -1.5f, 0)).gameObject;
+    }
+
+    static void WireWrench(ExaminationScene sc, Wrench t)
+    {
+        t.canBeDraggedWhenTargeReached = true;
+        t.wrench = Add<Wobbly>("wrenchSprite", t.transform);
+        t.crankLoop = Clip("crankLoop");
+        t.hoseHandle = At("hoseHandle", Vector3.zero);
+        t.hoseHandleShadow = At("hoseHandleShadow", Vector3.zero);
+        sc.exam.waterFlowSlowGO = new GameObject("waterSlow");
+        sc.exam.waterFlowFastGO = Add<NoseHoseWaterflowSFXTrigger>("waterFast").gameObject;
+        sc.exam.waterFlowFastGO.GetComponent<NoseHoseWaterflowSFXTrigger>().sfxWaterflow = Clip("sfxWaterflow");
+    }
+
     [Fact]
     public void TweezerAttachesTheWormStretchesItAndPopsItAtTwoAndAQuarter()
     {
@@ -174,17 +209,7 @@ public class XRayInstrumentsTests : EngineTest
     [Fact]
     public void MagnetCatchesTheHoseHandleWithinThreeAndAHalfPullsItInAndCompletesOnFingerUp()
     {
-        ExaminationScene s = Ready<Magnet>(InstrumentType.Magnet, (sc, t) =>
-        {
-            t.canBeDraggedWhenTargeReached = true;
-            t.targetTransform = At("magnetTargetTransform", new Vector3(2, 0, 0));
-            t.connectionPoint = At("connection", new Vector3(-2, -2, 0), t.transform);
-            sc.exam.hoseHandleContainerGO = At("hoseHandleContainer", new Vector3(2, 0, 0)).gameObject;
-            sc.exam.hoseHandle = Add<RotateInChunks>("hoseHandle", sc.exam.hoseHandleContainerGO.transform);
-            sc.exam.hoseHandleDS = Add<RotateInChunks>("hoseHandleDS", sc.exam.hoseHandleContainerGO.transform);
-            sc.exam.hoseTop = Add<SpriteRenderer>("hoseTop").gameObject;
-            foreach (RotateInChunks r in new[] { sc.exam.hoseHandle, sc.exam.hoseHandleDS }) r.gameObject.AddComponent<SpriteRenderer>();
-        });
+        ExaminationScene s = Ready<Magnet>(InstrumentType.Magnet, WireMagnet);
         Magnet magnet = (Magnet)s.instruments[InstrumentType.Magnet];
         Drag(s, magnet, new Vector2(5.6f, 0));
         Assert.False(magnet.attachedTarget);
@@ -224,16 +249,7 @@ public class XRayInstrumentsTests : EngineTest
 
     static ExaminationScene ReadyScalpel()
     {
-        return Ready<Scalpel>(InstrumentType.Scalpel, (sc, t) =>
-        {
-            t.canBeDraggedWhenTargeReached = true;
-            t.tipTarget = At("tip", t.transform.position + new Vector3(1, 1, 0), t.transform);
-            t.tipTarget.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-            t.tipTarget.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
-            t.tipTarget.gameObject.AddComponent<ScalpelColliderHandler>().scalpel = t;
-            t.hoseCutOffPointTarget = At("cutPoint", new Vector3(3, 1, 0));
-            sc.exam.hoseBottomGO = Add<BoxCollider2D>("hoseBottom", At("hose", Vector3.zero), new Vector3(3, -1.5f, 0)).gameObject;
-        });
+        return Ready<Scalpel>(InstrumentType.Scalpel, WireScalpel);
     }
 
     [Fact]
@@ -266,17 +282,7 @@ public class XRayInstrumentsTests : EngineTest
     [Fact]
     public void WrenchTurnsTheHoseHandlesSetsTheCrankVolumeSwitchesTheWaterAndCompletesAfterFourSeconds()
     {
-        ExaminationScene s = Ready<Wrench>(InstrumentType.Wrench, (sc, t) =>
-        {
-            t.canBeDraggedWhenTargeReached = true;
-            t.wrench = Add<Wobbly>("wrenchSprite", t.transform);
-            t.crankLoop = Clip("crankLoop");
-            t.hoseHandle = At("hoseHandle", Vector3.zero);
-            t.hoseHandleShadow = At("hoseHandleShadow", Vector3.zero);
-            sc.exam.waterFlowSlowGO = new GameObject("waterSlow");
-            sc.exam.waterFlowFastGO = Add<NoseHoseWaterflowSFXTrigger>("waterFast").gameObject;
-            sc.exam.waterFlowFastGO.GetComponent<NoseHoseWaterflowSFXTrigger>().sfxWaterflow = Clip("sfxWaterflow");
-        });
+        ExaminationScene s = Ready<Wrench>(InstrumentType.Wrench, WireWrench);
         Wrench wrench = (Wrench)s.instruments[InstrumentType.Wrench];
         Drag(s, wrench, new Vector2(2, 0));
         Assert.True(wrench.hasReachedInPosition);
@@ -579,6 +585,17 @@ public class XRayInstrumentsTests : EngineTest
         Assert.Equal(1, PlayerPrefs.GetInt("examination_exam_stepIndex_0_word_pinch_playCount"));
     }
 
+    /// Steps 1 to n are gameplay steps: the child spells each word and leaves the instrument to play itself.
+    static void SpellEachWordAndWait(ExaminationScene s, int n)
+    {
+        for (int step = 1; step <= n + 1; step++)
+        {
+            Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == step, 30f), "step " + step);
+            EngineHost.Run(2f);
+            if (step <= n) s.Finger(3);
+        }
+    }
+
     [Fact]
     public void AWholeXrayExaminationPlaysItselfFromZoomInToTheWaitingRoomOnceEachWordIsSpelled()
     {
@@ -591,13 +608,7 @@ public class XRayInstrumentsTests : EngineTest
         s.exam.tweezerTargetHalfOut.position = new Vector3(3, 0, 0);
         s.exam.tweezerTargetOut.position = new Vector3(9, 0, 0);
         s.exam.swabTarget.position = new Vector3(2, 1, 0);
-        for (int step = 1; step <= 3; step++)
-        {
-            Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == step, 30f));
-            EngineHost.Run(2f);
-            s.Finger(3);
-        }
-        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 4, 30f));
+        SpellEachWordAndWait(s, 3);
         Assert.Equal(new Vector3(9, 0, 0), s.instruments[InstrumentType.Tweezer].transform.position);
         Assert.Equal(0f, s.exam.cottonSwabDirtToClean.GetComponent<SpriteRenderer>().color.a);
         Assert.Equal(s.exam.bandageTarget.position, s.instruments[InstrumentType.BoneBandage].transform.position);
@@ -672,5 +683,29 @@ public class XRayInstrumentsTests : EngineTest
         Assert.False(needle.alreadyTriggeredNextStepAfterDoneWithThis);
         EngineHost.Run(1.1f);
         Assert.True(needle.alreadyTriggeredNextStepAfterDoneWithThis);
+    }
+
+    [Fact]
+    public void TheNoseHoseXrayExaminationPlaysItselfThroughWrenchScalpelMagnetAndCork()
+    {
+        ExaminationScene s = Build(PatientType.Normal, false, Step(ExaminationStepType.ZoomInAtExaminationStart), Gameplay<Wrench>(InstrumentType.Wrench),
+            Gameplay<Scalpel>(InstrumentType.Scalpel), Gameplay<Magnet>(InstrumentType.Magnet), Gameplay<Cork>(InstrumentType.Cork), Extro());
+        WireWrench(s, (Wrench)s.instruments[InstrumentType.Wrench]);
+        WireScalpel(s, (Scalpel)s.instruments[InstrumentType.Scalpel]);
+        WireMagnet(s, (Magnet)s.instruments[InstrumentType.Magnet]);
+        s.exam.grass = Add<Grass>("grass", At("grassParent", Vector3.zero));
+        s.exam.grass.transform.parent.gameObject.SetActive(false);
+        Refs(s.exam, null, "wrenchTarget", "scissorsTarget", "magnetTarget", "corkTarget");
+        s.exam.wrenchTarget.position = new Vector3(2, 0, 0);
+        s.exam.scissorsTarget.position = new Vector3(3, 0, 0);
+        s.exam.magnetTarget.position = new Vector3(2, 1, 0);
+        s.exam.corkTarget.position = new Vector3(2, -1, 0);
+        SpellEachWordAndWait(s, 4);
+        Assert.True(Printed("play sfxUse"));
+        Assert.False(s.exam.waterFlowSlowGO.activeSelf);
+        Assert.Equal(-5f, s.exam.hoseBottomGO.transform.position.y, 2);
+        Assert.Equal(s.instruments[InstrumentType.Magnet].transform, s.exam.hoseHandleContainerGO.transform.parent);
+        Assert.Equal(new Vector3(1.65f, -0.78f, 0), s.instruments[InstrumentType.Cork].transform.position);
+        Assert.True(EngineHost.RunUntil(() => Printed("[scene] load waitingRoom"), 30f));
     }
 }
