@@ -89,6 +89,15 @@ public class XRayInstrumentsTests : EngineTest
         t.swabTip1Dirt.color = new Color(1, 1, 1, 0);
     }
 
+    static void WireScissors(ExaminationScene sc, Scissors t)
+    {
+        t.canBeDraggedWhenTargeReached = true;
+        t.scissorLeft = Add<Wobbly>("left", t.transform);
+        t.scissorRight = Add<Wobbly>("right", t.transform);
+        sc.exam.grass = Add<Grass>("grass", At("grassParent", Vector3.zero));
+        sc.exam.grass.herbs.AddRange(new[] { At("blade0", new Vector3(2.5f, 0, 0)), At("blade1", new Vector3(3.5f, 0, 0)) }.Select(b => b.gameObject));
+    }
+
     static void WireMagnet(ExaminationScene sc, Magnet t)
     {
         t.canBeDraggedWhenTargeReached = true;
@@ -149,14 +158,7 @@ public class XRayInstrumentsTests : EngineTest
     [Fact]
     public void ScissorsCutTheBladesNearThemAndCompleteWhenAllAreCutAndTheFingerIsUp()
     {
-        ExaminationScene s = Ready<Scissors>(InstrumentType.Scissors, (sc, t) =>
-        {
-            t.canBeDraggedWhenTargeReached = true;
-            t.scissorLeft = Add<Wobbly>("left", t.transform);
-            t.scissorRight = Add<Wobbly>("right", t.transform);
-            sc.exam.grass = Add<Grass>("grass", At("grassParent", Vector3.zero));
-            sc.exam.grass.herbs.AddRange(new[] { At("blade0", new Vector3(2.5f, 0, 0)), At("blade1", new Vector3(3.5f, 0, 0)) }.Select(b => b.gameObject));
-        });
+        ExaminationScene s = Ready<Scissors>(InstrumentType.Scissors, WireScissors);
         Scissors scissors = (Scissors)s.instruments[InstrumentType.Scissors];
         Drag(s, scissors, new Vector2(2, 0), new Vector2(2.4f, 0));
         Assert.False(s.exam.grass.herbs[0].activeSelf);
@@ -568,15 +570,8 @@ public class XRayInstrumentsTests : EngineTest
     [Fact]
     public void CompletionEffectPlaysOnceAStepAndTheStepAdvancesOnceThoughBothReleaseAndUpdateEndIt()
     {
-        ExaminationScene s = Ready<Scissors>(InstrumentType.Scissors, (sc, t) =>
-        {
-            t.canBeDraggedWhenTargeReached = true;
-            t.scissorLeft = Add<Wobbly>("left", t.transform);
-            t.scissorRight = Add<Wobbly>("right", t.transform);
-            sc.exam.grass = Add<Grass>("grass", At("grassParent", Vector3.zero));
-            sc.exam.grass.herbs.Add(At("blade", new Vector3(2.5f, 0, 0)).gameObject);
-        });
-        Drag(s, s.instruments[InstrumentType.Scissors], new Vector2(2, 0), new Vector2(2.4f, 0));
+        ExaminationScene s = Ready<Scissors>(InstrumentType.Scissors, WireScissors);
+        Drag(s, s.instruments[InstrumentType.Scissors], new Vector2(2, 0), new Vector2(2.4f, 0), new Vector2(3.5f, 0));
         EngineHost.Run(1f);
         Assert.Single(Object.FindObjectsOfType<Transform>().Where(t => t.name == "completeSparkle(Clone)"));
         EngineHost.TouchUp(0);
@@ -597,18 +592,21 @@ public class XRayInstrumentsTests : EngineTest
     }
 
     [Fact]
-    public void AWholeXrayExaminationPlaysItselfFromZoomInToTheWaitingRoomOnceEachWordIsSpelled()
+    public void TheHeadWormXrayExaminationPlaysItselfFromZoomInToTheWaitingRoomOnceEachWordIsSpelled()
     {
         ExaminationScene s = Build(PatientType.Normal, false, Step(ExaminationStepType.ZoomInAtExaminationStart), Gameplay<Tweezer>(InstrumentType.Tweezer),
-            Gameplay<Swab>(InstrumentType.CottonSwab), Gameplay<Bandage>(InstrumentType.BoneBandage), Extro());
+            Gameplay<Scissors>(InstrumentType.Scissors), Gameplay<Swab>(InstrumentType.CottonSwab), Gameplay<Bandage>(InstrumentType.BoneBandage), Extro());
         WireTweezer(s, (Tweezer)s.instruments[InstrumentType.Tweezer]);
+        WireScissors(s, (Scissors)s.instruments[InstrumentType.Scissors]);
+        s.exam.grass.herbs.AddRange(new[] { At("blade2", new Vector3(4.5f, 0, 0)), At("blade3", new Vector3(5.5f, 0, 0)) }.Select(b => b.gameObject));
         WireSwab(s, (Swab)s.instruments[InstrumentType.CottonSwab]);
-        Refs(s.exam, null, "tweezerTarget", "tweezerTargetHalfOut", "tweezerTargetOut", "wormHeadPivot", "swabTarget");
+        Refs(s.exam, null, "tweezerTarget", "tweezerTargetHalfOut", "tweezerTargetOut", "wormHeadPivot", "swabTarget", "scissorsTarget");
         s.exam.tweezerTarget.position = new Vector3(2, 0, 0);
         s.exam.tweezerTargetHalfOut.position = new Vector3(3, 0, 0);
         s.exam.tweezerTargetOut.position = new Vector3(9, 0, 0);
         s.exam.swabTarget.position = new Vector3(2, 1, 0);
-        SpellEachWordAndWait(s, 3);
+        SpellEachWordAndWait(s, 4);
+        Assert.True(s.exam.grass.isFullyCut);
         Assert.Equal(new Vector3(9, 0, 0), s.instruments[InstrumentType.Tweezer].transform.position);
         Assert.Equal(0f, s.exam.cottonSwabDirtToClean.GetComponent<SpriteRenderer>().color.a);
         Assert.Equal(s.exam.bandageTarget.position, s.instruments[InstrumentType.BoneBandage].transform.position);
