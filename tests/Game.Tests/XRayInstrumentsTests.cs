@@ -133,6 +133,80 @@ public class XRayInstrumentsTests : EngineTest
         sc.exam.waterFlowFastGO.GetComponent<NoseHoseWaterflowSFXTrigger>().sfxWaterflow = Clip("sfxWaterflow");
     }
 
+    static void WireSyringe(ExaminationScene sc, Syringe t)
+    {
+        t.canBeDraggedWhenTargeReached = true;
+        Refs(sc.exam, null, "balloon", "balloonString", "balloon_DS", "balloonPop", "floatingRib", "floatingRibRibCageBottomTarget");
+        sc.exam.balloon.transform.position = new Vector3(2, 0, 0);
+        t.targetTransform = sc.exam.balloon.transform;
+        t.connectionPoint = At("connection", t.transform.position, t.transform);
+        Refs(sc.exam.floatingRib, sc.exam.floatingRib.transform, "neutralFace", "sadFace", "smileFace", "worriedFace");
+        sc.exam.floatingRib.gameObject.AddComponent<Wobbly>();
+        sc.exam.floatingRib.transform.parent = sc.exam.balloon.transform;
+        sc.exam.floatingRibRibCageBottomTarget.position = new Vector3(1, -2, 0);
+    }
+
+    static void WireBigBandage(ExaminationScene sc, BigBandage t)
+    {
+        t.canBeDraggedWhenTargeReached = true;
+        Refs(sc.exam, null, "bigBandageAnimation", "bandageWrap1", "bandageWrap2", "bandageWrap3", "bandageWrap4");
+        Serialized(sc.exam.bigBandageAnimation.gameObject.AddComponent<DoctorInstrument>());
+        sc.exam.bigBandageAnimation.gameObject.SetActive(false);
+    }
+
+    static void WireClamp(ExaminationScene sc, Clamp t)
+    {
+        Refs(sc.exam, null, "tromBONE_Bell_Music", "tromBONE_Slide", "healed_Bone_Arm", "tromBONE_Slide_CRACKED");
+        sc.exam.musicNoteAnimators.AddRange(Enumerable.Range(1, 4).Select(i => Add<Animator>("note" + i)));
+    }
+
+    static void WireHammer(ExaminationScene sc, Hammer t)
+    {
+        t.canBeDraggedWhenTargeReached = true;
+        t.hammerWobbly = Add<Wobbly>("hammerHead", t.transform, t.transform.position);
+        t.hammerWobbly.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        t.hammerWobbly.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+        t.hammerWobbly.gameObject.AddComponent<HammerColliderHandler>().hammer = t;
+        Refs(sc.exam, null, "tromBONE_Slide", "tromBONE_Slide_CRACKED", "tromBONE_OL_01", "smokePuffParticleSystem");
+        sc.exam.tromBONE_OL_01.AddComponent<BoxCollider2D>();
+        sc.exam.tromBONE_OL_01.name = "TromBONE_OL_01";
+        sc.exam.tromBONE_OL_01.transform.position = new Vector3(4, 0, 0);
+        sc.exam.tromBONE_Slide_CRACKED.SetActive(false);
+        sc.exam.smokePuffParticleSystem.gameObject.SetActive(false);
+        Add<Smoke>("smoke", sc.exam.smokePuffParticleSystem.transform);
+    }
+
+    static void WireRibForceps(ExaminationScene sc, Forceps t)
+    {
+        sc.exam.displayName = "xrayBoyBrokenRibs";
+        t.canBeDraggedWhenTargeReached = true;
+        sc.exam.examinationSteps.First(st => st.instrumentType == InstrumentType.Forceps).instrumentTargets.AddRange(new[] { "pose0", "pose1" }.Select(n => Add<InstrumentTargetController>(n)));
+        Transform tip = At("tipColliderRibCageFloatingRibConnectionArea", t.transform.position, t.transform);
+        tip.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        tip.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+        tip.gameObject.AddComponent<ForcepsColliderHandler>().forceps = t;
+        sc.exam.floatingRib = Add<FaceControl>("OP_Floating_Rib", null, new Vector3(4, 0, 0));
+        Refs(sc.exam.floatingRib, sc.exam.floatingRib.transform, "neutralFace", "sadFace", "smileFace", "worriedFace");
+        sc.exam.floatingRib.gameObject.AddComponent<BoxCollider2D>();
+        sc.exam.floatingRib.gameObject.AddComponent<Wobbly>();
+        Add<FloatingRibTriggerHandler>("ribCageArea", null, new Vector3(8, 0, 0)).gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+    }
+
+    static void WireTromboneForceps(ExaminationScene sc, Forceps t)
+    {
+        sc.exam.displayName = "xrayBoyTrombone";
+        t.canBeDraggedWhenTargeReached = true;
+        t.sfxPluckBone = Clip("sfxPluckBone");
+        sc.exam.examinationSteps.First(st => st.instrumentType == InstrumentType.Forceps).instrumentTargets.AddRange(new[] { "pose0", "pose1" }.Select(n => Add<InstrumentTargetController>(n)));
+        Transform tip = At("tip", t.transform.position, t.transform);
+        tip.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        tip.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+        tip.gameObject.AddComponent<ForcepsColliderHandler>().forceps = t;
+        sc.exam.tromBONE_Slide_CRACKED = Add<BoxCollider2D>("TromBONE_Slide_CRACKED", null, new Vector3(4, 0, 0)).gameObject;
+        sc.exam.tromBONE_Slide_CRACKED.AddComponent<Rigidbody2D>().isKinematic = true;
+        sc.exam.tromBONE_OL_01 = new GameObject("TromBONE_OL_01");
+    }
+
     [Fact]
     public void TweezerAttachesTheWormStretchesItAndPopsItAtTwoAndAQuarter()
     {
@@ -312,18 +386,7 @@ public class XRayInstrumentsTests : EngineTest
     [Fact]
     public void SyringePopsTheBalloonWithinItsReachTheRibFallsAndTouchingTheTrayCompletes()
     {
-        ExaminationScene s = Ready<Syringe>(InstrumentType.Syringe, (sc, t) =>
-        {
-            t.canBeDraggedWhenTargeReached = true;
-            Refs(sc.exam, null, "balloon", "balloonString", "balloon_DS", "balloonPop", "floatingRib", "floatingRibRibCageBottomTarget");
-            sc.exam.balloon.transform.position = new Vector3(2, 0, 0);
-            t.targetTransform = sc.exam.balloon.transform;
-            t.connectionPoint = At("connection", t.transform.position, t.transform);
-            Refs(sc.exam.floatingRib, sc.exam.floatingRib.transform, "neutralFace", "sadFace", "smileFace", "worriedFace");
-            sc.exam.floatingRib.gameObject.AddComponent<Wobbly>();
-            sc.exam.floatingRib.transform.parent = sc.exam.balloon.transform;
-            sc.exam.floatingRibRibCageBottomTarget.position = new Vector3(1, -2, 0);
-        });
+        ExaminationScene s = Ready<Syringe>(InstrumentType.Syringe, WireSyringe);
         Syringe syringe = (Syringe)s.instruments[InstrumentType.Syringe];
         Drag(s, syringe, new Vector2(4, 0));
         Assert.True(s.exam.balloon.activeSelf);
@@ -341,13 +404,7 @@ public class XRayInstrumentsTests : EngineTest
     [Fact]
     public void BigBandagePlaysTheWrapThenZoomsOut()
     {
-        ExaminationScene s = Ready<BigBandage>(InstrumentType.BigBandage, (sc, t) =>
-        {
-            t.canBeDraggedWhenTargeReached = true;
-            Refs(sc.exam, null, "bigBandageAnimation", "bandageWrap1", "bandageWrap2", "bandageWrap3", "bandageWrap4");
-            Serialized(sc.exam.bigBandageAnimation.gameObject.AddComponent<DoctorInstrument>());
-            sc.exam.bigBandageAnimation.gameObject.SetActive(false);
-        });
+        ExaminationScene s = Ready<BigBandage>(InstrumentType.BigBandage, WireBigBandage);
         DoctorInstrument bandage = s.instruments[InstrumentType.BigBandage];
         Drag(s, bandage, new Vector2(2, 0), new Vector2(2.1f, 0));
         EngineHost.Run(2f);
@@ -364,11 +421,7 @@ public class XRayInstrumentsTests : EngineTest
     [Fact]
     public void ClampClampsTheCrackedBoneAndStopsTheArmAnimation()
     {
-        ExaminationScene s = Ready<Clamp>(InstrumentType.Clamp, (sc, t) =>
-        {
-            Refs(sc.exam, null, "tromBONE_Bell_Music", "tromBONE_Slide", "healed_Bone_Arm", "tromBONE_Slide_CRACKED");
-            sc.exam.musicNoteAnimators.AddRange(Enumerable.Range(1, 4).Select(i => Add<Animator>("note" + i)));
-        });
+        ExaminationScene s = Ready<Clamp>(InstrumentType.Clamp, WireClamp);
         s.exam.StartCoroutine("AnimateTromboneArm");
         EngineHost.Run(0.5f);
         Assert.True(s.exam.tromBONE_Bell_Music.activeSelf);
@@ -387,21 +440,7 @@ public class XRayInstrumentsTests : EngineTest
     [Fact]
     public void HammerTouchingTheBoneSwingsAndCracksItWithSmokeAndFingerUpAfterASecondCompletes()
     {
-        ExaminationScene s = Ready<Hammer>(InstrumentType.Hammer, (sc, t) =>
-        {
-            t.canBeDraggedWhenTargeReached = true;
-            t.hammerWobbly = Add<Wobbly>("hammerHead", t.transform, t.transform.position);
-            t.hammerWobbly.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-            t.hammerWobbly.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
-            t.hammerWobbly.gameObject.AddComponent<HammerColliderHandler>().hammer = t;
-            Refs(sc.exam, null, "tromBONE_Slide", "tromBONE_Slide_CRACKED", "tromBONE_OL_01", "smokePuffParticleSystem");
-            sc.exam.tromBONE_OL_01.AddComponent<BoxCollider2D>();
-            sc.exam.tromBONE_OL_01.name = "TromBONE_OL_01";
-            sc.exam.tromBONE_OL_01.transform.position = new Vector3(4, 0, 0);
-            sc.exam.tromBONE_Slide_CRACKED.SetActive(false);
-            sc.exam.smokePuffParticleSystem.gameObject.SetActive(false);
-            Add<Smoke>("smoke", sc.exam.smokePuffParticleSystem.transform);
-        });
+        ExaminationScene s = Ready<Hammer>(InstrumentType.Hammer, WireHammer);
         Hammer hammer = (Hammer)s.instruments[InstrumentType.Hammer];
         Drag(s, hammer, new Vector2(2, 0), new Vector2(2.1f, 0));
         Move(s, new Vector2(4, 0));
@@ -435,20 +474,7 @@ public class XRayInstrumentsTests : EngineTest
     [Fact]
     public void ForcepsGrabTheFloatingRibAndSnapItIntoTheRibCageWithANeutralFace()
     {
-        ExaminationScene s = Ready<Forceps>(InstrumentType.Forceps, (sc, t) =>
-        {
-            sc.exam.displayName = "xrayBoyBrokenRibs";
-            t.canBeDraggedWhenTargeReached = true;
-            sc.exam.examinationSteps[0].instrumentTargets.AddRange(new[] { "pose0", "pose1" }.Select(n => Add<InstrumentTargetController>(n)));
-            Transform tip = At("tipColliderRibCageFloatingRibConnectionArea", t.transform.position, t.transform);
-            tip.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-            tip.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
-            tip.gameObject.AddComponent<ForcepsColliderHandler>().forceps = t;
-            sc.exam.floatingRib = Add<FaceControl>("OP_Floating_Rib", null, new Vector3(4, 0, 0));
-            Refs(sc.exam.floatingRib, sc.exam.floatingRib.transform, "neutralFace", "sadFace", "smileFace", "worriedFace");
-            sc.exam.floatingRib.gameObject.AddComponent<BoxCollider2D>();
-            Add<FloatingRibTriggerHandler>("ribCageArea", null, new Vector3(8, 0, 0)).gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-        });
+        ExaminationScene s = Ready<Forceps>(InstrumentType.Forceps, WireRibForceps);
         Forceps forceps = (Forceps)s.instruments[InstrumentType.Forceps];
         Drag(s, forceps, new Vector2(2, 0), new Vector2(2.1f, 0), new Vector2(4, 0));
         EngineHost.Step();
@@ -583,12 +609,16 @@ public class XRayInstrumentsTests : EngineTest
     /// Steps 1 to n are gameplay steps: the child spells each word and leaves the instrument to play itself.
     static void SpellEachWordAndWait(ExaminationScene s, int n)
     {
-        for (int step = 1; step <= n + 1; step++)
-        {
-            Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == step, 30f), "step " + step);
-            EngineHost.Run(2f);
-            if (step <= n) s.Finger(3);
-        }
+        for (int step = 1; step <= n; step++) PlayStep(s, step);
+    }
+
+    /// The child spells the word of the gameplay step and leaves the instrument to play itself to the next step.
+    static void PlayStep(ExaminationScene s, int step)
+    {
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == step, 30f), "step " + step);
+        EngineHost.Run(2f);
+        s.Finger(3);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == step + 1, 30f), "after step " + step);
     }
 
     [Fact]
@@ -618,20 +648,7 @@ public class XRayInstrumentsTests : EngineTest
     [Fact]
     public void ForcepsOnTheTromboneGrabTheCrackedSlideWhichFallsWhenDropped()
     {
-        ExaminationScene s = Ready<Forceps>(InstrumentType.Forceps, (sc, t) =>
-        {
-            sc.exam.displayName = "xrayBoyTrombone";
-            t.canBeDraggedWhenTargeReached = true;
-            t.sfxPluckBone = Clip("sfxPluckBone");
-            sc.exam.examinationSteps[0].instrumentTargets.AddRange(new[] { "pose0", "pose1" }.Select(n => Add<InstrumentTargetController>(n)));
-            Transform tip = At("tip", t.transform.position, t.transform);
-            tip.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-            tip.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
-            tip.gameObject.AddComponent<ForcepsColliderHandler>().forceps = t;
-            sc.exam.tromBONE_Slide_CRACKED = Add<BoxCollider2D>("TromBONE_Slide_CRACKED", null, new Vector3(4, 0, 0)).gameObject;
-            sc.exam.tromBONE_Slide_CRACKED.AddComponent<Rigidbody2D>().isKinematic = true;
-            sc.exam.tromBONE_OL_01 = new GameObject("TromBONE_OL_01");
-        });
+        ExaminationScene s = Ready<Forceps>(InstrumentType.Forceps, WireTromboneForceps);
         Forceps forceps = (Forceps)s.instruments[InstrumentType.Forceps];
         GameObject slide = s.exam.tromBONE_Slide_CRACKED;
         Drag(s, forceps, new Vector2(2, 0), new Vector2(2.1f, 0), new Vector2(4, 0));
@@ -704,6 +721,28 @@ public class XRayInstrumentsTests : EngineTest
         Assert.Equal(-5f, s.exam.hoseBottomGO.transform.position.y, 2);
         Assert.Equal(s.instruments[InstrumentType.Magnet].transform, s.exam.hoseHandleContainerGO.transform.parent);
         Assert.Equal(new Vector3(1.65f, -0.78f, 0), s.instruments[InstrumentType.Cork].transform.position);
+        Assert.True(EngineHost.RunUntil(() => Printed("[scene] load waitingRoom"), 30f));
+    }
+
+    [Fact]
+    public void TheBrokenRibsXrayExaminationPlaysItselfThroughSyringeForcepsAndBigBandage()
+    {
+        ExaminationScene s = Build(PatientType.Normal, false, Step(ExaminationStepType.ZoomInAtExaminationStart), Gameplay<Syringe>(InstrumentType.Syringe),
+            Gameplay<Forceps>(InstrumentType.Forceps), Gameplay<BigBandage>(InstrumentType.BigBandage), Extro());
+        WireSyringe(s, (Syringe)s.instruments[InstrumentType.Syringe]);
+        WireRibForceps(s, (Forceps)s.instruments[InstrumentType.Forceps]);
+        WireBigBandage(s, (BigBandage)s.instruments[InstrumentType.BigBandage]);
+        s.exam.examinationSteps[2].instrumentTargets[1].transform.position = new Vector3(8, 0, 0);
+        PlayStep(s, 1);
+        Assert.False(s.exam.balloon.activeSelf);
+        Assert.True(s.exam.floatingRib.worriedFace.activeSelf);
+        PlayStep(s, 2);
+        Assert.True(Printed("play sfxUse2"));
+        Assert.True(s.exam.floatingRib.neutralFace.activeSelf);
+        Assert.Null(s.exam.floatingRib.transform.parent);
+        PlayStep(s, 3);
+        Assert.True(s.exam.bigBandageAnimation.gameObject.activeSelf);
+        Assert.False(s.exam.floatingRib.gameObject.activeSelf);
         Assert.True(EngineHost.RunUntil(() => Printed("[scene] load waitingRoom"), 30f));
     }
 }
