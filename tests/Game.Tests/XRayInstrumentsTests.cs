@@ -745,4 +745,27 @@ public class XRayInstrumentsTests : EngineTest
         Assert.False(s.exam.floatingRib.gameObject.activeSelf);
         Assert.True(EngineHost.RunUntil(() => Printed("[scene] load waitingRoom"), 30f));
     }
+
+    [Fact]
+    public void TheTromboneXrayExaminationPlaysItselfThroughClampHammerForcepsAndPins()
+    {
+        ExaminationScene s = Build(PatientType.Normal, false, Step(ExaminationStepType.ZoomInAtExaminationStart), Gameplay<Clamp>(InstrumentType.Clamp),
+            Gameplay<Hammer>(InstrumentType.Hammer), Gameplay<Forceps>(InstrumentType.Forceps), Gameplay<Pins>(InstrumentType.Pins), Extro());
+        WireClamp(s, (Clamp)s.instruments[InstrumentType.Clamp]);
+        WireHammer(s, (Hammer)s.instruments[InstrumentType.Hammer]);
+        WireTromboneForceps(s, (Forceps)s.instruments[InstrumentType.Forceps]);
+        Refs(s.exam, s.instruments[InstrumentType.Pins].transform, "smallPin", "largePin");
+        PlayStep(s, 1);
+        Assert.True(Printed("play sfxUse4"));
+        Assert.False(s.exam.tromBONE_Bell_Music.activeSelf);
+        PlayStep(s, 2);
+        Assert.True(s.exam.smokePuffParticleSystem.gameObject.activeSelf);
+        Assert.Equal(s.exam.tromBONE_Slide_CRACKED.transform, s.instruments[InstrumentType.Clamp].transform.parent);
+        PlayStep(s, 3);
+        Assert.True(Printed("play sfxPluckBone"));
+        Assert.Null(s.exam.tromBONE_Slide_CRACKED.transform.parent);
+        PlayStep(s, 4);
+        Assert.Equal(new Vector3(5.972f, -0.22f, 0), s.exam.smallPin.transform.position);
+        Assert.True(EngineHost.RunUntil(() => Printed("[scene] load waitingRoom"), 30f));
+    }
 }
