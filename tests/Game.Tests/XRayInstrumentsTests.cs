@@ -62,6 +62,7 @@ public class XRayInstrumentsTests : EngineTest
         return t;
     }
 
+    // What the scene holds for each instrument (its parts and the examination's objects it works on), wired before the first frame.
     static void WireTweezer(ExaminationScene sc, Tweezer t)
     {
         t.canBeDraggedWhenTargeReached = true;
@@ -227,6 +228,7 @@ public class XRayInstrumentsTests : EngineTest
         Assert.True(Printed("play sfxUse1"));
         EngineHost.TouchUp(0);
         Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+        Assert.True(Vector2.Distance(tweezer.worm.transform.position, new Vector2(2, 0)) > 5);
     }
 
     [Fact]
@@ -767,5 +769,17 @@ public class XRayInstrumentsTests : EngineTest
         PlayStep(s, 4);
         Assert.Equal(new Vector3(5.972f, -0.22f, 0), s.exam.smallPin.transform.position);
         Assert.True(EngineHost.RunUntil(() => Printed("[scene] load waitingRoom"), 30f));
+    }
+
+    [Fact]
+    public void WrenchTurnedWithSoundEffectsOffPlaysNoCrank()
+    {
+        ExaminationScene s = Ready<Wrench>(InstrumentType.Wrench, WireWrench);
+        UserSettings.sfxEnabled = false;
+        Wrench wrench = (Wrench)s.instruments[InstrumentType.Wrench];
+        Drag(s, wrench, new Vector2(2, 0));
+        for (int i = 1; i <= 20; i++) Move(s, new Vector2(2 + 1.5f * Mathf.Cos(i * 0.1f), 1.5f * Mathf.Sin(i * 0.1f)));
+        Assert.Equal(Mathf.Rad2Deg * 2f, wrench.hoseHandle.eulerAngles.z, 1);
+        Assert.False(Printed("play crankLoop"));
     }
 }
