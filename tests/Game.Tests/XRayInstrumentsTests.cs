@@ -601,7 +601,7 @@ public class XRayInstrumentsTests : EngineTest
         ExaminationScene s = Ready<Scissors>(InstrumentType.Scissors, WireScissors);
         Drag(s, s.instruments[InstrumentType.Scissors], new Vector2(2, 0), new Vector2(2.4f, 0), new Vector2(3.5f, 0));
         EngineHost.Run(1f);
-        Assert.Single(Object.FindObjectsOfType<Transform>().Where(t => t.name == "completeSparkle(Clone)"));
+        Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "completeSparkle(Clone)");
         EngineHost.TouchUp(0);
         Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
         EngineHost.Run(1f);
@@ -781,5 +781,29 @@ public class XRayInstrumentsTests : EngineTest
         for (int i = 1; i <= 20; i++) Move(s, new Vector2(2 + 1.5f * Mathf.Cos(i * 0.1f), 1.5f * Mathf.Sin(i * 0.1f)));
         Assert.Equal(Mathf.Rad2Deg * 2f, wrench.hoseHandle.eulerAngles.z, 1);
         Assert.False(Printed("play crankLoop"));
+    }
+
+    [Fact]
+    public void ForcepsSnapTheRibInWhenTheRibsConnectionAreaMeetsTheRibCage()
+    {
+        ExaminationScene s = Ready<Forceps>(InstrumentType.Forceps, (sc, t) =>
+        {
+            WireRibForceps(sc, t);
+            Transform area = At("floatingRibConnectionAreaToRibCage", sc.exam.floatingRib.transform.position, sc.exam.floatingRib.transform);
+            area.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            area.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+            RibCageColliderHandler cage = Add<RibCageColliderHandler>("ribCage", null, new Vector3(8.2f, 4.6f, 0));
+            cage.forceps = t;
+            cage.gameObject.AddComponent<BoxCollider2D>();
+        });
+        Forceps forceps = (Forceps)s.instruments[InstrumentType.Forceps];
+        Drag(s, forceps, new Vector2(2, 0), new Vector2(2.1f, 0), new Vector2(4, 0));
+        EngineHost.Run(0.55f);
+        Move(s, new Vector2(10, 4));
+        EngineHost.Run(0.5f);
+        Assert.True(s.exam.floatingRib.neutralFace.activeSelf);
+        Assert.Equal(new Vector3(-0.73f, -2.46f, 0), s.exam.floatingRib.transform.position);
+        EngineHost.TouchUp(0);
+        Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
     }
 }
