@@ -309,6 +309,7 @@ public class XRayInstrumentsTests : EngineTest
         {
             t.canBeDraggedWhenTargeReached = true;
             sc.exam.corkTarget = t.targetIn;
+            t.spriteRenderers = new[] { Add<SpriteRenderer>("cork", t.transform), Add<SpriteRenderer>("corkShadow", t.transform) };
         });
         DoctorInstrument cork = s.instruments[InstrumentType.Cork];
         Drag(s, cork, new Vector2(2.14f, 0), new Vector2(2.13f, 0.01f));
@@ -318,6 +319,8 @@ public class XRayInstrumentsTests : EngineTest
         Drag(s, cork, new Vector2(2.1f, 0));
         Assert.True(Printed("play patientVOListOnInstrumentUse"));
         Assert.False(cork.draggingSupportEnabled);
+        Assert.Equal(new[] { "patient_1", "patient_1" }, cork.spriteRenderers.Select(r => r.sortingLayerName));
+        Assert.Equal(new[] { 54, 53 }, cork.spriteRenderers.Select(r => r.sortingOrder));
         EngineHost.TouchUp(0);
         EngineHost.Run(0.5f);
         Assert.True(s.exam.alreadyTriggeredInstrumentActionCompleteEffectThisStep);
