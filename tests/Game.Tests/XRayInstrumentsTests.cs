@@ -9,9 +9,9 @@ public class XRayInstrumentsTests : EngineTest
 {
     /// One gameplay step for the instrument (word "pinch", answered with the i button) and a closing
     /// After Effects step; `setup` wires what the scene holds for the instrument before the first frame.
-    static ExaminationScene Ready<T>(InstrumentType type, Action<ExaminationScene, T> setup) where T : DoctorInstrument
+    static ExaminationScene Ready<T>(InstrumentType type, Action<ExaminationScene, T> setup, PatientType patient = PatientType.Normal) where T : DoctorInstrument
     {
-        ExaminationScene s = Build(PatientType.Normal, false, Gameplay<T>(type), Extro());
+        ExaminationScene s = Build(patient, false, Gameplay<T>(type), Extro());
         setup(s, (T)s.instruments[type]);
         EngineHost.Run(2f);
         s.Finger(3);
@@ -524,13 +524,16 @@ public class XRayInstrumentsTests : EngineTest
             Girl(sc, "flashlightOff", "flashlightOn", "soreThroatMouthOpen", "soreThroatMouthOpenWithMonster", "soreThroatLeftEye",
                 "soreThroatRightEye", "soreThroatLeftEyelid", "soreThroatRightEyelid", "soreThroatLeftEyebrow", "soreThroatRightEyebrow");
             sc.exam.girlExaminationObjects.soreThroatMouthOpenWithMonster.SetActive(false);
-        });
+            t.spriteRenderers = new[] { Add<SpriteRenderer>("flashlight", t.transform) };
+        }, PatientType.OutsideProblemsGirl);
         Flashlight flashlight = (Flashlight)s.instruments[InstrumentType.Flashlight];
         Drag(s, flashlight, new Vector2(4.53f, 0));
         Assert.False(flashlight.LightGO.activeSelf);
+        Assert.Equal("patient_3", flashlight.spriteRenderers[0].sortingLayerName);
         Move(s, new Vector2(4.5f, 0));
         Assert.True(flashlight.LightGO.activeSelf);
         Assert.True(s.exam.girlExaminationObjects.soreThroatMouthOpenWithMonster.activeSelf);
+        Assert.Equal("DoctorTray", flashlight.spriteRenderers[0].sortingLayerName);
         EngineHost.TouchUp(0);
         EngineHost.Run(5f);
         Assert.False(flashlight.alreadyTriggeredNextStepAfterDoneWithThis);
