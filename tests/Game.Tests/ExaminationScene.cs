@@ -20,6 +20,10 @@ public class ExaminationScene
     public CurtainController curtain;
     public ExaminationVOController vo;
     public Dictionary<InstrumentType, DoctorInstrument> instruments = new Dictionary<InstrumentType, DoctorInstrument>();
+    /// The instrument classes the next Build puts on the tray (DoctorInstrument for types not listed).
+    public static readonly Dictionary<InstrumentType, Type> Kinds = new Dictionary<InstrumentType, Type>();
+    /// Where the next Build lays the tray's instruments, in world space (the tray is at y -10).
+    public static Vector3 InstrumentSlot = new Vector3(-2, -10, 0);
 
     /// A gameplay step (with words) or another kind of step; the lists empty, as Unity leaves them.
     public static ExaminationStep Step(ExaminationStepType type, InstrumentType instrument = InstrumentType.None, params string[] words)
@@ -63,6 +67,8 @@ public class ExaminationScene
         EngineHost.BuildList.AddRange(new[] { "examination", "waitingRoom" });
         var s = new ExaminationScene();
         EngineHost.Build(() => s.Make(patientType, steps));
+        Kinds.Clear();
+        InstrumentSlot = new Vector3(-2, -10, 0);
         return s;
     }
 
@@ -136,10 +142,12 @@ public class ExaminationScene
         // The tray's instruments, one slot per instrument type in enum order.
         foreach (ExaminationStep step in steps.Where(st => st.instrumentType != InstrumentType.None))
         {
-            DoctorInstrument instrument = Add<DoctorInstrument>(step.instrumentType + "", tray.transform);
-            instrument.transform.localPosition = new Vector3(-2, 0, 0);
+            GameObject slot = new GameObject(step.instrumentType + "");
+            slot.transform.SetParent(tray.transform, false);
+            slot.transform.position = InstrumentSlot;
+            DoctorInstrument instrument = Serialized((DoctorInstrument)slot.AddComponent(Kinds.TryGetValue(step.instrumentType, out Type kind) ? kind : typeof(DoctorInstrument)));
             instrument.instrumentType = step.instrumentType;
-            instrument.enticeRotationController = instrument.gameObject.AddComponent<Wobbly>();
+            instrument.enticeRotationController = Add<Wobbly>("sprite", instrument.transform, instrument.transform.position);
             instrument.targetIn = exam.bandageTarget;
             instrument.dragScaleContainer = instrument.transform;
             instrument.gameObject.AddComponent<BoxCollider2D>();

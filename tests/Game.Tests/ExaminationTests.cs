@@ -149,7 +149,7 @@ public class ExaminationTests : EngineTest
         DoctorInstrument bandage = s.instruments[InstrumentType.BoneBandage];
         Toy(5);
         EngineHost.Run(0.5f);
-        Assert.NotEqual(0f, bandage.transform.localEulerAngles.z);
+        Assert.NotEqual(0f, bandage.enticeRotationController.transform.localEulerAngles.z);
         EngineHost.Run(2f);
         Assert.False(bandage.hasReachedInPosition);
         EngineHost.Run(2f);
