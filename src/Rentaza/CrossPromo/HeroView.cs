@@ -82,14 +82,7 @@ namespace Rentaza.CrossPromo
                 return;
             }
 
-            GameObject appView = NGUITools.AddChild(appParent, appPrefab);
-
-            ButtonActions buttonActions = appView.GetComponent<ButtonActions>();
-            buttonActions.url = appData.linkURL;
-            buttonActions.analyticsType = ButtonActions.AnalyticsType.LogMoreAppsClick;
-            buttonActions.imageName = appData.imageURL;
-            buttonActions.sectionName = sectionData.title;
-            buttonActions.appName = appData.displayName;
+            GameObject appView = AddAppTile(appData, appParent, appPrefab);
 
             apps.Add(appData);
             appViews.Add(appView);

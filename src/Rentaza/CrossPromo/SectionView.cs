@@ -70,6 +70,28 @@ namespace Rentaza.CrossPromo
         }
 
         /// <summary>
+        /// Adds a tile of the prefab under the parent, its ButtonActions set to open the app's link
+        /// and log the click with this section's title.
+        /// </summary>
+        /// <param name="appData">The app</param>
+        /// <param name="parent">The tiles' parent</param>
+        /// <param name="prefab">The tile prefab, with ButtonActions on its root</param>
+        /// <returns>The new tile</returns>
+        protected GameObject AddAppTile(AppData appData, GameObject parent, GameObject prefab)
+        {
+            GameObject appView = NGUITools.AddChild(parent, prefab);
+
+            ButtonActions buttonActions = appView.GetComponent<ButtonActions>();
+            buttonActions.url = appData.linkURL;
+            buttonActions.analyticsType = ButtonActions.AnalyticsType.LogMoreAppsClick;
+            buttonActions.imageName = appData.imageURL;
+            buttonActions.sectionName = sectionData.title;
+            buttonActions.appName = appData.displayName;
+
+            return appView;
+        }
+
+        /// <summary>
         /// Sets the index for the sections.
         /// </summary>
         /// <param name="theIndex">The index</param>
