@@ -305,7 +305,8 @@ public class BRILELORFoundRod
         // point is lost.
         phase = TouchPhase.Stationary;
 
-        if (BRILELORManager.instance.toyMode)
+        // A rod follows the play mode of the detection that found it; a finger rod has none.
+        if (rod.manager != null && rod.manager.toyMode)
         {
             // Runs before UpdateTouch so recovered fingers are read this same frame.
             LookForMissingTouches(availableTouches);

@@ -850,11 +850,12 @@ public class BRILELORManager : MonoBehaviour {
 			}
 			if (OnRodsRemoved != null) {
 				// OnRodsRemoved is raised with null, not a list, and only once no touches remain;
-				// any pending delayed detections are dropped.
+				// any pending delayed detections are dropped and the wait ends.
 				if (Input.touchCount == 0) {
 					OnRodsRemoved(null);
 					if(savedRodsDelay.Count > 0) {
 						savedRodsDelay = new List<BRILELORFoundRod>();
+						waitingForDelay = false;
 					}
 				}
 			}

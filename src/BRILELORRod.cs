@@ -23,7 +23,7 @@ public class BRILELORRod
 	public bool      twoTouchPoints;
 	public CenterPlacement centerPlacement;
 
-	private BRILELORManager manager = null;
+	public BRILELORManager manager { get; private set; }
 
 	public BRILELORRod()
 	{}

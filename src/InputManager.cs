@@ -190,6 +190,8 @@ public class InputManager : MonoBehaviour
 	{
 
 		Debug.Log("triggervowel()");
+		if(OnVowelTriggered != null)
+			OnVowelTriggered(eVowelToy);
 	}
 	
 	void HandleOnRodsDetected (List<BRILELORFoundRod> foundRods)

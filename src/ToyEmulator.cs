@@ -11,11 +11,18 @@ public class ToyEmulator : MonoBehaviour
 	void Awake()
 	{
 		colorTweenable = Utils.GetOrAddComponent<ColorTweenable>(this);
+		InputManager.instance.OnVowelTriggered += HandleVowelTriggered;
 	}
 
 	void OnDestroy()
 	{
+		if(InputManager.instance != null)
+			InputManager.instance.OnVowelTriggered -= HandleVowelTriggered;
+	}
 
+	void HandleVowelTriggered(VowelsConstants.VowelToy vowel)
+	{
+		OnVowelTriggered(true, vowel);
 	}
 	
 	void OnMouseDown()
@@ -26,9 +33,10 @@ public class ToyEmulator : MonoBehaviour
 		}
 		else if(InputManager.instance._eGameType == InputManager.eGAMETYPE.VACCUUM)
 		{
-			// Passing false keeps the highlight and fade on until the mouse is released; no timed
-			// reset is scheduled.
-			EngagedRender(eVowel, false); //with infinite delay
+			// Every toy emulator renders the press: passing false keeps the highlight and fade on
+			// until the mouse is released; no timed reset is scheduled.
+			foreach(ToyEmulator toy in FindObjectsOfType<ToyEmulator>())
+				toy.EngagedRender(eVowel, false); //with infinite delay
 
 			// Input stays off while the toy is held; nothing in this class turns it back on on
 			// release.
@@ -41,7 +49,8 @@ public class ToyEmulator : MonoBehaviour
 	{
 		if(InputManager.instance._eGameType == InputManager.eGAMETYPE.VACCUUM)
 		{
-			DisengagedRender(eVowel);
+			foreach(ToyEmulator toy in FindObjectsOfType<ToyEmulator>())
+				toy.DisengagedRender(eVowel);
 		}
 	}
 

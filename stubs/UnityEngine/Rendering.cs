@@ -53,6 +53,7 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         Color32[] pixels;
+        byte[] loaded;
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
@@ -61,7 +62,7 @@ namespace UnityEngine
         }
         public TextureFormat format { get; private set; }
 
-        // Reads a PNG's or JPEG's size from its header and keeps its bytes; decoding pixels would outgrow the callers.
+        // Reads a PNG's or JPEG's size from its header and keeps its bytes (its pixels read white); decoding pixels would outgrow the callers.
         public bool LoadImage(byte[] data)
         {
             if (data == null || data.Length < 24) return false;
@@ -83,19 +84,21 @@ namespace UnityEngine
             else return false;
             pixels = new Color32[width * height];
             for (int i = 0; i < pixels.Length; i++) pixels[i] = new Color32(255, 255, 255, 255);
+            loaded = (byte[])data.Clone();
             return true;
         }
         static int BigEndian(byte[] d, int o) { return (d[o] << 24) | (d[o + 1] << 16) | (d[o + 2] << 8) | d[o + 3]; }
 
         public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
-        public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; }
+        public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; loaded = null; }
         public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-        public void SetPixels32(Color32[] colors) { pixels = (Color32[])colors.Clone(); }
+        public void SetPixels32(Color32[] colors) { pixels = (Color32[])colors.Clone(); loaded = null; }
         public void Apply() { }
 
-        // A real PNG of the texture's pixels (RGBA, zlib-compressed scanlines).
+        // The loaded image's bytes while the texture is unchanged, else a real PNG of its pixels (RGBA, zlib-compressed scanlines).
         public byte[] EncodeToPNG()
         {
+            if (loaded != null) return (byte[])loaded.Clone();
             var raw = new MemoryStream();
             for (int y = height - 1; y >= 0; y--)
             {

@@ -168,6 +168,35 @@ public class LaunchUnlockTests : EngineTest
     }
 }
 
+public class LaunchUnlockInFingerModeTests : EngineTest
+{
+    [Fact]
+    public void ALockedPlayerInFingerModeHoldsToyThreeOnTheUnlockScreenAndTheSequenceGoesOn()
+    {
+        BRILELORManager alternative = null;
+        UnlockScreen unlock = null;
+        EngineHost.Build(() =>
+        {
+            Camera();
+            Toys();
+            alternative = Toys(singleton: false);
+            unlock = Unlock(alternative);
+        });
+        EngineHost.Step();
+        unlock.GoToScreen(() => { }, () => { });
+        EngineHost.Step();
+        PlaceToy(alternative, 3, 160f);
+        EngineHost.Run(0.3f);
+        Assert.False(BRILELORManager.instance.toyMode);
+        Assert.True(Printed("play rod3"));
+        LiftToys();
+        EngineHost.Run(0.1f);
+        PlaceToy(alternative, 2, 160f);
+        EngineHost.Run(0.1f);
+        Assert.True(Printed("play rod2"));
+    }
+}
+
 public class LaunchSwitchTests : EngineTest
 {
     SwitchPlayButton button;

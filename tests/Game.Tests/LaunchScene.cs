@@ -27,10 +27,11 @@ public static class LaunchScene
 
     /// The toy detection, kept across scenes, knowing toys 1 to 3 (triangles in millimetres whose shapes differ),
     /// on a device whose screen density (160 dpi) is already known, so no density list is fetched.
-    public static BRILELORManager Toys()
+    public static BRILELORManager Toys(bool singleton = true)
     {
         BRILELORUtils.OverrideDPI(160f);
         var m = Obj("BRILELORManager").AddComponent<BRILELORManager>();
+        typeof(BRILELORManager).GetField("singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(m, singleton);
         m.useNewMethod = true;
         m.rods = new List<BRILELORRod>();
         Vector2[] thirdPoints = { new Vector2(20, 34.64f), new Vector2(0, 20), new Vector2(0, 90) };

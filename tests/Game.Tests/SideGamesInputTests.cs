@@ -3,11 +3,11 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// The world scene's input pieces: the input manager, the quit button, two toy emulators and the submarine.
+/// The world scene's input pieces: the input manager, the quit button, three toy emulators and the submarine.
 public class SideGamesInputTests : EngineTest
 {
     InputManager input;
-    ToyEmulator toyA, toyE;
+    ToyEmulator toyA, toyE, toyI;
     readonly List<InputManager.eGAMETYPE> changes = new List<InputManager.eGAMETYPE>();
     // World (x, y) → screen pixels for the default 2048×1536 screen and a size-5 camera at the origin.
     static Vector2 Screen(float x, float y) { return new Vector2(1024 + x * 153.6f, 768 + y * 153.6f); }
@@ -47,6 +47,7 @@ public class SideGamesInputTests : EngineTest
             Thing("Submarine", 0, 0).layer = LayerMask.NameToLayer("Submarine");
             toyA = Toy(VowelsConstants.VowelToy.A, -4);
             toyE = Toy(VowelsConstants.VowelToy.E, -2);
+            toyI = Toy(VowelsConstants.VowelToy.I, 2);
         });
         input.OnGameStateChanged += t => changes.Add(t);
         EngineHost.Step();
@@ -97,23 +98,32 @@ public class SideGamesInputTests : EngineTest
         Assert.Equal(0f, input.fExitGameCounter);
     }
 
-    [Fact]
-    public void AToyTriggersItsVowelAtTheDoorAndIsHighlightedWhileHeldInTheVacuum()
-    {
-        input.SetGameType(InputManager.eGAMETYPE.DOOR);
-        EngineHost.Tap(Screen(-4, -3));
-        Assert.Contains("triggervowel()", EngineHost.Logs);
-        Assert.False(toyA.hilight.activeSelf);
+    static Color Tint(ToyEmulator toy) { return toy.GetComponent<SpriteRenderer>().color; }
 
+    [Fact]
+    public void APressedToyLightsAndGreysTheOthersWhileHeldInTheVacuumAndForFiveSecondsAtTheDoor()
+    {
         input.SetGameType(InputManager.eGAMETYPE.VACCUUM);
         EngineHost.MouseDown(Screen(-2, -3));
         EngineHost.Run(6f);
         Assert.True(toyE.hilight.activeSelf);
         Assert.False(toyA.hilight.activeSelf);
+        Assert.Equal(new[] { Color.gray, Color.white, Color.gray }, new[] { toyA, toyE, toyI }.Select(Tint));
         Assert.False(InputManager.inputEnabled);
         EngineHost.MouseUp();
-        EngineHost.Step();
+        EngineHost.Run(1f);
         Assert.False(toyE.hilight.activeSelf);
+        Assert.All(new[] { toyA, toyE, toyI }, t => Assert.Equal(Color.white, Tint(t)));
         Assert.True(InputManager.inputEnabled);
+
+        input.SetGameType(InputManager.eGAMETYPE.DOOR);
+        EngineHost.Tap(Screen(-4, -3));
+        Assert.Contains("triggervowel()", EngineHost.Logs);
+        EngineHost.Run(1f);
+        Assert.True(toyA.hilight.activeSelf);
+        Assert.Equal(new[] { Color.white, Color.gray, Color.gray }, new[] { toyA, toyE, toyI }.Select(Tint));
+        EngineHost.Run(5f);
+        Assert.False(toyA.hilight.activeSelf);
+        Assert.All(new[] { toyA, toyE, toyI }, t => Assert.Equal(Color.white, Tint(t)));
     }
 }

@@ -31,6 +31,18 @@ public class ToyLettersDetectionTests : ToyLettersTest
     }
 
     [Fact]
+    public void AToyLiftedWithinTheDelayIsNotReported()
+    {
+        PlayerPrefs.SetInt(BRILELORManager.PLAY_MODE_KEY, 1);
+        Manager();
+        Down(0, Place(Rod(3), new Vector2(40, 40)));
+        EngineHost.Run(0.03f);
+        Up(0, 1, 2);
+        EngineHost.Run(0.2f);
+        Assert.Empty(detected);
+    }
+
+    [Fact]
     public void ASideJustOutsideTheAllowedErrorIsNotARodForThreeContactsOrTwo()
     {
         PlayerPrefs.SetInt(BRILELORManager.PLAY_MODE_KEY, 1);

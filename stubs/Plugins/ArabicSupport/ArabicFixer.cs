@@ -9,7 +9,8 @@ namespace ArabicSupport
         /// <summary>
         /// Returns the text in the order a left-to-right renderer must draw it: on each line every
         /// Arabic run (Arabic letters with the spaces, punctuation and numbers between and after
-        /// them) is reversed, numbers keeping their digit order and brackets mirrored. Other text is
+        /// them, and the closing brackets of the brackets it opens) is reversed, letters keeping
+        /// their marks after them, numbers their digit order, and brackets mirrored. Other text is
         /// left as it is. Without showTashkeel the Arabic diacritics are dropped; with
         /// useHinduNumbers the digits of Arabic runs become Arabic-Indic digits.
         /// </summary>
@@ -43,10 +44,14 @@ namespace ArabicSupport
                     continue;
                 }
                 // The run goes on through Arabic letters, digits and neutral characters, and ends at
-                // its last Arabic letter or digit.
-                int end = i;
+                // its last Arabic letter or digit, or at the closing bracket of a bracket it opened.
+                int end = i, open = 0;
                 for (int j = i; j < text.Length && !IsOtherStrong(text[j]); j++)
                 {
+                    if ("([{<".IndexOf(text[j]) >= 0)
+                        open++;
+                    else if (")]}>".IndexOf(text[j]) >= 0 && open-- > 0)
+                        end = j;
                     if (IsArabic(text[j]) || char.IsDigit(text[j]))
                         end = j;
                 }
@@ -73,8 +78,11 @@ namespace ArabicSupport
                 }
                 else
                 {
-                    tokens.Add(Mirror(run[i]).ToString());
-                    i++;
+                    // A letter keeps its marks (tashkeel) after it.
+                    int start = i++;
+                    while (i < run.Length && IsTashkeel(run[i]))
+                        i++;
+                    tokens.Add(Mirror(run[start]) + run.Substring(start + 1, i - start - 1));
                 }
             }
             tokens.Reverse();
