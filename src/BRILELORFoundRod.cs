@@ -124,12 +124,11 @@ public class BRILELORFoundRod
     private void CalculateOrderDistances() {
         dmax = Mathf.Max(dab, dbc, dca);
         dmin = Mathf.Min(dab, dbc, dca);
-        // Picks whichever of the three distances is neither the largest nor the smallest; with
-        // ties (e.g. 5, 5, 8) it may equal dmin or dmax.
-        dmed = (dab == dmax || dab == dmin) ? ((dbc == dmax || dbc == dmin) ? dca : dbc) : dab;
+        // The median of the three distances; with ties (e.g. 5, 5, 8) it is the tied value (5).
+        dmed = Mathf.Max(Mathf.Min(dab, dbc), Mathf.Min(Mathf.Max(dab, dbc), dca));
 
         // Names each point by the two sides meeting at it, e.g. dab smallest and dbc middle puts b
-        // between the shortest and middle sides; the else also catches tied distances.
+        // between the shortest and middle sides; with tied distances the first matching branch wins.
         if (dab == dmin && dbc == dmed) {
             pMinMed = b;
             pMedMax = c;
@@ -282,21 +281,26 @@ public class BRILELORFoundRod
         // Tries every way to fill only the lost points from free touches; the first pick the rod
         // accepts wins and adopts its finger ids.
         List<List<Touch>> pickList = availableTouches.Combinations(missingTouches);
-        foreach (List<Touch> pick in pickList) {
-            int j = 0;
-            // j advances only for missing slots, so pick entries fill the gaps in a, b, c order.
-            BRILELORPossibleRod possibleRod = rod.FindRodFromTouches(
-                (aTouchIndex >= 0) ? InputUtils.GetTouchFromFingerId(aTouchIndex) : pick[j++],
-                (bTouchIndex >= 0) ? InputUtils.GetTouchFromFingerId(bTouchIndex) : pick[j++],
-                (cTouchIndex >= 0) ? InputUtils.GetTouchFromFingerId(cTouchIndex) : pick[j++]);
+        try {
+            foreach (List<Touch> pick in pickList) {
+                int j = 0;
+                // j advances only for missing slots, so pick entries fill the gaps in a, b, c order.
+                BRILELORPossibleRod possibleRod = rod.FindRodFromTouches(
+                    (aTouchIndex >= 0) ? InputUtils.GetTouchFromFingerId(aTouchIndex) : pick[j++],
+                    (bTouchIndex >= 0) ? InputUtils.GetTouchFromFingerId(bTouchIndex) : pick[j++],
+                    (cTouchIndex >= 0) ? InputUtils.GetTouchFromFingerId(cTouchIndex) : pick[j++]);
 
-            if (possibleRod != null) {
-                aTouchIndex = possibleRod.foundRod.aTouchIndex;
-                bTouchIndex = possibleRod.foundRod.bTouchIndex;
-                cTouchIndex = possibleRod.foundRod.cTouchIndex;
-                phase = TouchPhase.Moved;
-                return;
+                if (possibleRod != null) {
+                    aTouchIndex = possibleRod.foundRod.aTouchIndex;
+                    bTouchIndex = possibleRod.foundRod.bTouchIndex;
+                    cTouchIndex = possibleRod.foundRod.cTouchIndex;
+                    phase = TouchPhase.Moved;
+                    return;
+                }
             }
+        }
+        catch (System.InvalidOperationException) {
+            // An assigned finger disappeared suddenly; UpdateTouch clears it just after.
         }
     }
 

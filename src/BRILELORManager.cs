@@ -322,10 +322,9 @@ public class BRILELORManager : MonoBehaviour {
 				var d3 = (p3-p1).magnitude * BRILELORUtils.PIXELS_TO_MILLIMETERS;
 				var max = Mathf.Max(d1,d2,d3);
 				var min = Mathf.Min(d1,d2,d3);
-				// The median is the one side that is neither the longest nor the shortest. With
-				// sides 10, 20 and 30 mm, d1 = 20 fails both tests, so med = d1 = 20. If two sides
-				// are equal, the first one not equal to max or min is taken, or d3.
-				var med = (d1 == max || d1 == min) ? ((d2 == max || d2 == min) ? d3 : d2) : d1;
+				// The median is the middle side: with sides 10, 20 and 30 mm, med = 20. If two sides
+				// are equal, it is the tied value.
+				var med = Mathf.Max(Mathf.Min(d1, d2), Mathf.Min(Mathf.Max(d1, d2), d3));
 				
 				foreach (BRILELORRod rod in rods.FindAll(obj => !obj.twoTouchPoints))
 				{

@@ -69,9 +69,8 @@ public class BRILELORRod
 
 		dMax = Mathf.Max(d12, d23, d31);
 		dMin = Mathf.Min(d12, d23, d31);
-		// Picks whichever side is neither the max nor the min. With ties (two equal sides) it can
-		// return a side equal to max or min, which still gives the right median value.
-		dMed = d12 == dMax || d12 == dMin ? (d23 == dMax || d23 == dMin ? d31 : d23) : d12;
+		// The median of the three sides; with ties (two equal sides) it equals the tied value.
+		dMed = Mathf.Max(Mathf.Min(d12, d23), Mathf.Min(Mathf.Max(d12, d23), d31));
 
 		// Interior angles in degrees from the unit-vector dot product; a zero-length side
 		// normalises to zero and gives 90.
@@ -142,7 +141,7 @@ public class BRILELORRod
 		dMin = Mathf.Min(d12, d23, d31);
 		// Sorting sides by length makes the match independent of which finger lands on which rod
 		// corner.
-		dMed = d12 == dMax || d12 == dMin ? (d23 == dMax || d23 == dMin ? d31 : d23) : d12;
+		dMed = Mathf.Max(Mathf.Min(d12, d23), Mathf.Min(Mathf.Max(d12, d23), d31));
 
 		float absMaxErr = Mathf.Abs(dMax - this.dMax);
 		float absMinErr = Mathf.Abs(dMin - this.dMin);
@@ -170,12 +169,12 @@ public class BRILELORRod
 		Vector2 a = touchA.position;
 		Vector2 b = touchB.position;
 
-		float dAB = (a - b).magnitude * BRILELORUtils.PIXELS_TO_MILLIMETERS;
+		// Raw pixel distance, so the ratio below is millimetres per pixel.
+		float dAB = (a - b).magnitude;
 
 		// linear transformation
 		float potentialPixToMillimeter = dMax / dAB;
-		// Example: at 2x the real scale, ratio 0.5 gives a dpiUsed of 50.8 per millimetre-based
-		// unit, i.e. 25.4 / ratio.
+		// Example: a 50.8 mm side 200 pixels long gives 0.254 mm per pixel, so a dpiUsed of 100.
 		dpiUsed = 25.4f / potentialPixToMillimeter;
 
 		dAB *= potentialPixToMillimeter;
@@ -203,7 +202,7 @@ public class BRILELORRod
 		Vector2 c = touchC.position;
 
 		float d12, d23, d31;
-		// Raw pixel distances here, unlike the two-touch overload, so the averaged ratio is
+		// Raw pixel distances here, as in the two-touch overload, so the averaged ratio is
 		// millimetres per pixel directly.
 		d12 = (a - b).magnitude;
 		d23 = (b - c).magnitude;
@@ -212,7 +211,7 @@ public class BRILELORRod
 		float dMax, dMin, dMed;
 		dMax = Mathf.Max(d12, d23, d31);
 		dMin = Mathf.Min(d12, d23, d31);
-		dMed = d12 == dMax || d12 == dMin ? (d23 == dMax || d23 == dMin ? d31 : d23) : d12;
+		dMed = Mathf.Max(Mathf.Min(d12, d23), Mathf.Min(Mathf.Max(d12, d23), d31));
 
 		// linear transformation
 		float potentialPixToMillimeter = (this.dMax / dMax + this.dMin / dMin + this.dMed / dMed) / 3f;

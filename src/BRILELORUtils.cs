@@ -75,11 +75,11 @@ public static class BRILELORUtils
 			_approxMultiplier    = PlayerPrefs.GetFloat(APPROX_MULTIPLIER_KEY, 1f);
 			_enablePhaseCheck    = PlayerPrefs.GetInt(ENABLE_PHASE_CHECK_KEY, -1);
 
-			if (_actualDPI < 0f)
+			if (_actualDPI <= 0f)
 			{
 				// Screen.dpi can be 0 on some devices, which would make PIXELS_TO_MILLIMETERS
-				// infinite.
-				_actualDPI = Screen.dpi;
+				// infinite; Android's default density, 160, stands in for it then.
+				_actualDPI = Screen.dpi > 0f ? Screen.dpi : 160f;
 			}
 
 			float startTime = Time.realtimeSinceStartup;
@@ -103,6 +103,8 @@ public static class BRILELORUtils
 				// Bundled copy used when the request failed or did not finish in time.
 				jsonText = Resources.Load<TextAsset>(PPI_LIST_RESOURCES_PATH).text;
 			}
+			// Releases the request, and stops its download when it was given up.
+			req.Dispose();
 
 			float dpiFound = -1f;
 			float approxMultFound = -1f;
@@ -279,7 +281,10 @@ public static class BRILELORUtils
             for (int j = i + 1; j < list.Count; j++)
             {
                 if (list[i].Equals(list[j]))
+                {
                     duplicates.Add(list[i]);
+                    break;
+                }
             }
         }
 

@@ -42,6 +42,15 @@ public class ToyLettersCalibrationTests : ToyLettersTest
     }
 
     [Fact]
+    public void AScreenThatReportsNoDpiIsTakenAtTheDefaultDensity()
+    {
+        EngineHost.SetScreen(2048, 1536, 0f);
+        Manager(listen: false);
+        Assert.Equal(160f, BRILELORUtils.actualDPI);
+        Assert.Equal(160f, PlayerPrefs.GetFloat(BRILELORUtils.DEVICE_PPI_KEY));
+    }
+
+    [Fact]
     public void AListThatDoesNotAnswerIsGivenUpAfterTwoSeconds()
     {
         var server = new TcpListener(IPAddress.Loopback, 0);

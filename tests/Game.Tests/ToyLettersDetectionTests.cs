@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -140,6 +141,56 @@ public class ToyLettersDetectionTests : ToyLettersTest
         Assert.Equal(1, removed);
         EngineHost.Step();
         Assert.Empty(manager.currentRods);
+
+        // A two-contact toy is matched on its longest side and reports the dpi it was seen at.
+        manager.rods[2].twoTouchPoints = true;
+        dpiSeen = 0f;
+        Down(0, points[0], points[1]);
+        EngineHost.Step();
+        Assert.Equal(300f, dpiSeen, 1);
+    }
+
+    [Fact]
+    public void ARodWhoseTwoLongestSidesAreEqualIsFound()
+    {
+        PlayerPrefs.SetInt(BRILELORManager.PLAY_MODE_KEY, 1);
+        BRILELORManager manager = Manager();
+        manager.rods[2] = new BRILELORRod { name = "i", number = 3, p1 = Vector2.zero, p2 = new Vector2(20, 60), p3 = new Vector2(40, 0) };
+        manager.InitRods();
+        Vector2[] points = Place(manager.rods[2], new Vector2(40, 40));
+        points[1].x += 1f;
+        Down(0, points);
+        EngineHost.Run(0.2f);
+        Assert.Equal(new[] { "i" }, detected.Select(Names));
+    }
+
+    [Fact]
+    public void AFingerVanishingWhileAnotherPointIsLostOnlyDropsThatPoint()
+    {
+        PlayerPrefs.SetInt(BRILELORManager.PLAY_MODE_KEY, 1);
+        BRILELORManager manager = Manager(newMethod: true);
+        Down(0, Place(Rod(3), new Vector2(40, 40)));
+        EngineHost.Step();
+        BRILELORFoundRod rod = manager.currentRods.Single();
+        Up(0);
+        EngineHost.Step();
+        // Finger 2 goes while the manager misses those frames, so to it the finger vanishes.
+        manager.enabled = false;
+        Up(2);
+        EngineHost.Run(0.05f);
+        manager.enabled = true;
+        EngineHost.TouchDown(3, new Vector2(1800, 1400));
+        EngineHost.Step();
+        Assert.Equal(new[] { 1 }, rod.fingerIds);
+        Assert.Contains(rod, manager.currentRods);
+    }
+
+    [Fact]
+    public void RemovingDuplicatesKeepsOneCopyOfEachValue()
+    {
+        var list = new List<int> { 1, 2, 1, 1, 3, 2 };
+        list.RemoveDuplicates();
+        Assert.Equal(new[] { 1, 3, 2 }, list);
     }
 
     [Fact]
