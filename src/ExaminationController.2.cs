@@ -1032,7 +1032,7 @@ public class ExaminationController : MonoBehaviour {
 
   /// <summary>
   /// Punch plays, then the step waits again for either "p_nch" letter: the i rod (3) runs FillPinch
-  /// and the u rod (4) runs FillPunch again.
+  /// and the u rod (5) runs FillPunch again.
   /// </summary>
   public IEnumerator FillPunch() {
     wordWithBlanks.text = string.Empty;
@@ -1045,7 +1045,7 @@ public class ExaminationController : MonoBehaviour {
     AudioSourceTypeUtils.PlayOneShotControlled(DoctorAudioManager.instance.source, sndWrongAnswer);
     List<WaitingAction> waitingActions = new List<WaitingAction>();
     waitingActions.Add(new WaitingAction(3, this.FillPinch, FillPinch(), "FillPinch"));
-    waitingActions.Add(new WaitingAction(4, this.FillPunch, FillPunch(), "FillPunch"));
+    waitingActions.Add(new WaitingAction(5, this.FillPunch, FillPunch(), "FillPunch"));
     StartCoroutine(WaitFor(waitingActions, "p_nch", InstrumentType.Tweezer));
   }
 

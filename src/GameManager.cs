@@ -142,11 +142,11 @@ public class GameManager : MonoBehaviour
         yield return new WaitForSeconds(0);
         GettableComponent<PositionTweenable>.Get(hat).TweenYPosition(hatTargetOut, 1f, 0f, iTween.EaseType.easeOutQuad);
         yield return new WaitForSeconds(1f);
-        // The first word accepts two rods: rod 3 continues to pinch, and rod 4 takes the punch
-        // detour, which comes back here.
+        // The first word accepts two rods: rod 3 (i) continues to pinch, and rod 5 (u) takes the
+        // punch detour, which comes back here.
         List<WaitingAction> actions = new List<WaitingAction>();
         actions.Add(new WaitingAction(3, FillPinch));
-        actions.Add(new WaitingAction(4, FillPunch));
+        actions.Add(new WaitingAction(5, FillPunch));
         // The <b> tags are TextMesh Pro rich text, so one letter shows in bold.
         StartCoroutine(WaitFor(actions, "p_n<b>c</b>h", InstrumentType.None));
     }
@@ -232,6 +232,9 @@ public class GameManager : MonoBehaviour
         // Subscribing before the tray and word animate in lets a rod placed during the roughly 1.6
         // s slide-in count straight away.
         BRILELORManager.instance.OnRodsDetected += HandleRodsDetected;
+        // The hint timer counts from the end of the 1.6 s slide-in; started here, it is cancelled
+        // by the StopHints of a match made during the slide-in.
+        Invoke("GiveHints", 1.6f + delayBeforeHints);
 
         tray.ShowInstrument(instrumentType);
         tray.GetOrAddComponent<PositionTweenable>().TweenXPosition(trayTargetIn, 0.5f, 0f, iTween.EaseType.linear);
@@ -239,8 +242,6 @@ public class GameManager : MonoBehaviour
         word.GetOrAddComponent<PositionTweenable>().TweenYPosition(wordTargetIn, 1f, 0f, iTween.EaseType.easeOutBounce);
         yield return new WaitForSeconds(0.8f);
         tray.openVowelsTray(VowelsTrayPosition.Top);
-        // Starts the hint timer only after the word and the vowel tray are in place.
-        Invoke("GiveHints", delayBeforeHints);
     }
 
     /// <summary>
@@ -325,7 +326,7 @@ public class GameManager : MonoBehaviour
         AudioSourceTypeUtils.PlayOneShotControlled(AudioManager.instance.source, sndWrongAnswer);
         List<WaitingAction> actions = new List<WaitingAction>();
         actions.Add(new WaitingAction(3, FillPinch));
-        actions.Add(new WaitingAction(4, FillPunch));
+        actions.Add(new WaitingAction(5, FillPunch));
         // This time the prompt has no bold letter.
         StartCoroutine(WaitFor(actions, "p_nch", InstrumentType.None));
     }

@@ -188,6 +188,8 @@ public class LightDisplayManager : MonoBehaviour
 			StopCoroutine ("IntroObjects");
 			StopCoroutine ("LightObject");
 			StopCoroutine ("SendItemsToSubmarine");
+			// Stopped while waiting for a toy, the handler added on HANDLE_INPUT is removed here.
+			BRILELORManager.instance.OnRodsDetected -= HandleOnRodsDetected;
 		}
 
 		return;
@@ -281,8 +283,8 @@ public class LightDisplayManager : MonoBehaviour
 				break;
 
 			case DISPLAY_STATES.HANDLE_INPUT:
-				// The handler is added here and removed on LIGHT_OBJECT, so each HANDLE_INPUT
-				// entry must be matched by one LIGHT_OBJECT or the handler gets added twice.
+				// The handler is added here and removed on LIGHT_OBJECT or by StopGame, so each
+				// HANDLE_INPUT entry must be matched by one of them or the handler gets added twice.
 				BRILELORManager.instance.OnRodsDetected += HandleOnRodsDetected;
 				break;
 

@@ -4,7 +4,8 @@ public class QuitGameButton : MonoBehaviour
 {
 	void OnMouseDown() 
 	{
-		// Input is turned off on press; in TAP_MODE the early return leaves it off.
+		// Input is turned off on press; in TAP_MODE the early return leaves it to InputManager.Update,
+		// which turns it back on at the release.
 		InputManager.inputEnabled = false;
 	}
 

@@ -29,9 +29,8 @@ public class VelocityTracker : MonoBehaviour
 		
 		_delta = p - _last;
 		_last = p;
-		// Divides the per-frame movement by the fixed timestep, not the frame time, so the value
-		// is only a true speed when frames match the fixed step.
-		_velocity = _delta / Time.fixedDeltaTime;
+		// Divides the per-frame movement by the frame time, giving units per second.
+		_velocity = _delta / Time.deltaTime;
 		
 	}
 }

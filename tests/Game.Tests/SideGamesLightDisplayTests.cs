@@ -115,5 +115,8 @@ public class SideGamesLightDisplayTests : EngineTest
         Assert.Equal(LightDisplayManager.DISPLAY_STATES.IDLE, manager.eDisplayState);
         Assert.False(manager.lstMasterDisplayObjs[0].arSpriteRenderer[0].enabled);
         Assert.Equal(0f, gradient.color.a, 2);
+        Rod(2);
+        EngineHost.Run(2f);
+        Assert.Equal(LightDisplayManager.DISPLAY_STATES.IDLE, manager.eDisplayState);
     }
 }

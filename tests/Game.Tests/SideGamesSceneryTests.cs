@@ -187,13 +187,13 @@ public class SideGamesSceneryTests : EngineTest
     }
 
     [Fact]
-    public void APeekabooFishStartsItsAnimationEveryFrameAndAVelocityTrackerMeasuresPerFixedStep()
+    public void APeekabooFishStartsItsAnimationEveryFrameAndAVelocityTrackerMeasuresPerFrame()
     {
         PeekabooBehavior.CreateComponent(Obj("Fish"), PeekabooBehavior.PeekBehavior.FISH);
         var tracker = Obj("Sub").AddComponent<VelocityTracker>();
         for (int i = 0; i < 3; i++) { tracker.transform.position += new Vector3(0.1f, 0, 0); EngineHost.Step(); }
         Assert.Equal(3, EngineHost.Logs.Count(l => l == "In FISH Behavior"));
         Assert.Equal(0.1f, tracker.delta.x, 4);
-        Assert.Equal(5f, tracker.velocity.x, 3);
+        Assert.Equal(6f, tracker.velocity.x, 3);
     }
 }

@@ -180,11 +180,13 @@ public class SideGamesSpellingTests : EngineTest
     }
 
     [Fact]
-    public void TheTimerZoomsInAndThePunchRodShakesTheSkullThenOffersPinchAgain()
+    public void TheTimerZoomsInAndTheURodPunchShakesTheSkullThenOffersPinchAgain()
     {
         EngineHost.Run(6f);
         Assert.Equal(5f, cam.orthographicSize, 2);
         Rod(4);
+        Assert.Equal("p_n<b>c</b>h", game.word.text);
+        Rod(5);
         Assert.Equal("punch", game.word.text);
         Assert.True(Printed("play punch"));
         Assert.NotEqual(Vector3.zero, game.skull.transform.position);
@@ -204,7 +206,7 @@ public class SideGamesSpellingTests : EngineTest
         Assert.True(Printed("play wrong"));
         Rod(2);
         Assert.False(Wobbling(c));
-        Rod(5);
+        Rod(4);
         Assert.True(Wobbling(c));
         Rod(3);
         EngineHost.Run(5f);
