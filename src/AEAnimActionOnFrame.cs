@@ -20,6 +20,7 @@ public abstract class AEAnimActionOnFrame : MonoBehaviour {
 		
 		if(anim == null){
 			Debug.LogWarning("No AfterEffectAnimation");
+			return;
 		}
 		
 		Init();

@@ -10,6 +10,8 @@ public static class ColorUtils
         float H, S, V;
         Color.RGBToHSV(color, out H, out S, out V);
         V -= amount;
-        return Color.HSVToRGB(H, S, V);
+        Color darkened = Color.HSVToRGB(H, S, V);
+        darkened.a = color.a;
+        return darkened;
     }
 }

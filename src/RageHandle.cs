@@ -110,7 +110,7 @@ public class Switchset
     Items.Remove(groupId);
     if (Items.Count == 0)
     {
-      ActiveItem = string.Empty;
+      _activeItem = string.Empty;
     }
   }
 }

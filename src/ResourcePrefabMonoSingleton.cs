@@ -37,7 +37,11 @@ public abstract class ResourcePrefabMonoSingleton <T> : RentazaMonoBehaviour whe
 
                 // Instantiate runs the clone's Awake before returning, so persistence is already
                 // set when _instance is assigned.
-                _instance = (T) Instantiate(Resources.Load<T>(name));
+                T prefab = Resources.Load<T>(name);
+                if(prefab != null)
+                {
+                    _instance = (T) Instantiate(prefab);
+                }
 
                 if(_instance == null)
                 {

@@ -9,8 +9,13 @@ public class Rotate : MonoBehaviour {
     float prevTime;
     public bool stopRotating;
 
+    void OnEnable() {
+        prevTime = Time.realtimeSinceStartup;
+    }
+
     void Update() {
         if (stopRotating) {
+            prevTime = Time.realtimeSinceStartup;
             return;
         }
 

@@ -151,28 +151,29 @@ public class TweenSequence : MonoBehaviour
 		iTween.Stop();
 		
 	
-		// The times count from the start of the sequence, so the waits for later steps still
-		// include the time of the skipped steps.
+		// The times count from the start of the sequence, so the chosen step's start time is
+		// taken off every wait and that step begins at once.
+		float offsetTime = offsetIndex < steps.Count ? steps[offsetIndex].startTime : 0;
 		for(int i = offsetIndex; i < steps.Count; i ++)
 		{
 			StepInfo step = steps[i];
 
 	
-			StartCoroutine(SwitchOutObjects(step));
-			StartCoroutine(SendEvent(step.startEvent, step.eventTarget, step.startTime));
-			StartCoroutine(SendEvent(step.finishedEvent, step.eventTarget, step.finishTime));
+			StartCoroutine(SwitchOutObjects(step, offsetTime));
+			StartCoroutine(SendEvent(step.startEvent, step.eventTarget, step.startTime - offsetTime));
+			StartCoroutine(SendEvent(step.finishedEvent, step.eventTarget, step.finishTime - offsetTime));
 			
 			foreach (TweenInfo tween in step.tweens)
 			{
-				StartCoroutine(ApplyTween(tween));
+				StartCoroutine(ApplyTween(tween, offsetTime));
 			}
 		}
 
 	}
 	
-	IEnumerator SwitchOutObjects(StepInfo theStep)
+	IEnumerator SwitchOutObjects(StepInfo theStep, float theOffsetTime = 0)
 	{
-		yield return new WaitForSeconds(theStep.startTime);
+		yield return new WaitForSeconds(theStep.startTime - theOffsetTime);
 			
 		foreach (GameObject go in theStep.objectsToEnable)
 		{
@@ -199,9 +200,9 @@ public class TweenSequence : MonoBehaviour
 		}
 	}
 	
-	IEnumerator ApplyTween(TweenInfo theTween)
+	IEnumerator ApplyTween(TweenInfo theTween, float theOffsetTime = 0)
 	{
-		yield return new WaitForSeconds(theTween.startTime);
+		yield return new WaitForSeconds(theTween.startTime - theOffsetTime);
 		
 		if (theTween.usePosition)
 		{

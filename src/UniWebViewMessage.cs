@@ -39,7 +39,7 @@ public struct UniWebViewMessage {
 	/// <param name="rawMessage">Raw message.</param>
 	public UniWebViewMessage(string rawMessage) : this() {
 		this.rawMessage = rawMessage;
-		var components = rawMessage.Split(new string[] {"://"},System.StringSplitOptions.None);
+		var components = rawMessage.Split(new string[] {"://"}, 2, System.StringSplitOptions.None);
 		if (components.Length >= 2) {
 				scheme = components[0];
 
@@ -48,14 +48,14 @@ public struct UniWebViewMessage {
 					rest += components[i];
 					}
 
-				var subComponents = rest.Split('?');
+				var subComponents = rest.Split(new char[] {'?'}, 2);
 				// Trailing slashes are removed, so path/to/page/ becomes path/to/page; args is
 				// created even when there is no query.
 				path = subComponents[0].TrimEnd('/');
 				args = new Dictionary<string, string>();
 				if (subComponents.Length > 1) {
 					foreach (var argsString in subComponents[1].Split('&')) {
-						var argsKeyValue = argsString.Split('=');
+						var argsKeyValue = argsString.Split(new char[] {'='}, 2);
 						// Pairs without an = are dropped, a repeated key keeps its last value, and
 						// only values are URL-unescaped, not keys.
 						if (argsKeyValue.Length>1) {

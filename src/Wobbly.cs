@@ -84,7 +84,7 @@ public class Wobbly : MonoBehaviour {
 				UpdateAmplitude (speed);
 				// Amplitude easing is linear here regardless of the chosen easeType.
 				iTween.ValueTo (gameObject, iTween.Hash ("from", speed, "to", amplitude, "speed", speedBack, "onupdate", "UpdateAmplitude", "easetype", iTween.EaseType.linear));
-				if (tmpAngle < targetAngle)
+				if (tmpAngle < 0)
 					RotateRight ();
 				else
 					RotateLeft ();
@@ -113,10 +113,11 @@ public class Wobbly : MonoBehaviour {
 	}
 
 	void OnDisable() {
-		// Stops the swing chain while disabled, but isWobbling stays true, so a later Wobble(true)
-		// does nothing until Wobble(false) is called.
+		// Stops the swing chain while disabled and clears isWobbling, so a later Wobble(true)
+		// starts it again.
 		StopAllCoroutines ();
 		iTween.Stop (gameObject);
+		isWobbling = false;
 	}
 
 	IEnumerator ActualRotate(bool left) {

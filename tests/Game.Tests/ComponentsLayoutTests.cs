@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// Sorting layers and orders, grid layout, screen scaling and right-to-left text.
+/// Sorting layers and orders, grid layout, screen scaling, right-to-left text and darkened colours.
 public class ComponentsLayoutTests : EngineTest
 {
     static SpriteRenderer Sprite(string name, Transform parent, int order = 0, float z = 0)
@@ -13,6 +13,15 @@ public class ComponentsLayoutTests : EngineTest
         s.sortingOrder = order;
         s.transform.position = new Vector3(0, 0, z);
         return s;
+    }
+
+    [Fact]
+    public void DarkenedLowersTheValueAndKeepsTheAlpha()
+    {
+        Color dark = new Color(0.8f, 0.4f, 0.4f, 0.5f).Darkened(0.2f);
+        Assert.Equal(0.6f, dark.r, 3);
+        Assert.Equal(0.3f, dark.g, 3);
+        Assert.Equal(0.5f, dark.a);
     }
 
     [Fact]

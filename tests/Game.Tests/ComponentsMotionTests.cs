@@ -50,8 +50,11 @@ public class ComponentsMotionTests : EngineTest
         Assert.Equal(2f, mover.transform.localScale.x, 3);
         Assert.Equal(new[] { "Began", "Done" }, log);
 
+        shown.SetActive(true);
         seq.PlayFromIndex(1);
-        EngineHost.Run(1f);
+        EngineHost.Run(0.1f);
+        Assert.False(shown.activeSelf);
+        EngineHost.Run(0.7f);
         seq.Interrupt();
         EngineHost.Run(2f);
         Assert.Single(log, "Done");
@@ -101,6 +104,14 @@ public class ComponentsMotionTests : EngineTest
         Assert.Equal(0f, wander.transform.position.z, 2);
         Assert.Equal(0f, scale.transform.localScale.z, 2);
         Assert.Equal(chunkAngle, Z(chunks.transform), 2);
+
+        wobbly.Wobble(true);
+        EngineHost.Run(0.2f);
+        wobbly.gameObject.SetActive(false);
+        wobbly.gameObject.SetActive(true);
+        wobbly.Wobble(true);
+        w = Range(() => Z(wobbly.transform), 3f);
+        Assert.Equal(-20f, w.min, 0); Assert.Equal(20f, w.max, 0);
     }
 
     [Fact]

@@ -700,12 +700,11 @@ public class XRayInstrumentsTests : EngineTest
         Move(s, new Vector2(4.15f, 0));
         Assert.True(needle.attachedTarget);
         EngineHost.TouchUp(0);
-        EngineHost.Run(0.9f);
-        Assert.False(injection.activeSelf);
-        EngineHost.Run(0.2f);
+        EngineHost.Run(0.1f);
         Assert.True(injection.activeSelf);
+        EngineHost.Run(1.9f);
         Assert.False(needle.alreadyTriggeredNextStepAfterDoneWithThis);
-        EngineHost.Run(1.1f);
+        EngineHost.Run(0.2f);
         Assert.True(needle.alreadyTriggeredNextStepAfterDoneWithThis);
     }
 
