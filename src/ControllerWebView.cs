@@ -74,6 +74,8 @@ public class ControllerWebView : MonoBehaviour {
 				webView.autoShowWhenLoadComplete = true;
 			}
 
+			// Subscribed once, so no second copy refuses the close that the first one accepted.
+			webView.OnWebViewShouldClose -= OnWebViewShouldClose;
 			webView.OnWebViewShouldClose += OnWebViewShouldClose;
 			isFirstInit = false;
 			
@@ -97,7 +99,8 @@ public class ControllerWebView : MonoBehaviour {
 	private IEnumerator FillCache(string targetURL, string cacheKey) {
 		WWW www = new WWW(targetURL);
 		yield return (www);
-		PlayerPrefs.SetString(cacheKey, www.text);
+		// A failed or empty answer keeps the page stored before.
+		if(string.IsNullOrEmpty(www.error) && !string.IsNullOrEmpty(www.text)) PlayerPrefs.SetString(cacheKey, www.text);
 	}
 
 	public void OnLoadComplete( UniWebView webView, bool success, string errorMessage ) {

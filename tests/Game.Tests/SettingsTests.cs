@@ -396,6 +396,27 @@ public class SettingsTests : EngineTest
     }
 
     [Fact]
+    public void BackKeyClosesTheNativeViewWhenNewAndWhenShownAgainAfterAHide()
+    {
+        EngineHost.Build(Scene);
+        EngineHost.Step();
+        string url = Page("<p>page</p>");
+        web.Show(url);
+        EngineHost.Step();
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.Step();
+        Assert.Null(web.GetComponent<UniWebView>());
+
+        web.Show(url);
+        web.Hide();
+        web.Show(url);
+        EngineHost.Step();
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.Step();
+        Assert.Null(web.GetComponent<UniWebView>());
+    }
+
+    [Fact]
     public void CachedPageFallsBackToTheDefaultHtmlAndIsRefreshedOnline()
     {
         EngineHost.Build(Scene);
