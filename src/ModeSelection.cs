@@ -42,8 +42,9 @@ public abstract class ModeSelection : MonoSingleton<ModeSelection>
         }
         else
         {
-            // This screen is hidden while unlocking, and cancelling the unlock shows it again.
-            UnlockScreen.instance.GoToScreen(RaiseSuccessCallback, BackToModeSelection);
+            // This screen is hidden while unlocking, and cancelling the unlock shows it again; a
+            // completed unlock sets toy play before reporting success.
+            UnlockScreen.instance.GoToScreen(delegate { BRILELORManager.instance.toyMode = true; RaiseSuccessCallback(); }, BackToModeSelection);
             Hide();
         }
     }

@@ -62,6 +62,48 @@ public class LaunchModeTests : EngineTest
     }
 }
 
+/// The title's play-mode screen, whose toy choice while locked goes through the unlock screen.
+public class LaunchModeSelectionTests : EngineTest
+{
+    class Choice : ModeSelection
+    {
+        protected override void Show() { }
+        protected override void Hide() { }
+        public void Toys() { ToyButtonClicked(); }
+    }
+
+    [Fact]
+    public void ToysWhileLockedSetToyPlayOnceTheUnlockIsDone()
+    {
+        BRILELORManager alternative = null;
+        UnlockScreen unlock = null;
+        Choice choice = null;
+        EngineHost.Build(() =>
+        {
+            Camera();
+            Toys();
+            alternative = Toys(singleton: false);
+            unlock = Unlock(alternative);
+            choice = Obj("choice").AddComponent<Choice>();
+        });
+        EngineHost.Step();
+        int succeeded = 0;
+        choice.GoToScreen(() => succeeded++);
+        choice.Toys();
+        Assert.True(unlock.open);
+        EngineHost.Step();
+        for (int n = 3; n > 0; n--)
+        {
+            PlaceToy(alternative, n, 160f);
+            EngineHost.Run(0.1f);
+            LiftToys();
+            EngineHost.Run(0.1f);
+        }
+        Assert.Equal(1, succeeded);
+        Assert.True(BRILELORManager.instance.toyMode);
+    }
+}
+
 public class LaunchUnlockTests : EngineTest
 {
     BRILELORManager toys;
