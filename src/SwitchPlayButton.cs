@@ -235,13 +235,13 @@ public class SwitchPlayButton : MonoBehaviour {
 
     public static void UnactivateInstance () {
         if (instance != null) {
-            instance.Hide();
+            instance.Unactivate();
         }
     }
 
     public static void ActivateInstance () {
         if (instance != null) {
-            instance.Show();
+            instance.Activate();
         }
     }
 

@@ -286,6 +286,24 @@ public class LaunchSwitchTests : EngineTest
     }
 
     [Fact]
+    public void UnactivateAndActivateOnlyTurnTheClicksOffAndOn()
+    {
+        PlayerPrefs.SetInt("PlayModeSelected", 1);
+        Build();
+        SwitchPlayButton.UnactivateInstance();
+        Assert.False(button.GetComponent<Collider>().enabled);
+        EngineHost.Run(1.3f);
+        Assert.True(button.GetComponent<Collider>().enabled);
+
+        SwitchPlayButton.HideInstance();
+        EngineHost.Run(1.1f);
+        SwitchPlayButton.ActivateInstance();
+        EngineHost.Run(1.1f);
+        Assert.True(button.GetComponent<Collider>().enabled);
+        Assert.Equal(Vector3.zero, button.transform.localPosition);
+    }
+
+    [Fact]
     public void LockedAClickOpensTheUnlockScreenAndOnlyAChosenModeShowsTheButton()
     {
         PlayerPrefs.SetInt("PlayModeSelected", 1);
