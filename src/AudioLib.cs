@@ -17,6 +17,7 @@ public class AudioLib : MonoBehaviour
 	/// undelayed PlayAssistantVO.
 	/// </summary>
 	private float assistantVOSourceIsFreeAgainAtTime = 0.0f;
+	private IEnumerator assistantVODelayedCoroutine;
 	[HideInInspector]
 	public float timeCompletingWaitingRoomAfterSelectionVO;
 
@@ -403,11 +404,11 @@ public class AudioLib : MonoBehaviour
 			}
 			else
 			{
-				// A new iterator instance matches no running coroutine. The stop by name below
-				// matches nothing either, because the coroutine is started from an IEnumerator.
-				StopCoroutine(PlayAssistantVODelayedCoroutine(null, 0.0f));
+				// The pending line is stopped by the iterator it was started with. The stop by name
+				// below matches nothing, because the coroutine is started from an IEnumerator.
+				if (assistantVODelayedCoroutine != null) StopCoroutine(assistantVODelayedCoroutine);
 				StopCoroutine("PlayAssistantVODelayedCoroutine");
-				StartCoroutine(PlayAssistantVODelayedCoroutine(clip, 0.5f));
+				StartCoroutine(assistantVODelayedCoroutine = PlayAssistantVODelayedCoroutine(clip, 0.5f));
 			}
 		}
 	}

@@ -76,7 +76,8 @@ public class BilingualLocalizableAudioClip : LocalizableAudioClip
                 }
                 else
                 {
-                    // Subscribe to global localization event
+                    // Subscribe to global localization event, once.
+                    SecondaryLocalization.OnLanguageChanged -= Reset;
                     SecondaryLocalization.OnLanguageChanged += Reset;
                 }
 

@@ -553,10 +553,10 @@ public class ControllerSettingsPanel : MonoBehaviour {
 		if(!hidden) {
 			parentCollider.enabled = false;
 			positionBeforeHide = clickablePanel.transform.localPosition.y;
+			// The callback runs when the tween finishes; a non-animated hide calls OnHideComplete
+			// itself.
+			this.onTrayHiddenCallback = callback;
 			if(animated) {
-				// The callback runs only when the tween finishes; a non-animated hide calls
-				// OnHideComplete itself, and that call still runs the last stored callback.
-				this.onTrayHiddenCallback = callback;
 				// Stops any running show tween by its shared name so the two cannot fight over the
 				// position.
 				iTween.StopByName(clickablePanel,"ShowHide");

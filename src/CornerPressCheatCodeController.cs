@@ -15,6 +15,8 @@ public class CornerPressCheatCodeController : MonoBehaviour
 
 	void Start () 
 	{
+		// The editor and desktop players have no touches; there the hold ends with the mouse button.
+		isEditor = !Application.isMobilePlatform;
 	}
 	
 	void Update () 
@@ -39,8 +41,8 @@ public class CornerPressCheatCodeController : MonoBehaviour
 
 			if (Input.GetMouseButtonDown(0) || Input.GetMouseButton(0))
 			{
-				// pressTime is reset whenever there are no touches, so the hold only builds up
-				// while touching.
+				// On a device pressTime is reset whenever there are no touches, so the hold only
+				// builds up while touching.
 				if(validAreaForCheat && Time.time > pressTime+0.25f)
 				{
 					if(Input.mousePosition.x < Screen.width*0.5f)
@@ -55,9 +57,7 @@ public class CornerPressCheatCodeController : MonoBehaviour
 			}
 		}
 
-		// isEditor is never set, so in the editor with no touches this runs every frame and keeps
-		// resetting pressTime.
-		if ((isEditor && Input.GetMouseButtonUp(0)) || Input.touchCount < 1)
+		if ((isEditor && Input.GetMouseButtonUp(0)) || (!isEditor && Input.touchCount < 1))
 		{
 			pressTime = Time.time;
 			validAreaForCheat = false;

@@ -115,6 +115,7 @@ public class IntroSceneController : MonoBehaviour
             // Time is measured from Start, so the logo delay counts toward the wait.
             if ((Time.time > offsetTime + minDelayAllowingTaps) && Input.GetMouseButtonDown(0))
             {
+                CancelInvoke("HideLogoAndPlayIntro");
                 afterEffectAnimation.Stop();
                 audioSource.Stop();
                 TriggerNextScene(1f);

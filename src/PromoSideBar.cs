@@ -37,10 +37,12 @@ public class PromoSideBar : MonoBehaviour {
 		tween.@from = transform.localPosition;
 		tween.to = transform.localPosition + (Vector3.right * 100f);
 		LocalizeText();
-		// Text is re-localized on every language change.
-		Localization.OnLanguageChanged += delegate(){
-			LocalizeText();
-		};
+		// Text is re-localized on every language change, until the bar is destroyed.
+		Localization.OnLanguageChanged += LocalizeText;
+	}
+
+	private void OnDestroy() {
+		Localization.OnLanguageChanged -= LocalizeText;
 	}
 
 	private void LocalizeText() {

@@ -180,8 +180,8 @@ public class WaitingRoomController : MonoBehaviour {
 
 		if (camAlreadyZoomedIn || GameSettings.beenToWaitingRoom)
 		{
-			StopCoroutine(MoveAndZoomCamCoroutineWaitingRoom());
-			StartCoroutine(MoveAndZoomCamCoroutineWaitingRoom());
+			StopCoroutine("MoveAndZoomCamCoroutineWaitingRoom");
+			StartCoroutine("MoveAndZoomCamCoroutineWaitingRoom");
 		}
 
 	}
@@ -424,8 +424,8 @@ public class WaitingRoomController : MonoBehaviour {
 		// instead.
 		if (camAlreadyZoomedIn || GameSettings.beenToWaitingRoom || currentState == State.waitingRoom || currentState == State.modeSelection)
 		{
-			StopCoroutine(MoveAndZoomCamCoroutineWaitingRoom());
-			StartCoroutine(MoveAndZoomCamCoroutineWaitingRoom());
+			StopCoroutine("MoveAndZoomCamCoroutineWaitingRoom");
+			StartCoroutine("MoveAndZoomCamCoroutineWaitingRoom");
 		}
 		
 		
@@ -919,7 +919,7 @@ public class WaitingRoomController : MonoBehaviour {
 			yield return new WaitForSeconds(0.5f);
 		}
 		
-		StartCoroutine(MoveAndZoomCamCoroutineWaitingRoom());
+		StartCoroutine("MoveAndZoomCamCoroutineWaitingRoom");
 
 	}
 
@@ -943,7 +943,7 @@ public class WaitingRoomController : MonoBehaviour {
 
 		yield return new WaitForSeconds(switchDelay);
 
-		StopCoroutine(MoveAndZoomCamCoroutineWaitingRoom());
+		StopCoroutine("MoveAndZoomCamCoroutineWaitingRoom");
 		GameSettings.beenToWaitingRoom = true;
 		// The level was loaded with allowSceneActivation off in HandlePatientButtonPress; this is
 		// the only place it is released, after the curtain has had its 2 seconds to close.

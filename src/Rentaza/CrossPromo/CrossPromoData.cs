@@ -125,9 +125,8 @@ namespace Rentaza.CrossPromo
 
 		void Update ()
 		{
-			// Runs every frame once both downloads finish, so the hero order is shuffled again
-			// each frame.
-			if (promotionDataHasDownloaded && mainDataHasDownloaded)
+			// Runs once both downloads finish, so the hero order is shuffled once.
+			if (!dataHasDownloaded && promotionDataHasDownloaded && mainDataHasDownloaded)
 			{
 				RandomizeHeroOrder ();
 				dataHasDownloaded = true;
@@ -141,9 +140,9 @@ namespace Rentaza.CrossPromo
 
 			for (int i = heroApps.Count - 1; i > 0; i--)
 			{
-				// Random.Range with ints excludes the upper bound, so index i never swaps with
-				// itself; with 3 apps i=2 picks 0 or 1.
-				int rnd = Random.Range (0, i);
+				// Random.Range with ints excludes the upper bound, so i + 1 lets index i stay in
+				// place; with 3 apps i=2 picks 0, 1 or 2.
+				int rnd = Random.Range (0, i + 1);
 				AppData temp = heroApps[rnd];
 				heroApps[rnd] = heroApps[i];
 				heroApps[i] = temp;

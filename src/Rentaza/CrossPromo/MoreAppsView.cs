@@ -283,10 +283,9 @@ namespace Rentaza.CrossPromo
 
             if (disableViewWhileNotInUse)
             {
-                // After the first push these objects are never disabled again; they stay active
-                // from here on.
-                topBarObject.SetActive(true);
-                verticalScrollObject.SetActive(true);
+                // Disabled again off screen until the next Push.
+                topBarObject.SetActive(false);
+                verticalScrollObject.SetActive(false);
             }
             state = State.Pulled;
         }
