@@ -62,6 +62,48 @@ public class LaunchModeTests : EngineTest
     }
 }
 
+/// The title's play-mode screen, whose toy choice while locked goes through the unlock screen.
+public class LaunchModeSelectionTests : EngineTest
+{
+    class Choice : ModeSelection
+    {
+        protected override void Show() { }
+        protected override void Hide() { }
+        public void Toys() { ToyButtonClicked(); }
+    }
+
+    [Fact]
+    public void ToysWhileLockedSetToyPlayOnceTheUnlockIsDone()
+    {
+        BRILELORManager alternative = null;
+        UnlockScreen unlock = null;
+        Choice choice = null;
+        EngineHost.Build(() =>
+        {
+            Camera();
+            Toys();
+            alternative = Toys(singleton: false);
+            unlock = Unlock(alternative);
+            choice = Obj("choice").AddComponent<Choice>();
+        });
+        EngineHost.Step();
+        int succeeded = 0;
+        choice.GoToScreen(() => succeeded++);
+        choice.Toys();
+        Assert.True(unlock.open);
+        EngineHost.Step();
+        for (int n = 3; n > 0; n--)
+        {
+            PlaceToy(alternative, n, 160f);
+            EngineHost.Run(0.1f);
+            LiftToys();
+            EngineHost.Run(0.1f);
+        }
+        Assert.Equal(1, succeeded);
+        Assert.True(BRILELORManager.instance.toyMode);
+    }
+}
+
 public class LaunchUnlockTests : EngineTest
 {
     BRILELORManager toys;
@@ -241,6 +283,24 @@ public class LaunchSwitchTests : EngineTest
         EngineHost.Run(1f);
         Assert.Equal(button.currentMode.localPosition, button.toysContent.transform.localPosition);
         Assert.Equal(Color.white, button.toysContent.GetComponent<UITexture>().color);
+    }
+
+    [Fact]
+    public void UnactivateAndActivateOnlyTurnTheClicksOffAndOn()
+    {
+        PlayerPrefs.SetInt("PlayModeSelected", 1);
+        Build();
+        SwitchPlayButton.UnactivateInstance();
+        Assert.False(button.GetComponent<Collider>().enabled);
+        EngineHost.Run(1.3f);
+        Assert.True(button.GetComponent<Collider>().enabled);
+
+        SwitchPlayButton.HideInstance();
+        EngineHost.Run(1.1f);
+        SwitchPlayButton.ActivateInstance();
+        EngineHost.Run(1.1f);
+        Assert.True(button.GetComponent<Collider>().enabled);
+        Assert.Equal(Vector3.zero, button.transform.localPosition);
     }
 
     [Fact]
