@@ -511,9 +511,9 @@ public class DoctorInstrument : MonoBehaviour {
 	
 	public void InitTouch(int ind) {
 		fingerId = ind;
-		// textMesh is never assigned in this class, so this line throws unless something else sets
-		// it.
-		textMesh.text = fingerId.ToString();
+		// The finger number shows on the instrument's TextMesh label, where it has one.
+		textMesh = GetComponentInChildren<TextMesh>();
+		if(textMesh != null) textMesh.text = fingerId.ToString();
 	}
 	
 	TextMesh textMesh;
@@ -561,7 +561,7 @@ public class DoctorInstrument : MonoBehaviour {
 		
 		StopEnticeRotation();
 		
-		iTween.StopByName("scaleDownOnDrop");
+		iTween.StopByName(dragScaleContainer.gameObject, "scaleDownOnDrop");
 		// The first scale seen is kept as the rest size, so later grabs always grow to 1.25 times
 		// it, e.g. 0.8 becomes 1.0, and never compound.
 		if(_initialScale == Vector3.zero) {
@@ -576,7 +576,7 @@ public class DoctorInstrument : MonoBehaviour {
 		if(ScaleToLargeScaleAlreadyTriggered) {
 			// Stops a grow still running so it cannot override the shrink; the shrink uses the
 			// same name the grow stops, so the two never fight.
-			iTween.StopByName("scaleUpOnGrab");
+			iTween.StopByName(dragScaleContainer.gameObject, "scaleUpOnGrab");
 		}
 		ScaleToLargeScaleAlreadyTriggered = false;
 		if(_initialScale == Vector3.zero) {
@@ -599,7 +599,7 @@ public class DoctorInstrument : MonoBehaviour {
 	/// </summary>
 	void ScaleToDefaultScaleSmoothly () {
 		if(ScaleToLargeScaleAlreadyTriggered) {
-			iTween.StopByName("scaleUpOnGrab");
+			iTween.StopByName(dragScaleContainer.gameObject, "scaleUpOnGrab");
 		}
 		ScaleToLargeScaleAlreadyTriggered = false;
 		if(_initialScale == Vector3.zero) {

@@ -168,18 +168,18 @@ public class DoctorTray : MonoBehaviour {
     //------------------------------------------------------------------------------
 
     /// <summary>
-    /// Sets the used flag of every instrument in the tray.
+    /// Sets the used flag of the tray's instruments of the given type.
     /// </summary>
     /// <param name="instrumentType">Instrument type.</param>
     /// <param name="used">If set to <c>true</c> used has been set, else set to false.</param>
     public void SetinstrumentUsed(InstrumentType instrumentType, bool used) {
 
-        // Applies the flag to every non-null entry in the list.
+        // Applies the flag to every non-null entry of that type in the list.
         for (int i = 0; i < instruments.Count; i++) {
 
             var instrument = instruments[i];
 
-            if (instrument != null) {
+            if (instrument != null && instrument.instrumentType == instrumentType) {
                 instrument.used = used;
             }
         }

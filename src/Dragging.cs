@@ -40,6 +40,12 @@ public class Dragging : InteractableObject {
 	
 	int currentTouchNumber;
 
+	/// <summary>
+	/// Set by an accepted TouchDown and cleared when that touch ends, so only a touch that began
+	/// on the object moves it.
+	/// </summary>
+	bool touchBeganOnObject;
+
 	Vector3 touchStartPosition;
 	Vector3 objectStartPosition;
 	Vector3 currentTouchPosition;
@@ -52,7 +58,7 @@ public class Dragging : InteractableObject {
 
 			var touchInfo = TouchInput.GetTouchInfo(currentTouchNumber);
 			
-			if(touchInfo != null){
+			if(touchInfo != null && touchBeganOnObject){
 			
 				currentTouchPosition = touchInfo.referenceWorldPosition;
 				
@@ -83,17 +89,23 @@ public class Dragging : InteractableObject {
 				this.transform.position = theTargetPosition;
 
 				fingerIsDown = true;
+				touchBeganOnObject = touchInfo.touchState != TouchInput.TouchState.TouchUp;
 				
 			}else{
 			
 				// A lost touch clears fingerIsDown but leaves the object where it is.
 				fingerIsDown = false;
+				touchBeganOnObject = false;
 				
 			}
 			
 		}else{
 		
 			fingerIsDown = false;
+			// A touch held while dragging is off still moves the object once it is back on.
+			if(TouchInput.GetTouchInfo(currentTouchNumber) == null){
+				touchBeganOnObject = false;
+			}
 
 		}
 		
@@ -117,6 +129,7 @@ public class Dragging : InteractableObject {
 		objectStartPosition = this.transform.position;
 
 		fingerIsDown = true;
+		touchBeganOnObject = true;
 
 	}
 

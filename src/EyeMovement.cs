@@ -138,6 +138,6 @@ public class EyeMovement : MonoBehaviour
 
     public void MoveToCenter()
     {        
-        pupil.localPosition = Vector3.zero;
+        pupil.localPosition = new Vector3(0, 0, startPupilZLocalPosition);
     }
 }

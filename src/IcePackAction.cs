@@ -64,6 +64,12 @@ public class IcePackAction : InstrumentAction
             audioIsOn = false;
         }
 
+        // Entering range starts the wait for the first sound again.
+        if(audioIsOn && !audioWasOnLastFrame)
+        {
+            audioTimer = 0.5f;
+        }
+
         if(audioIsOn)
         {
             audioTimer -= Time.deltaTime;

@@ -71,7 +71,8 @@ public class Magnet : DoctorInstrument {
 			Vector3 relativePos = transform.position - targetTransform.position;
 			float angle = Mathf.Atan2(relativePos.y, relativePos.x) * Mathf.Rad2Deg;
 	    	Quaternion rotation = Quaternion.AngleAxis(angle, Vector3.forward);
-			transform.rotation = Quaternion.Lerp(transform.rotation,rotation,Time.time*0.01f);
+			// The offset applied last time is taken back before blending, so it is not added again.
+			transform.rotation = Quaternion.Lerp(transform.rotation*Quaternion.AngleAxis(12.5f, Vector3.forward),rotation,Time.time*0.01f);
 			
 			transform.localEulerAngles = new Vector3(transform.localEulerAngles.x,transform.localEulerAngles.y,transform.localEulerAngles.z-12.5f);
 		}

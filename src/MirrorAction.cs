@@ -158,10 +158,11 @@ public class MirrorAction : InstrumentAction
     }
 
     /// <summary>
-    /// Sets Finished before Update sees it so FinishRoutine does not also run.
+    /// Sets Finished and hasFinished together so Update's FinishRoutine does not also run.
     /// </summary>
     public void FinishAction()
     {
+        hasFinished = true;
         instrumentController.state = InstrumentController.State.Finished;
         StartCoroutine(FinishFromActionRoutine());
     }

@@ -38,10 +38,11 @@ public class Scalpel : DoctorInstrument {
 
 
 	/// <summary>
-	/// Can run from both drag and collision; alreadyCutOff is set, but a second call still repeats
-	/// the sounds and the completion report.
+	/// Can run from both drag and collision; only the first call cuts, so the sounds and the
+	/// completion report play once.
 	/// </summary>
 	public void CutOff(){
+		if(alreadyCutOff) return;
 		alreadyCutOff = true;
 
 		instrumentUsageCompletedAtTime = Time.time;

@@ -54,7 +54,8 @@ public class Scissors : DoctorInstrument {
 		if(opened){
 			Grass grass = ExaminationController.instance.grass;
 
-			if(grass.isFullyCut){
+			// Reported only while dragging is on; ending the step turns it off.
+			if(grass.isFullyCut && draggingSupportEnabled){
 				ExaminationController.instance.OnInstrumentActionComplete(transform.position);
 			}
 

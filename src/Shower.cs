@@ -214,6 +214,7 @@ public class Shower : MonoBehaviour
                 if (!this.hasSetNextExaminationStep)
                 {
                     this.hasSetNextExaminationStep = true;
+                    examinationController.SetEyeMovementOff(GirlExaminationObjects.FaceType.HairBugs);
                     this.examinationController.SetNextExaminationStep();
                 }
             }

@@ -67,7 +67,7 @@ public class Swab : DoctorInstrument
         }
         
         // Scrub volume follows drag speed: a delta of 5 gives 0.5, capped at 2.
-        AudioManager.instance.source.volume = Mathf.Clamp(Mathf.Abs(Mathf.Max(gesture.deltaPosition.x, gesture.deltaPosition.y)) / 10,0f,2f);
+        AudioManager.instance.source.volume = Mathf.Clamp(Mathf.Max(Mathf.Abs(gesture.deltaPosition.x), Mathf.Abs(gesture.deltaPosition.y)) / 10,0f,2f);
 
         
 

@@ -146,8 +146,9 @@ public class TongueKnotController : MonoBehaviour {
 	public void InitTouch(int ind)
 	{
 		fingerId = ind;
-		// textMesh is never assigned in this class, so this needs it set before the call.
-		textMesh.text = fingerId.ToString();
+		// The finger number shows on the knot's TextMesh label, where it has one.
+		textMesh = GetComponentInChildren<TextMesh>();
+		if(textMesh != null) textMesh.text = fingerId.ToString();
 	}
 	
 	void Start () 

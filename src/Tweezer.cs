@@ -95,7 +95,7 @@ public class Tweezer : DoctorInstrument
 				}
 				else
 				{
-                            float volume = Mathf.Clamp(Mathf.Abs(Mathf.Max(gesture.deltaPosition.x, gesture.deltaPosition.y)) / 10,0f,2f);
+                            float volume = Mathf.Clamp(Mathf.Max(Mathf.Abs(gesture.deltaPosition.x), Mathf.Abs(gesture.deltaPosition.y)) / 10,0f,2f);
                 
                              DoctorAudioManager.instance.sourceSFXLooped.volume = volume;
 					

@@ -75,9 +75,10 @@ public class Wrench : DoctorInstrument
             hoseHandleShadow.transform.eulerAngles = new Vector3(0,0,currentAngle);
             
 
-                        // Both values are degrees but Mathf.Sin takes radians, so the sign of the
-                        // difference sets the direction only for small changes.
-                        bool isClokwise = Mathf.Sin(oldAngle- currentAngle) > 0;
+                        // The turn since the last drag event, in degrees from -180 to 180, so a
+                        // small drag across the zero heading stays small.
+                        float turn = Mathf.DeltaAngle(currentAngle, oldAngle);
+                        bool isClokwise = Mathf.Sin(turn * Mathf.Deg2Rad) > 0;
             
                             // When both angles fall in the same whole degree the turn counts as
                             // clockwise.
@@ -90,7 +91,7 @@ public class Wrench : DoctorInstrument
             
                        // More than 2 degrees of change per drag event plays the crank loop, at a
                        // volume of the change over 10 capped at 2 (5 degrees gives 0.5).
-                       if(Mathf.Abs(oldAngle - currentAngle) > 2)
+                       if(Mathf.Abs(turn) > 2)
 					   {
                             if(UserSettings.sfxEnabled)
                             {
@@ -98,7 +99,7 @@ public class Wrench : DoctorInstrument
 	                            {
 	                            AudioLib.instance.PlaySFX(crankLoop,true);
 	                            }
-	                            DoctorAudioManager.instance.sourceSFXLooped.volume = Mathf.Clamp(Mathf.Abs(oldAngle- currentAngle) / 10,0,2f);
+	                            DoctorAudioManager.instance.sourceSFXLooped.volume = Mathf.Clamp(Mathf.Abs(turn) / 10,0,2f);
                             }
  
                        }
@@ -112,7 +113,7 @@ public class Wrench : DoctorInstrument
                        
                       // Clockwise turning drains flow at 100 per second; the other way refills it
                       // at 50 per second.
-                      if(Mathf.Abs(oldAngle- currentAngle) > 0.1f)
+                      if(Mathf.Abs(turn) > 0.1f)
                       {
                           rotatedDuration += Time.deltaTime;
                           

@@ -496,4 +496,33 @@ public class ExaminationTests : EngineTest
         Assert.True(s.tray.shadowOnLeft.activeSelf);
         Assert.False(s.tray.shadowOnTopFingerModeTray.activeSelf);
     }
+
+    [Fact]
+    public void MarkingOneInstrumentUnusedLeavesTheUsedOnesShownWhenTheTrayShowsIt()
+    {
+        ExaminationScene s = Build(PatientType.Normal, false, Step(ExaminationStepType.GameplayInteraction, InstrumentType.BoneBandage, "cut"),
+            Step(ExaminationStepType.GameplayInteraction, InstrumentType.Scissors, "cut"));
+        EngineHost.Step();
+        s.tray.SetinstrumentUsed(InstrumentType.BoneBandage, false);
+        s.tray.ShowInstrument(InstrumentType.BoneBandage);
+        s.tray.SetinstrumentUsed(InstrumentType.Scissors, false);
+        s.tray.ShowInstrument(InstrumentType.Scissors);
+        Assert.True(s.instruments[InstrumentType.BoneBandage].gameObject.activeSelf);
+        Assert.True(s.instruments[InstrumentType.Scissors].gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void InitTouchTakesTheFingerAndShowsItOnALabelWhereThereIsOne()
+    {
+        Tongue tongue = TongueBoy("cut", out ExaminationScene s);
+        EngineHost.Step();
+        TongueKnotController knot = tongue.tongueKnotControllers[1];
+        knot.InitTouch(2);
+        Assert.Equal(2, knot.fingerId);
+        DoctorInstrument instrument = s.instruments[InstrumentType.TongueBoy];
+        TextMesh label = Add<TextMesh>("label", instrument.transform);
+        instrument.InitTouch(3);
+        Assert.Equal(3, instrument.fingerId);
+        Assert.Equal("3", label.text);
+    }
 }

@@ -82,4 +82,22 @@ public class GirlInstrumentsControllerTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => s.Advanced, 2f));
         Assert.Equal(onTray, a.transform.position);
     }
+
+    [Fact]
+    public void OnlyATouchThatBeganOnTheInstrumentMovesIt()
+    {
+        var s = Depressor(out var a, d => d.timeToWaitForActionAtStart = 5f);
+        Vector3 away = new Vector3(3, 3, 0);
+        Vector3 onTray = a.transform.position;
+        s.Drag(away, away + Vector3.right);
+        Assert.Equal(onTray, a.transform.position);
+        s.Release();
+        s.Drag(onTray, onTray + Vector3.up);
+        s.Release();
+        Vector3 dropped = a.transform.position;
+        Assert.True(Vector3.Distance(onTray + Vector3.up, dropped) < 0.01f);
+        s.Drag(away, away + Vector3.right);
+        Assert.Equal(dropped, a.transform.position);
+        Assert.Equal(InstrumentController.State.WaitingAfterDrag, a.instrumentController.state);
+    }
 }

@@ -371,6 +371,13 @@ public class GirlInstrumentsTests : EngineTest
         Assert.True(reflection.frames[4].activeSelf);
         Assert.Equal(1, reflection.frames.Count(f => f.activeSelf));
         Assert.True(Printed("play mirrorSound"));
+        if (automatic)
+        {
+            // Finished by its own action, the mirror keeps the eyes on it until the step ends.
+            Assert.True(EngineHost.RunUntil(() => a.instrumentController.state == InstrumentController.State.Finished, 6f));
+            EngineHost.Run(1f);
+            Assert.True(s.girl.donutLeftEye.isActive);
+        }
         Finishes(s);
         Assert.Equal(automatic ? Mouth : Tray, a.transform.position);
     }

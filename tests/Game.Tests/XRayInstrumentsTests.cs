@@ -237,6 +237,7 @@ public class XRayInstrumentsTests : EngineTest
     {
         ExaminationScene s = Ready<Scissors>(InstrumentType.Scissors, WireScissors);
         Scissors scissors = (Scissors)s.instruments[InstrumentType.Scissors];
+        s.exam.examinationSteps[0].clearInstrumentOnStepEnd = false;
         Drag(s, scissors, new Vector2(2, 0), new Vector2(2.4f, 0));
         Assert.False(s.exam.grass.herbs[0].activeSelf);
         Assert.True(s.exam.grass.herbs[1].activeSelf);
@@ -246,6 +247,9 @@ public class XRayInstrumentsTests : EngineTest
         Assert.Equal(0, s.exam.currentExaminationStepIndex);
         EngineHost.TouchUp(0);
         Assert.True(EngineHost.RunUntil(() => s.exam.currentExaminationStepIndex == 1, 5f));
+        // The scissors left in the scene report nothing for the next step.
+        EngineHost.Step();
+        Assert.False(s.exam.alreadyTriggeredInstrumentActionCompleteEffectThisStep);
     }
 
     [Fact]
@@ -369,11 +373,11 @@ public class XRayInstrumentsTests : EngineTest
         Drag(s, wrench, new Vector2(2, 0));
         Assert.True(wrench.hasReachedInPosition);
         float reached = Time.time;
-        // The finger circles the wrench at 6 degrees a frame.
-        Func<int, Vector2> around = i => new Vector2(2 + 1.5f * Mathf.Cos(i * 6 * Mathf.Deg2Rad), 1.5f * Mathf.Sin(i * 6 * Mathf.Deg2Rad));
+        // The finger circles the wrench clockwise at 6 degrees a frame, across the zero heading.
+        Func<int, Vector2> around = i => new Vector2(2 + 1.5f * Mathf.Cos(-i * 6 * Mathf.Deg2Rad), 1.5f * Mathf.Sin(-i * 6 * Mathf.Deg2Rad));
         for (int i = 1; i <= 20; i++) Move(s, around(i));
-        Assert.Equal(120f, wrench.transform.eulerAngles.z, 1);
-        Assert.Equal(120f, wrench.hoseHandle.eulerAngles.z, 1);
+        Assert.Equal(240f, wrench.transform.eulerAngles.z, 1);
+        Assert.Equal(240f, wrench.hoseHandle.eulerAngles.z, 1);
         Assert.True(Printed("sourceSFXLooped play crankLoop"));
         Assert.Equal(0.6f, DoctorAudioManager.instance.sourceSFXLooped.volume, 2);
         Assert.True(s.exam.waterFlowFastGO.activeSelf);
