@@ -142,28 +142,28 @@ public class Grid : MonoBehaviour {
 			// picked.
 			smallerLine = (Direction) Random.Range(0,(int)Direction.Right+1);
 		}
-		List<Transform> list = Utils.childrenList(transform);
-		if (list.Count == 0) return;
+		List<Transform> children = Utils.childrenList(transform);
+		if (children.Count == 0) return;
 		// Items are laid out in a square of side ceil(sqrt(n)) and each is scaled to maxScale
 		// divided by that side. For example, 5 children give 3 per row and scale maxScale/3.
-		int rows = Mathf.CeilToInt(Mathf.Sqrt(list.Count));
-		float ScaleTeamSize = maxScale / rows;
+		int rows = Mathf.CeilToInt(Mathf.Sqrt(children.Count));
+		float itemScale = maxScale / rows;
 		// This is the number of filled rows, used to centre the rows along the row axis. For 5
 		// children and 3 per row it is 2.
-		int rowWidth = ((list.Count - 1)/rows) + 1;
+		int filledRows = ((children.Count - 1)/rows) + 1;
 		for(int row = 0; row < rows; row++)
 		{
-			float relY = refY + multY * sizeY * (row + 0.5f * (1 + rows - rowWidth)) / rows;
+			float relY = refY + multY * sizeY * (row + 0.5f * (1 + rows - filledRows)) / rows;
 			// columns is the count of items in this row. The last row may be short, and it is
 			// centred by the 0.5*(1+rows-columns) offset.
-			int columns = Mathf.Min((row + 1) * rows, list.Count) - row * rows;;
+			int columns = Mathf.Min((row + 1) * rows, children.Count) - row * rows;;
 
-			for(int col = 0; col < rows && (row * rows) + col < list.Count; col++)
+			for(int col = 0; col < rows && (row * rows) + col < children.Count; col++)
 			{
 				float relX = refX + sizeX * (col+ 0.5f * (1 + rows - columns)) / rows;
-				Transform trans = list[(row * rows) + col] ;
+				Transform trans = children[(row * rows) + col] ;
 				trans.position = MakeVectorRelative(relX,relY,trans.position.z);
-				trans.localScale = Vector3.one*ScaleTeamSize;
+				trans.localScale = Vector3.one*itemScale;
 			}
 
 		}

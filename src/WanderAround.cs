@@ -72,11 +72,11 @@ public class WanderAround : MonoBehaviour {
 			// back down. E.g. angle 50, amplitude 20, speedBack 5, time .765: max(20, 50 - 3.8) =
 			// 46.2.
 			if (inertia && Mathf.Abs(angle) > Mathf.Abs (amplitude)) {
-				float speed = Mathf.Max (Mathf.Abs (amplitude), Mathf.Abs (angle) - speedBack * time);
-				UpdateAmplitude (speed);
+				float startAmplitude = Mathf.Max (Mathf.Abs (amplitude), Mathf.Abs (angle) - speedBack * time);
+				UpdateAmplitude (startAmplitude);
 				// The onupdate callback keeps _currentAmplitude in step, so each new swing uses
 				// the shrinking amplitude.
-				iTween.ValueTo (gameObject, iTween.Hash ("from", speed, "to", amplitude, "speed", speedBack, "onupdate", "UpdateAmplitude", "easetype", easeType));
+				iTween.ValueTo (gameObject, iTween.Hash ("from", startAmplitude, "to", amplitude, "speed", speedBack, "onupdate", "UpdateAmplitude", "easetype", easeType));
 				// Swing toward the opposite side from the current tilt.
 				if (angle < 0)
 					RotateRight ();

@@ -80,10 +80,10 @@ public class Wobbly : MonoBehaviour {
 			// the transform.
 			float tmpAngle = angle;
 			if (inertia && Mathf.Abs(tmpAngle) > Mathf.Abs (amplitude)) {
-				float speed = Mathf.Max (Mathf.Abs (amplitude), Mathf.Abs (tmpAngle) - speedBack * time);
-				UpdateAmplitude (speed);
+				float startAmplitude = Mathf.Max (Mathf.Abs (amplitude), Mathf.Abs (tmpAngle) - speedBack * time);
+				UpdateAmplitude (startAmplitude);
 				// Amplitude easing is linear here regardless of the chosen easeType.
-				iTween.ValueTo (gameObject, iTween.Hash ("from", speed, "to", amplitude, "speed", speedBack, "onupdate", "UpdateAmplitude", "easetype", iTween.EaseType.linear));
+				iTween.ValueTo (gameObject, iTween.Hash ("from", startAmplitude, "to", amplitude, "speed", speedBack, "onupdate", "UpdateAmplitude", "easetype", iTween.EaseType.linear));
 				if (tmpAngle < 0)
 					RotateRight ();
 				else

@@ -29,7 +29,7 @@ public class ZValueToSpriteLayer : MonoBehaviour {
 		List<SpriteRenderer> spritesList = new List<SpriteRenderer>(sprites);
 
 		spritesList.Sort(
-		(SpriteRenderer scl1, SpriteRenderer scl2) => scl2.transform.position.z.CompareTo(scl1.transform.position.z));
+		(SpriteRenderer sprite1, SpriteRenderer sprite2) => sprite2.transform.position.z.CompareTo(sprite1.transform.position.z));
 
 		for(int i=0; i<spritesList.Count; i++){
 			// Example: z values 5, 2 and 0 receive orders 0, 1 and 2.

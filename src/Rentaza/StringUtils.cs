@@ -12,9 +12,9 @@ namespace Rentaza
 		public static int nbOccurences(this string s, char c)
 		{
 			int n = 0;
-			foreach(var comp in s) 
+			foreach(var ch in s) 
 			{
-				if (comp == c) n++;
+				if (ch == c) n++;
 			}
 			
 			return n;
