@@ -156,7 +156,7 @@ public class Grid : MonoBehaviour {
 			float relY = refY + multY * sizeY * (row + 0.5f * (1 + rows - filledRows)) / rows;
 			// columns is the count of items in this row. The last row may be short, and it is
 			// centred by the 0.5*(1+rows-columns) offset.
-			int columns = Mathf.Min((row + 1) * rows, children.Count) - row * rows;;
+			int columns = Mathf.Min((row + 1) * rows, children.Count) - row * rows;
 
 			for(int col = 0; col < rows && (row * rows) + col < children.Count; col++)
 			{

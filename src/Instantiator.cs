@@ -23,9 +23,9 @@ public class Instantiator : MonoBehaviour {
 		while (true) {
 			GameObject go = null;
 			if (instantiationPlace == Type.OnTheInstantiator) {
-				go = Instantiate(prefab,transform.position,transform.rotation) as GameObject;
+				go = Instantiate(prefab,transform.position,transform.rotation);
 			} else if (instantiationPlace == Type.OnTheScreen) {
-				go = Instantiate(prefab,new Vector3(MathUtils.RandomXOnScreen(),transform.position.y,transform.position.z),transform.rotation) as GameObject;
+				go = Instantiate(prefab,new Vector3(MathUtils.RandomXOnScreen(),transform.position.y,transform.position.z),transform.rotation);
 			}
 			if (overrideScale && go != null) {
 				go.transform.localScale = scale;

@@ -40,7 +40,7 @@ public abstract class ResourcePrefabMonoSingleton <T> : RentazaMonoBehaviour whe
                 T prefab = Resources.Load<T>(name);
                 if(prefab != null)
                 {
-                    _instance = (T) Instantiate(prefab);
+                    _instance = Instantiate(prefab);
                 }
 
                 if(_instance == null)
