@@ -127,7 +127,7 @@ public class Grid : MonoBehaviour {
 	}
 
 	void OnDrawGizmos () {
-		Gizmos.color = new Color(1, 1, 1, 1);
+		Gizmos.color = Color.white;
 		Gizmos.DrawLine(new Vector3(xMin, yMin, 0), new Vector3(xMax, yMin, 0));
 		Gizmos.DrawLine(new Vector3(xMax, yMin, 0), new Vector3(xMax, yMax, 0));
 		Gizmos.DrawLine(new Vector3(xMax, yMax, 0), new Vector3(xMin, yMax, 0));
