@@ -8,9 +8,9 @@ public class ParticleSpriteSorting : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        ParticleSystem mps = gameObject.GetComponent<ParticleSystem>();
-        mps.GetComponent<Renderer>().sortingLayerName = "DoctorTray";
-        mps.GetComponent<Renderer>().sortingOrder = 500;
+        ParticleSystem particles = gameObject.GetComponent<ParticleSystem>();
+        particles.GetComponent<Renderer>().sortingLayerName = "DoctorTray";
+        particles.GetComponent<Renderer>().sortingOrder = 500;
     }
 	
 	// Update is called once per frame

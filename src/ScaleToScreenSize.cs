@@ -44,10 +44,10 @@ public class ScaleToScreenSize : MonoBehaviour
 			//scaling the children x by the same ratio as the parent cancels it out
 			for(var i = 0; i < this.transform.childCount; ++i)
 			{
-				var c = this.transform.GetChild(i);
-				var scale = c.localScale;
+				var child = this.transform.GetChild(i);
+				var scale = child.localScale;
 				scale.x /= scaling;
-				c.localScale = scale;
+				child.localScale = scale;
 			}
 		}
 	}
