@@ -11,7 +11,7 @@ public static class MathUtils
     public static float RandomXOnScreen()
     {
         Camera camera = Camera.main;
-        float left = camera.ScreenToWorldPoint(new Vector3(0f, 0f, 0f)).x;
+        float left = camera.ScreenToWorldPoint(Vector3.zero).x;
         float right = camera.ScreenToWorldPoint(new Vector3(Screen.width, 0f, 0f)).x;
         return Random.Range(left, right);
     }
