@@ -11,6 +11,10 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
+public partial class ExaminationController : MonoBehaviour
+{
+}
+
 /// <summary>
 /// One difficulty tier; ExaminationStep keeps a list of these beside currentDifficultyIndex.
 /// </summary>

@@ -5,7 +5,7 @@ using UnionAssets.FLE;
 
 #pragma warning disable 618
 
-public class ExaminationController : MonoBehaviour {
+public partial class ExaminationController : MonoBehaviour {
 
   private Vector3 currentToolOnTrayPos;
   private float currentToolOnTrayZRotation;
