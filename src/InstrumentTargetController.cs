@@ -9,7 +9,7 @@ using UnityEngine;
 
 public class InstrumentTargetController : MonoBehaviour {
 
-	InstrumentType previousStrimentType;
+	InstrumentType previousInstrumentType;
 	public InstrumentType chosenInstrumentType;
 
     public List<DoctorInstrument> instruments;

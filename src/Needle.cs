@@ -8,7 +8,7 @@ public class Needle : DoctorInstrument {
 	public Transform targetTransform;
 	public Transform connectionPoint;
 
-	private bool alreadyTriggereContinueAutoPlayback;
+	private bool alreadyTriggeredContinueAutoPlayback;
 
 
 	public override void On_Drag(Gesture gesture){
@@ -46,8 +46,8 @@ public class Needle : DoctorInstrument {
 			fingerId = -1;
 			// A single release while in position but not attached resumes stopped playback, at
 			// most once.
-			if(hasReachedInPosition && !attachedTarget && ExaminationController.instance.playbackStopped && !alreadyTriggereContinueAutoPlayback){
-				alreadyTriggereContinueAutoPlayback = true;
+			if(hasReachedInPosition && !attachedTarget && ExaminationController.instance.playbackStopped && !alreadyTriggeredContinueAutoPlayback){
+				alreadyTriggeredContinueAutoPlayback = true;
 				ExaminationController.instance.ContinueWaitingAction();
 			}
 		}

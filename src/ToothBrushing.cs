@@ -110,20 +110,20 @@ public class ToothBrushing : MonoBehaviour {
 				// This total has no cap of its own; maxNumberOfBubbles is not read here.
 				totalNumberOfBubbles++;
 				
-				GameObject tmpObject = GameObject.Instantiate(bubblePrefab) as GameObject;
+				GameObject bubble = GameObject.Instantiate(bubblePrefab) as GameObject;
 				Vector3 position = tip.position;
 				float size = .3f;
 				// The bubble lands within plus or minus 0.15 units of the tip on x and y.
 				position.x += ((Random.value*size) - (size/2));
 				position.y += ((Random.value*size) - (size/2));
-				tmpObject.transform.position = position;
+				bubble.transform.position = position;
 				
-				Vector3 scale = tmpObject.transform.localScale;
+				Vector3 scale = bubble.transform.localScale;
 				// The prefab's scale grows by a random factor from 1 to 1.25.
 				scale *= 1 + ((Random.value)*0.25f);
-				tmpObject.transform.localScale = scale;
-				tmpObject.SendMessage("StartScaling");
-				bubbles.Add(tmpObject);
+				bubble.transform.localScale = scale;
+				bubble.SendMessage("StartScaling");
+				bubbles.Add(bubble);
 			}
 		}
 		

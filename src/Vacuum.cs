@@ -205,10 +205,10 @@ public class Vacuum : MonoBehaviour {
                 bugPosition.y += 0.5f;
                 bugPosition.z = 0;
 
-                Vector3 dragginzPosition = transform.position;
-                dragginzPosition.z = 0;
+                Vector3 vacuumPosition = transform.position;
+                vacuumPosition.z = 0;
 
-                if ((dragginzPosition - bugPosition).magnitude < 0.5f) {
+                if ((vacuumPosition - bugPosition).magnitude < 0.5f) {
                     StartCoroutine(SuckUpBug(bug));
                 }
             }

@@ -27,8 +27,8 @@ public class VacuumVowel : MonoBehaviour
 
 	void OneFlash()
 	{
-		float amoutLoop = 1.1f;
+		float punchAmount = 1.1f;
 
-		iTween.PunchScale(this.gameObject, iTween.Hash("amount", Vector3.one * amoutLoop, "time", 1f));
+		iTween.PunchScale(this.gameObject, iTween.Hash("amount", Vector3.one * punchAmount, "time", 1f));
 	}
 }

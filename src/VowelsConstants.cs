@@ -54,17 +54,17 @@ public static class VowelsConstants
     {
         c = char.ToLower(c);
 
-        int retVal = -1;
+        int toyId = -1;
         for (int i = 0; i < vowels.Count; i++)
         {
             if (c == vowels[i])
             {
-                retVal = i + 1;
+                toyId = i + 1;
                 break;
             }
         }
 
-        return retVal;
+        return toyId;
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ public class Wrench : DoctorInstrument
         	/// True at the start of each touch so the first drag after reaching the target stops
         	/// tweens and spinning once.
         	/// </summary>
-        	bool firstTimeHearSinceTouchPressAfterTargetIInReached = true;
+        	bool firstDragSinceTouchAfterTargetReached = true;
 
     /// <summary>
     /// Runs from -100 to 100; water flows while it is above 0.
@@ -40,14 +40,14 @@ public class Wrench : DoctorInstrument
     {
 
 
-            if(firstTimeHearSinceTouchPressAfterTargetIInReached)
+            if(firstDragSinceTouchAfterTargetReached)
             {
                 gameObject.iTween().Stop();
                        SwitchToPatientLayer();
                        
                         StopSpinning();
                 
-                firstTimeHearSinceTouchPressAfterTargetIInReached = false;
+                firstDragSinceTouchAfterTargetReached = false;
             }
 
     		Vector3 newPositionInTouchArea = gesture.GetTouchToWorldPoint(gesture.pickedObject.transform.position);
@@ -78,13 +78,13 @@ public class Wrench : DoctorInstrument
                         // The turn since the last drag event, in degrees from -180 to 180, so a
                         // small drag across the zero heading stays small.
                         float turn = Mathf.DeltaAngle(currentAngle, oldAngle);
-                        bool isClokwise = Mathf.Sin(turn * Mathf.Deg2Rad) > 0;
+                        bool isClockwise = Mathf.Sin(turn * Mathf.Deg2Rad) > 0;
             
                             // When both angles fall in the same whole degree the turn counts as
                             // clockwise.
                             if(Mathf.FloorToInt(oldAngle) == Mathf.FloorToInt(currentAngle))
                             {
-                                isClokwise = true;
+                                isClockwise = true;
                             }
             
 
@@ -117,7 +117,7 @@ public class Wrench : DoctorInstrument
                       {
                           rotatedDuration += Time.deltaTime;
                           
-                            if(isClokwise)
+                            if(isClockwise)
                             {
                         waterFlowPercentage = Mathf.Clamp(waterFlowPercentage - 100f*Time.deltaTime ,-100f,100f);
                             }
@@ -151,7 +151,7 @@ public class Wrench : DoctorInstrument
 						ExaminationController.instance.SetNextExaminationStep();
                           }
 					}    
-            Debug.Log("isClokwise? :" + isClokwise + ",currentAngle:" + oldAngle + ",targetAngle:" + currentAngle + ",waterFlowPercentage:" + waterFlowPercentage + ",rotatedDuration:" + rotatedDuration);
+            Debug.Log("isClockwise? :" + isClockwise + ",currentAngle:" + oldAngle + ",targetAngle:" + currentAngle + ",waterFlowPercentage:" + waterFlowPercentage + ",rotatedDuration:" + rotatedDuration);
     		
     }
 
@@ -164,7 +164,7 @@ public class Wrench : DoctorInstrument
 		  waterFlowPercentage = 40f;
 		}
                         AudioLib.instance.StopLoopingSFX();
-            firstTimeHearSinceTouchPressAfterTargetIInReached = true;
+            firstDragSinceTouchAfterTargetReached = true;
 	}
 
 	public override void On_TouchStart(Gesture gesture)
