@@ -56,26 +56,26 @@ public class EasyTouchButton : MonoBehaviour {
 
 			List<BRILELORFoundRod> foundRods = new List<BRILELORFoundRod> ();
 			BRILELORRod rod = new BRILELORRod ();
-			int addedLetters = 0;
+			int rodNumber = 0;
 			switch (targetLetter) {
 			case rodLetters.a:
 				// Vowels map in order to rod numbers 1 to 5: a, e, i, o, u.
-				addedLetters = 1;
+				rodNumber = 1;
 				break;
 			case rodLetters.e:
-				addedLetters = 2;
+				rodNumber = 2;
 				break;
 			case rodLetters.i:
-				addedLetters = 3;
+				rodNumber = 3;
 				break;
 			case rodLetters.o:
-				addedLetters = 4;
+				rodNumber = 4;
 				break;
 			case rodLetters.u:
-				addedLetters = 5;
+				rodNumber = 5;
 				break;
 			}
-			rod.number = addedLetters;
+			rod.number = rodNumber;
 
 			foundRods.Add (new BRILELORFoundRod (rod));
 

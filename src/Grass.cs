@@ -42,8 +42,8 @@ public class Grass : MonoBehaviour
         {
             // Records the index of the blade most recently hidden.
             currentCutIndex = i;
-            var go = herbs[i];
-            go.SetActive(false);
+            var blade = herbs[i];
+            blade.SetActive(false);
             yield return new WaitForSeconds(0.55f);
         }
     }
@@ -54,8 +54,8 @@ public class Grass : MonoBehaviour
     public void Cut(int index)
     {
         Debug.Log("Grass.Cut(),index:" + index);
-        GameObject go = herbs[index];
-        go.SetActive(false);
+        GameObject blade = herbs[index];
+        blade.SetActive(false);
     }
 
     /// <summary>
@@ -81,16 +81,16 @@ public class Grass : MonoBehaviour
     {
         get
         {
-            bool isNotFullyCut = true;
+            bool allCut = true;
 
             for (int i = 0; i < herbs.Count; i++)
             {
                 if (herbs[i].active == true)
                 {
-                    isNotFullyCut = false;
+                    allCut = false;
                 }
             }
-            return isNotFullyCut;
+            return allCut;
         }
     }
 }

@@ -5,19 +5,19 @@ using UnityEngine;
 /// </summary>
 public class Hammer : DoctorInstrument {
 	public Wobbly hammerWobbly;
-	bool cutting;
+	bool hammering;
 	private bool opened;
 
 	private float startActionByDragOffsetTime;
 
 	public void StartDragHammering(float time){
-		cutting = true;
+		hammering = true;
 		hammerWobbly.time = time;
 		hammerWobbly.Wobble(true,true,true);
 	}
 
     public void StopDragHammering(){
-		cutting = false;
+		hammering = false;
 		hammerWobbly.Wobble(false,true,true);
 	}
 

@@ -38,10 +38,10 @@ public class Magnet : DoctorInstrument {
 			}
 		}else{
 			if(!alreadyTriggeredComplete && !attachComplete){
-				GameObject GO = ExaminationController.instance.hoseHandleContainerGO;
+				GameObject hoseHandleContainer = ExaminationController.instance.hoseHandleContainerGO;
 				// The lerp factor grows with total game time, so the pull gets faster the longer
 				// the game has run and is capped at a full snap.
-				GO.transform.position = Vector3.Lerp(GO.transform.position,connectionPoint.position,Time.time*0.01f);
+				hoseHandleContainer.transform.position = Vector3.Lerp(hoseHandleContainer.transform.position,connectionPoint.position,Time.time*0.01f);
 
 
 
@@ -50,7 +50,7 @@ public class Magnet : DoctorInstrument {
 				// the tray sorting layer.
 				if(distance < 0.5f){
 					attachComplete = true;
-					GO.transform.parent = transform;
+					hoseHandleContainer.transform.parent = transform;
 					instrumentUsageCompletedAtTime = Time.time;
 					ExaminationController.instance.OnInstrumentActionComplete(transform.position);
 					AudioLib.instance.PlaySFX(ExaminationController.instance.currentExaminationStep.sfxListOnInstrumentCompleted[0],false);
@@ -92,8 +92,8 @@ public class Magnet : DoctorInstrument {
 				if(attachedTarget){
 					SetDraggingSupportEnabled(false);
 					alreadyTriggeredComplete = true;
-					GameObject GO = ExaminationController.instance.hoseHandleContainerGO;
-					GO.transform.parent = transform;
+					GameObject hoseHandleContainer = ExaminationController.instance.hoseHandleContainerGO;
+					hoseHandleContainer.transform.parent = transform;
 					Invoke("CompleteStep",Mathf.Max(0.1f,instrumentUsageCompletedAtTime + 2.8f - Time.time));
 				}
 			}

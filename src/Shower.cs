@@ -72,10 +72,10 @@ public class Shower : MonoBehaviour
     {
         this.state = Shower.State.WaitingForInput;
         Shower.isTurnedOn = true;
-        Animation[] array = this.hairStrandAnimations;
-        for (int i = 0; i < array.Length; i++)
+        Animation[] strandAnimations = this.hairStrandAnimations;
+        for (int i = 0; i < strandAnimations.Length; i++)
         {
-            Animation animation = array[i];
+            Animation animation = strandAnimations[i];
             animation.CrossFade("down");
         }
    
@@ -104,9 +104,9 @@ public class Shower : MonoBehaviour
             this.timer = this.emissionRate;
             if (Shower.isTurnedOn)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.dropPrefab);
-                gameObject.transform.position = base.transform.position;
-                gameObject.SendMessage("TurnOn");
+                GameObject drop = UnityEngine.Object.Instantiate<GameObject>(this.dropPrefab);
+                drop.transform.position = base.transform.position;
+                drop.SendMessage("TurnOn");
             }
         }
         if (this.state == Shower.State.WaitingForInput)
@@ -169,10 +169,10 @@ public class Shower : MonoBehaviour
                         Shower.isTurnedOn = false;
                         // Tells any remaining suds to fade even though the shower is off.
                         Shower.destroyAllSuds = true;
-                        Animation[] array = this.hairStrandAnimations;
-                        for (int i = 0; i < array.Length; i++)
+                        Animation[] strandAnimations = this.hairStrandAnimations;
+                        for (int i = 0; i < strandAnimations.Length; i++)
                         {
-                            Animation animation = array[i];
+                            Animation animation = strandAnimations[i];
                             animation.CrossFade("up");
                         }
                         Vector3 endPosition = base.transform.position;
@@ -244,10 +244,10 @@ public class Shower : MonoBehaviour
         Shower.destroyAllSuds = true;
         AudioLib.instance.StopLoopingSFX();
         this.state = Shower.State.FinishedFromDefaultAction;
-        Animation[] array = this.hairStrandAnimations;
-        for (int i = 0; i < array.Length; i++)
+        Animation[] strandAnimations = this.hairStrandAnimations;
+        for (int i = 0; i < strandAnimations.Length; i++)
         {
-            Animation animation = array[i];
+            Animation animation = strandAnimations[i];
             animation.CrossFade("up");
         }
     }
