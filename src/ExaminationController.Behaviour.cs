@@ -102,13 +102,13 @@ public partial class ExaminationController : MonoBehaviour {
   public VowelsTrayPosition vowelsTrayPosition = VowelsTrayPosition.Top;
   private bool isFirstTimeSettingLabelForTongueBoy = true;
   string ReplaceAll(string input, char target) {
-    System.Text.StringBuilder stb = new System.Text.StringBuilder(input.Length);
+    System.Text.StringBuilder builder = new System.Text.StringBuilder(input.Length);
 
     for (int i = 0; i < input.Length; i++) {
-      stb.Append(target);
+      builder.Append(target);
     }
 
-    return stb.ToString();
+    return builder.ToString();
   }
   
   /// <summary>
@@ -2733,8 +2733,8 @@ public partial class ExaminationController : MonoBehaviour {
               previousAfterEffectAnimation = currentAfterEffectAnimation;
             }
             UnityEngine.Object animation = Resources.Load(currentExaminationStep.afterEffectAnimationPath);
-            GameObject instance = Instantiate(animation) as GameObject;
-            currentExaminationStep.afterEffectAnimation = instance.GetComponent(typeof(AfterEffectAnimation)) as AfterEffectAnimation;
+            GameObject animationObject = Instantiate(animation) as GameObject;
+            currentExaminationStep.afterEffectAnimation = animationObject.GetComponent(typeof(AfterEffectAnimation)) as AfterEffectAnimation;
             // Waits one frame so the new animation has initialised before it is used.
             yield return 0;
           }
@@ -3086,14 +3086,14 @@ public partial class ExaminationController : MonoBehaviour {
 
       string actionName = currentExaminationStep.difficultyLevels[chosenDifficultyLevel].words[chosenWordIndex].targetWord;
 
-      List<ToyLetter> toyLettersTemp = currentExaminationStep.difficultyLevels[chosenDifficultyLevel].words[chosenWordIndex].targetWordToyNrs;
+      List<ToyLetter> wordToyLetters = currentExaminationStep.difficultyLevels[chosenDifficultyLevel].words[chosenWordIndex].targetWordToyNrs;
 
       // Every vowel except the last gets a placeholder step that only waits for the next letter.
       // The last vowel carries the instrument action. For "tooth" the toy list is [O, O], so
       // amountOfToys is 1: one WaitForMultiVowelInput step, then the instrument step. A word with
       // a single vowel yields 0 and skips straight to the instrument step. A word with no vowels
       // gives -1, so every gameplay word needs at least one vowel.
-      int amountOfToys = toyLettersTemp.Count - 1;
+      int amountOfToys = wordToyLetters.Count - 1;
       Debug.Log("amount of toys before getting to actual action input waiting: " + amountOfToys);
       if (amountOfToys > 0) {
         for (int i = 0; i < amountOfToys; i++) {
@@ -3107,7 +3107,7 @@ public partial class ExaminationController : MonoBehaviour {
       }
       // This is a copy, so removing letters during tongue play never alters the word's own
       // targetWordToyNrs.
-      unusedToysLetters = new List<ToyLetter>(toyLettersTemp);
+      unusedToysLetters = new List<ToyLetter>(wordToyLetters);
       int targetToyNr = (int)currentExaminationStep.difficultyLevels[chosenDifficultyLevel].words[chosenWordIndex].targetWordToyNrs[amountOfToys] + 1;
       // The instrument action's enumerator is created here, before any letter is placed.
       // PreWaitingAction later hands it out as currentInstrumentActionAsIEnumerator.
@@ -3210,19 +3210,19 @@ public partial class ExaminationController : MonoBehaviour {
   }
   
   private GameObject SpawnInstrumentActionCompleteEffectParticle(Vector3 targetPosition) {
-    GameObject instance = GameObject.Instantiate(DoctorGameEngine.instance.FxParticleInstrumentActionComple[UnityEngine.Random.Range(0, DoctorGameEngine.instance.FxParticleInstrumentActionComple.Length)]);
+    GameObject effect = GameObject.Instantiate(DoctorGameEngine.instance.FxParticleInstrumentActionComple[UnityEngine.Random.Range(0, DoctorGameEngine.instance.FxParticleInstrumentActionComple.Length)]);
     // z -10 puts the particle in front of the scene sprites.
-    instance.transform.position = new Vector3(targetPosition.x, targetPosition.y, -10);
-    instance.SetActive(true);
+    effect.transform.position = new Vector3(targetPosition.x, targetPosition.y, -10);
+    effect.SetActive(true);
     
-    ParticleSystem ps = instance.GetComponent<ParticleSystem>();
+    ParticleSystem ps = effect.GetComponent<ParticleSystem>();
     // Looping effects would otherwise never end, so they get auto stop and self destruct
     // components.
     if (ps != null && ps.loop == true) {
       ps.gameObject.AddComponent<CFX_AutoStopLoopedEffect>();
       ps.gameObject.AddComponent<CFX_AutoDestructShuriken>();
     }
-    return instance;
+    return effect;
   }
 
   /// <summary>
@@ -3411,8 +3411,8 @@ public partial class ExaminationController : MonoBehaviour {
 
     if (NextExaminationStep != null && NextExaminationStep.afterEffectAnimationPath != string.Empty) {
       UnityEngine.Object animation = Resources.Load(NextExaminationStep.afterEffectAnimationPath);
-      GameObject instance = Instantiate(animation) as GameObject;
-      NextExaminationStep.afterEffectAnimation = instance.GetComponent(typeof(AfterEffectAnimation)) as AfterEffectAnimation;
+      GameObject animationObject = Instantiate(animation) as GameObject;
+      NextExaminationStep.afterEffectAnimation = animationObject.GetComponent(typeof(AfterEffectAnimation)) as AfterEffectAnimation;
       if (NextExaminationStep.afterEffectAnimation != null) {
         previousAfterEffectAnimation = currentAfterEffectAnimation;
         DestroyPreviousAEAnim();
@@ -3603,8 +3603,8 @@ public partial class ExaminationController : MonoBehaviour {
     // subStepIndex is the position in waitingActions of the letter being waited for. It starts at
     // 0 in ExecuteExaminationStep and is advanced by WaitForMultiVowelInput after each correct
     // placement.
-    WaitingAction wa = waitingActions[subStepIndex];
-    Debug.Log("HandleRodsDetected():subStepIndex:" + subStepIndex + ",wa.waitingForToy:" + wa.waitingForToy);
+    WaitingAction waitingAction = waitingActions[subStepIndex];
+    Debug.Log("HandleRodsDetected():subStepIndex:" + subStepIndex + ",waitingAction.waitingForToy:" + waitingAction.waitingForToy);
     if (usedLetters == null) {
       usedLetters = new List<int>();
     }
@@ -3655,7 +3655,7 @@ public partial class ExaminationController : MonoBehaviour {
     // The rod is accepted if it is the one this sub-step waits for. When
     // allowPlacingToysInAnyOrder is set, any not-yet-used rod is also accepted. Anything else
     // falls through to the mistake handling below.
-    if (rodNumber == wa.waitingForToy || (allowPlacingToysInAnyOrder && !wasLetterAlreadyUsedThisExaminationStep)) {
+    if (rodNumber == waitingAction.waitingForToy || (allowPlacingToysInAnyOrder && !wasLetterAlreadyUsedThisExaminationStep)) {
       AudioLib.instance.CancelInstructionsVO();
       vowelsTray.ShowNoLetters();
       StopCoroutine("ShowNeededLetterOnTimeOutForced");
@@ -3727,13 +3727,13 @@ public partial class ExaminationController : MonoBehaviour {
       // Earlier sub-steps run their placeholder straight away and rearm the hint timer.
       if (!wasLetterAlreadyUsedThisExaminationStep || patientType != PatientType.TongueBoy) {
         if (subStepIndex >= waitingActions.Count - 1) {
-          StartCoroutine("PreWaitingAction", wa);
+          StartCoroutine("PreWaitingAction", waitingAction);
         } else {
           vowelsTray.ShowNoLetters();
           StopCoroutine("ShowNeededLetterOnTimeOut");
           StopCoroutine("ShowNeededLetterOnTimeOutForced");
           StartCoroutine("ShowNeededLetterOnTimeOutForced", subStepIndex + 1);
-          StartCoroutine(wa.waitingForAction());
+          StartCoroutine(waitingAction.waitingForAction());
         }
       }
       return;
@@ -3820,7 +3820,7 @@ public partial class ExaminationController : MonoBehaviour {
   /// where the instrument sits on the tray for the return tween, and marks the word complete so
   /// touches may drive the instrument. Then it waits the pick-up time and runs the action.
   /// </summary>
-  IEnumerator PreWaitingAction(WaitingAction wa) {
+  IEnumerator PreWaitingAction(WaitingAction waitingAction) {
     AudioLib.instance.CancelInstructionsVO();
     LocalizableAudioClip[] targetVOList = null;
     MainWordInfo wordInfo = currentExaminationStep.difficultyLevels[chosenDifficultyLevel].words[chosenWordIndex];
@@ -3840,8 +3840,8 @@ public partial class ExaminationController : MonoBehaviour {
         currentInstrument.ShowSparkles(true);
       }
       tray.SwitchToPatientLayer();
-      currentInstrumentActionAsIEnumerator = wa.waitingForActionAsIEnumerator;
-      currentInstrumentActionAsString = wa.waitingForActionName;
+      currentInstrumentActionAsIEnumerator = waitingAction.waitingForActionAsIEnumerator;
+      currentInstrumentActionAsString = waitingAction.waitingForActionName;
       
       currentToolOnTrayPos = currentExaminationStep.instrument.gameObject.transform.position;
       currentToolOnTrayZRotation = currentExaminationStep.instrument.gameObject.transform.localEulerAngles.z;
@@ -3861,7 +3861,7 @@ public partial class ExaminationController : MonoBehaviour {
     } else {
       yield return null;
     }
-    StartCoroutine(wa.waitingForAction());
+    StartCoroutine(waitingAction.waitingForAction());
   }
   bool wordHasAlreadyBeenPlayed {
     get {
