@@ -20,7 +20,7 @@ public class BugController : MonoBehaviour
 		bugA.gameObject.SetActive(true);
 		bugB.gameObject.SetActive(true);
 		bugC.gameObject.SetActive(true);
-		bugD.gameObject.SetActive((true));
+		bugD.gameObject.SetActive(true);
 
 		bugA.BeginJumping();
 		bugB.BeginJumping();

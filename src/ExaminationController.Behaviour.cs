@@ -69,9 +69,7 @@ public partial class ExaminationController : MonoBehaviour {
   
   public ExaminationStep NextExaminationStep {
     get {
-      ExaminationStep result = null;
-      result = examinationSteps[currentExaminationStepIndex + 1];
-      return result;
+      return examinationSteps[currentExaminationStepIndex + 1];
     }
   }
 
@@ -3188,9 +3186,7 @@ public partial class ExaminationController : MonoBehaviour {
   /// </summary>
   int amountOfStepsLeftToExtro {
     get {
-      int result = 5;
-      result = examinationSteps.Count - currentExaminationStepIndex;
-      return result;
+      return examinationSteps.Count - currentExaminationStepIndex;
     }
   }
   
@@ -3530,7 +3526,7 @@ public partial class ExaminationController : MonoBehaviour {
   bool IsLetterAlreadyUsed(int usedLetterIndex) {
     bool result = false;
     for (int i = 0; i < usedLetters.Count; i++) {
-      if ((int)usedLetters[i] == usedLetterIndex) {
+      if (usedLetters[i] == usedLetterIndex) {
         result = true;
       }
     }
@@ -3865,10 +3861,8 @@ public partial class ExaminationController : MonoBehaviour {
   }
   bool wordHasAlreadyBeenPlayed {
     get {
-      bool result = false;
       string playedWord = currentExaminationStep.difficultyLevels[chosenDifficultyLevel].words[chosenWordIndex].targetWord;
-      result = PlayerPrefs.HasKey("examination_" + displayName + "_stepIndex_" + currentExaminationStepIndex + "_word_" + playedWord + "_playCount");
-      return result;
+      return PlayerPrefs.HasKey("examination_" + displayName + "_stepIndex_" + currentExaminationStepIndex + "_word_" + playedWord + "_playCount");
     }
   }
   

@@ -60,7 +60,7 @@ public class Flashlight : DoctorInstrument
                 // delta points from the target to the flashlight. With the flashlight at (3, 0)
                 // and the target at (0, 0), the angle is 0 degrees.
                 Vector3 delta = transform.position - targetTransform.position;
-                var rotation_z = (float) (Mathf.Atan2(delta.y, delta.x) * Mathf.Rad2Deg);
+                var rotation_z = Mathf.Atan2(delta.y, delta.x) * Mathf.Rad2Deg;
                 Quaternion q = Quaternion.AngleAxis(rotation_z, Vector3.forward);
                 // The blend factor is game time times 0.01, which Quaternion.Lerp clamps at 1.
                 // After 100 s of play the rotation snaps fully every drag.
