@@ -371,7 +371,7 @@ public partial class ExaminationController : MonoBehaviour {
             theInstrumentPosition = currentInstrument.spriteRenderers[0].transform.position;
           }
           if (!currentInstrument.alreadySpawnedInteractionParticles) {
-            togglableParticles = Instantiate(DoctorGameEngine.instance.selfDestructSparkles, theInstrumentPosition, Quaternion.identity) as GameObject;
+            togglableParticles = Instantiate(DoctorGameEngine.instance.selfDestructSparkles, theInstrumentPosition, Quaternion.identity);
             currentInstrument.alreadySpawnedInteractionParticles = true;
           }
           

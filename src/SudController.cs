@@ -81,7 +81,7 @@ public class SudController : MonoBehaviour
                 // This global count is what Suds decrements and Shower waits on to reach zero.
                 ShampooController.numberOfSuds += 1;
     
-                GameObject theSud = Instantiate(sudPrefab) as GameObject;
+                GameObject theSud = Instantiate(sudPrefab);
                 Vector3 startPosition = transform.position;
                 float randomRange = 0.75f;
                 // Jitters the position by ±0.375 on x and y.

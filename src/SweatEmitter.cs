@@ -48,15 +48,15 @@ public class SweatEmitter : MonoBehaviour
         GameObject theDrop;
         if(randomNumber == 1)
         {
-            theDrop = Instantiate(sweatPrefab1) as GameObject;
+            theDrop = Instantiate(sweatPrefab1);
         }
         else if (randomNumber == 2)
         {
-            theDrop = Instantiate(sweatPrefab2) as GameObject;
+            theDrop = Instantiate(sweatPrefab2);
         }
         else
         {
-            theDrop = Instantiate(sweatPrefab3) as GameObject;
+            theDrop = Instantiate(sweatPrefab3);
         }
 
         Vector3 startPosition = Vector3.zero;

@@ -34,7 +34,7 @@ public class ThermometerRings : MonoBehaviour
 
     void EmitRing()
     {
-        GameObject theRing = Instantiate(ringPrefab) as GameObject;
+        GameObject theRing = Instantiate(ringPrefab);
 
         theRing.transform.parent = transform;
         theRing.transform.localPosition = Vector3.zero;

@@ -110,7 +110,7 @@ public class ToothBrushing : MonoBehaviour {
 				// This total has no cap of its own; maxNumberOfBubbles is not read here.
 				totalNumberOfBubbles++;
 				
-				GameObject bubble = GameObject.Instantiate(bubblePrefab) as GameObject;
+				GameObject bubble = GameObject.Instantiate(bubblePrefab);
 				Vector3 position = tip.position;
 				float size = .3f;
 				// The bubble lands within plus or minus 0.15 units of the tip on x and y.
