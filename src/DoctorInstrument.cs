@@ -133,13 +133,11 @@ public class DoctorInstrument : MonoBehaviour {
 	[HideInInspector]
 	public bool touchingTray {
 		get {
-			var touchingTray_ = false;
-			var touch_tray =ExaminationController.instance.tray.gameObject.transform;
-			var dist_ = Vector2.Distance(new Vector2(transform.position.x,transform.position.y),new Vector2(touch_tray.position.x,touch_tray.position.y));
+			var trayTransform =ExaminationController.instance.tray.gameObject.transform;
+			var distanceToTray = Vector2.Distance(new Vector2(transform.position.x,transform.position.y),new Vector2(trayTransform.position.x,trayTransform.position.y));
 			// The instrument counts as on the tray when its x/y centre is within 0.9 units of the
 			// tray's centre; z is ignored.
-			touchingTray_ = dist_ < 0.9f? true:false;
-			return touchingTray_;
+			return distanceToTray < 0.9f;
 		}
 	}
 	
@@ -288,10 +286,10 @@ public class DoctorInstrument : MonoBehaviour {
 		}
 
 		if(targetIn!=null) {
-			var dist_ = Vector2.Distance(new Vector2(transform.position.x,transform.position.y),new Vector2(targetIn.position.x,targetIn.position.y));
+			var distanceToTarget = Vector2.Distance(new Vector2(transform.position.x,transform.position.y),new Vector2(targetIn.position.x,targetIn.position.y));
 			// Within 3.155 units of the target the instrument is drawn on the patient layer, for
 			// any touch, even before the finger check below.
-			if(dist_ < 3.155f) {
+			if(distanceToTarget < 3.155f) {
 				SwitchToPatientLayer();
 			}
 		}
@@ -332,11 +330,10 @@ public class DoctorInstrument : MonoBehaviour {
 					if(!this.alreadyStoppedDraggingOnTargetInReached && !this.hasReachedInPosition) {
 						var dist = Vector2.Distance(new Vector2(transform.position.x,transform.position.y),new Vector2(targetIn.position.x,targetIn.position.y));
 						if( dist < distanceToTriggerTargetReached) {
-							var dist1 = Vector2.Distance(new Vector2(transform.position.x,transform.position.y),new Vector2(targetIn.position.x,targetIn.position.y));
 							// Placement needs distanceToTriggerReachedInPosition (0.155 by
 							// default) unless triggerTargetReachedInLargerDistance accepts
 							// anything within distanceToTriggerTargetReached (1.5 by default).
-							if(dist1 < distanceToTriggerReachedInPosition || triggerTargetReachedInLargerDistance) {
+							if(dist < distanceToTriggerReachedInPosition || triggerTargetReachedInLargerDistance) {
 								if(!canBeDraggedWhenTargeReached) {
 									SetDraggingSupportEnabled(false);
 								}
@@ -509,8 +506,8 @@ public class DoctorInstrument : MonoBehaviour {
 			}
 	}
 	
-	public void InitTouch(int ind) {
-		fingerId = ind;
+	public void InitTouch(int fingerIndex) {
+		fingerId = fingerIndex;
 		// The finger number shows on the instrument's TextMesh label, where it has one.
 		textMesh = GetComponentInChildren<TextMesh>();
 		if(textMesh != null) textMesh.text = fingerId.ToString();
