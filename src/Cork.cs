@@ -14,9 +14,9 @@ public class Cork : DoctorInstrument
         
         float distanceFromOpening;
 
-        Vector3 lp = transform.position;
+        Vector3 position = transform.position;
         // Only x and y are compared, so depth differences are ignored.
-        distanceFromOpening = Vector2.Distance(new Vector2(lp.x, transform.position.y), new Vector2(targetIn.position.x, targetIn.position.y));
+        distanceFromOpening = Vector2.Distance(new Vector2(position.x, transform.position.y), new Vector2(targetIn.position.x, targetIn.position.y));
         if (distanceFromOpening < 0.125f)
         {
             AudioLib.instance.PlayPatientVO(ExaminationController.instance.currentExaminationStep.patientVOListOnInstrumentUse);

@@ -40,8 +40,8 @@ public class Flashlight : DoctorInstrument
         {
             float distanceFromTarget;
 
-            Vector3 lp = transform.position;
-            distanceFromTarget = Vector2.Distance(new Vector2(lp.x, transform.position.y), 
+            Vector3 position = transform.position;
+            distanceFromTarget = Vector2.Distance(new Vector2(position.x, transform.position.y), 
                 new Vector2(targetTransform.position.x, targetTransform.position.y));
             if (distanceFromTarget < 2.525f)
             {
@@ -60,8 +60,8 @@ public class Flashlight : DoctorInstrument
                 // delta points from the target to the flashlight. With the flashlight at (3, 0)
                 // and the target at (0, 0), the angle is 0 degrees.
                 Vector3 delta = transform.position - targetTransform.position;
-                var rotation_z = Mathf.Atan2(delta.y, delta.x) * Mathf.Rad2Deg;
-                Quaternion q = Quaternion.AngleAxis(rotation_z, Vector3.forward);
+                var angle = Mathf.Atan2(delta.y, delta.x) * Mathf.Rad2Deg;
+                Quaternion q = Quaternion.AngleAxis(angle, Vector3.forward);
                 // The blend factor is game time times 0.01, which Quaternion.Lerp clamps at 1.
                 // After 100 s of play the rotation snaps fully every drag.
                 transform.rotation = Quaternion.Lerp(transform.rotation, q, Time.time * 0.01f);

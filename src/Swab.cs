@@ -25,10 +25,9 @@ public class Swab : DoctorInstrument
     
 
         /// <summary>
-        /// This parameter hides the field of the same name, so the tip passed in gets the dirt, not
-        /// the field.
+        /// The tip passed in gets the dirt, not the swabTip1Dirt field.
         /// </summary>
-        public void GetATadDirty(SpriteRenderer swabTip1Dirt)
+        public void GetATadDirty(SpriteRenderer tipDirt)
         {
         // At most one wipe every 0.25 seconds; each takes 0.1 alpha from the dirt, so ten wipes
         // clear it from full alpha.
@@ -37,7 +36,7 @@ public class Swab : DoctorInstrument
         lastCleanbitTime = Time.time;
         AudioLib.instance.PlaySFX(ExaminationController.instance.currentExaminationStep.sfxListOnInstrumentUse);
         dirtRenderer.color = new Color(dirtRenderer.color.r,dirtRenderer.color.g,dirtRenderer.color.b,dirtRenderer.color.a-0.1f);
-        swabTip1Dirt.color = new Color(swabTip1Dirt.color.r,swabTip1Dirt.color.g,swabTip1Dirt.color.b,swabTip1Dirt.color.a+0.1f);
+        tipDirt.color = new Color(tipDirt.color.r,tipDirt.color.g,tipDirt.color.b,tipDirt.color.a+0.1f);
         }
 
     }

@@ -56,10 +56,10 @@ public class TongueKnotController : MonoBehaviour {
 		if (gesture.pickedObject.transform.IsChildOf(gameObject.transform) && fingerId == gesture.fingerIndex)
 		{
 			Vector3 mousePos = gesture.GetTouchToWorldPoint(gesture.pickedObject.transform.position);
-			Vector3 knotpos = this.transform.position;
+			Vector3 knotPosition = this.transform.position;
 			// Once the knot has moved 0.95 world units or more from the touch start, it stops
 			// following this drag.
-			if (Vector2.Distance(new Vector2(knotpos.x, this.transform.position.y), dragStartPos) < .95f)
+			if (Vector2.Distance(new Vector2(knotPosition.x, this.transform.position.y), dragStartPos) < .95f)
 			{
 				transform.position = mousePos - deltaPosition;
 			}
@@ -97,10 +97,10 @@ public class TongueKnotController : MonoBehaviour {
 			EasyTouch.On_Drag += On_Drag;
 			fingerId = gesture.fingerIndex;
 		
-			Vector3 point_Off = gesture.GetTouchToWorldPoint(gesture.pickedObject.transform.position);						
+			Vector3 touchPoint = gesture.GetTouchToWorldPoint(gesture.pickedObject.transform.position);						
 			// Keeping the grab offset stops the knot from jumping so its centre sits under the
 			// finger.
-			deltaPosition = point_Off - transform.position;
+			deltaPosition = touchPoint - transform.position;
 		}
 	}
 	
@@ -113,7 +113,7 @@ public class TongueKnotController : MonoBehaviour {
 		}
 	}
 	
-	void UpdateDeformer(int knotNumber, Vector3 deltaPosition3)
+	void UpdateDeformer(int knotNumber, Vector3 knotOffset)
 	{
 		for (int i=0; i<myDeformerPoints.Count; i++)
 		{
@@ -125,8 +125,8 @@ public class TongueKnotController : MonoBehaviour {
 			// The x movement is scaled to a quarter and both axes are shifted before converting,
 			// then the point's starting offset is subtracted; for example a movement of (4, 0)
 			// becomes the global point (-2, -4).
-			Vector2 point3 = spriteDeformerTongue.GlobalPositionToSpritePosition(new Vector2(deltaPosition3.x/4f-3f, deltaPosition3.y-4f)) - myDeformerPointsOrgOffsets[i];
-			point.offset2d = point3;
+			Vector2 newOffset = spriteDeformerTongue.GlobalPositionToSpritePosition(new Vector2(knotOffset.x/4f-3f, knotOffset.y-4f)) - myDeformerPointsOrgOffsets[i];
+			point.offset2d = newOffset;
 			spriteDeformerTongue.dirty_offset = true;
 		}
 	}
@@ -143,9 +143,9 @@ public class TongueKnotController : MonoBehaviour {
 		}
 	}
 	
-	public void InitTouch(int ind)
+	public void InitTouch(int fingerIndex)
 	{
-		fingerId = ind;
+		fingerId = fingerIndex;
 		// The finger number shows on the knot's TextMesh label, where it has one.
 		textMesh = GetComponentInChildren<TextMesh>();
 		if(textMesh != null) textMesh.text = fingerId.ToString();

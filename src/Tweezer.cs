@@ -20,7 +20,7 @@ public class Tweezer : DoctorInstrument
 
 
     /// <summary>
-    /// Remembers where the worm starts; Strech measures its length from here.
+    /// Remembers where the worm starts; Stretch measures its length from here.
     /// </summary>
     void Start()
     {
@@ -66,7 +66,7 @@ public class Tweezer : DoctorInstrument
                 {
 				// Scale x is half the distance from the start to the tip, so pulling 4.5 units
 				// gives 2.25 and pops the worm.
-				Strech(worm, wormInitialPosition, tip.transform.position, true);
+				Stretch(worm, wormInitialPosition, tip.transform.position, true);
 
 				
 				if(worm.transform.localScale.x >= 2.25f)
@@ -129,16 +129,16 @@ public class Tweezer : DoctorInstrument
 	/// Both the rotation and scale lerp factors pass 1 after 25 seconds of play, and then they
 	/// snap.
 	/// </summary>
-	public void Strech(GameObject _sprite, Vector3 _initialPosition, Vector3 _finalPosition, bool _mirrorZ){
+	public void Stretch(GameObject sprite, Vector3 initialPosition, Vector3 finalPosition, bool mirrorZ){
 		
-		Vector3 v_diff = _sprite.transform.position - _finalPosition;
-		float atan2 = Mathf.Atan2(v_diff.y, v_diff.x);
-		_sprite.transform.rotation = Quaternion.Lerp(_sprite.transform.rotation, Quaternion.AngleAxis(atan2 * Mathf.Rad2Deg, Vector3.forward), Time.time * 0.04f);
+		Vector3 difference = sprite.transform.position - finalPosition;
+		float angle = Mathf.Atan2(difference.y, difference.x);
+		sprite.transform.rotation = Quaternion.Lerp(sprite.transform.rotation, Quaternion.AngleAxis(angle * Mathf.Rad2Deg, Vector3.forward), Time.time * 0.04f);
 		
-		Vector3 _targetScale = new Vector3(1.0f, 1.0f, 1.0f);
+		Vector3 targetScale = new Vector3(1.0f, 1.0f, 1.0f);
 		// Only x stretches; y and z aim for 1.
-		_targetScale.x = Vector3.Distance(_initialPosition, _finalPosition) * 0.5f;
-			_sprite.transform.localScale = Vector3.Lerp (_sprite.transform.localScale, _targetScale, Time.time * 0.04f);
+		targetScale.x = Vector3.Distance(initialPosition, finalPosition) * 0.5f;
+			sprite.transform.localScale = Vector3.Lerp (sprite.transform.localScale, targetScale, Time.time * 0.04f);
 		
 	}
     
