@@ -124,16 +124,16 @@ public class EyeMovement : MonoBehaviour
         // Distance is capped at 1. With a radius of 0.2, a target 0.5 units away moves the pupil
         // 0.1 units toward it, and any farther target moves it the full radius.
         float focus         = dis / maxDis;    // 1 means look at, 0 means straight ahead
-        Vector3 fDir        = dif.normalized * focus * radius;
-        fDir.z = startPupilZLocalPosition;
+        Vector3 pupilOffset = dif.normalized * focus * radius;
+        pupilOffset.z = startPupilZLocalPosition;
 
         // Upper limit
-        if(useMaxHeight && fDir.y > maxHeight)
+        if(useMaxHeight && pupilOffset.y > maxHeight)
         {
-            fDir.y = maxHeight;
+            pupilOffset.y = maxHeight;
         }
 
-        pupil.localPosition = fDir;
+        pupil.localPosition = pupilOffset;
     }
 
     public void MoveToCenter()

@@ -40,9 +40,9 @@ public class VowelsTray : MonoBehaviour
         FingerModeButtonsShowAllLetters();
         if (enable)
         {
-            List<int> tempToyId = new List<int>() { toy - 1};
+            List<int> neededToyIndexes = new List<int>() { toy - 1};
             FingerModeButtonsShowNoLetters();
-            FingerModeButtonsOnlyShowNeededLetter(tempToyId);
+            FingerModeButtonsOnlyShowNeededLetter(neededToyIndexes);
         }
 
         FingerModeButtonWobble(toy, enable);
