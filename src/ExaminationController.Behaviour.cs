@@ -1410,7 +1410,7 @@ public partial class ExaminationController : MonoBehaviour {
     wordWithBlanks.text = string.Empty;
     patient.eyesTarget = currentInstrument.transform;
     patient.eyesTargetOffset = new Vector3(-0.52f, -1f, 0f);
-    if (currentToolAnimStepIndex == 0 && !currentInstrument.hasReachedInPosition && !currentInstrument.hasReachedInPosition) {
+    if (currentToolAnimStepIndex == 0 && !currentInstrument.hasReachedInPosition) {
       if (!CancelledCurrentAction()) {
         currentInstrument.GetOrAddComponent<PositionTweenable>().TweenXYPosition(bandageTarget, 1.5f, 0f, iTween.EaseType.easeOutExpo);
       }

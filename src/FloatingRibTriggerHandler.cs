@@ -34,7 +34,6 @@ public class FloatingRibTriggerHandler : MonoBehaviour
         // object in the scene stops this from ever firing.
         if (ExaminationController.instance.currentExaminationStep.userHasStartedInteractionThisStep 
             && forcepsInController.alreadyAttachedTarget 
-            && forcepsInController.alreadyAttachedTarget 
             && this.enabled
             && other.gameObject.name == "tipColliderRibCageFloatingRibConnectionArea" 
             && !alreadyTriggered)
