@@ -22,22 +22,22 @@ public class BRILELORFoundRod
         phase = TouchPhase.Began;
     }
     public BRILELORFoundRod(BRILELORRod rod, Vector2 a, Vector2 b, Vector2 c,
-                       int aTouchIndex, int bTouchIndex, int cTouchIndex) {
+                       int aFingerId, int bFingerId, int cFingerId) {
         this.rod = rod;
         this.a = a; this.b = b; this.c = c;
         dab = (a - b).magnitude * BRILELORUtils.PIXELS_TO_MILLIMETERS;
         dbc = (b - c).magnitude * BRILELORUtils.PIXELS_TO_MILLIMETERS;
         dca = (c - a).magnitude * BRILELORUtils.PIXELS_TO_MILLIMETERS;
-        this.aTouchIndex = aTouchIndex; this.bTouchIndex = bTouchIndex; this.cTouchIndex = cTouchIndex;
+        this.aFingerId = aFingerId; this.bFingerId = bFingerId; this.cFingerId = cFingerId;
         CalculateOrderDistances();
         phase = TouchPhase.Began;
     }
     public BRILELORFoundRod(BRILELORRod rod, Vector2 a, Vector2 b, Vector2 c, float dab, float dbc, float dca,
-                       int aTouchIndex, int bTouchIndex, int cTouchIndex) {
+                       int aFingerId, int bFingerId, int cFingerId) {
         this.rod = rod;
         this.a = a; this.b = b; this.c = c;
         this.dab = dab; this.dbc = dbc; this.dca = dca;
-        this.aTouchIndex = aTouchIndex; this.bTouchIndex = bTouchIndex; this.cTouchIndex = cTouchIndex;
+        this.aFingerId = aFingerId; this.bFingerId = bFingerId; this.cFingerId = cFingerId;
         CalculateOrderDistances();
         phase = TouchPhase.Began;
     }
@@ -105,11 +105,11 @@ public class BRILELORFoundRod
     private float dmax, dmin, dmed;
     private Vector2 pMinMed, pMedMax, pMaxMin;
 
-    public int aTouchIndex = -1, bTouchIndex = -1, cTouchIndex = -1;
+    public int aFingerId = -1, bFingerId = -1, cFingerId = -1;
     public List<int> fingerIds {
         get {
             // Only assigned points are listed, so the list holds 0 to 3 ids.
-            return new List<int>() { aTouchIndex, bTouchIndex, cTouchIndex }.FindAll(i => (i >= 0));
+            return new List<int>() { aFingerId, bFingerId, cFingerId }.FindAll(i => (i >= 0));
         }
     }
 
@@ -264,13 +264,13 @@ public class BRILELORFoundRod
 
     private void LookForMissingTouches(List<Touch> availableTouches) {
         int missingTouches = 0;
-        if (aTouchIndex < 0) {
+        if (aFingerId < 0) {
             ++missingTouches;
         }
-        if (bTouchIndex < 0) {
+        if (bFingerId < 0) {
             ++missingTouches;
         }
-        if (cTouchIndex < 0) {
+        if (cFingerId < 0) {
             ++missingTouches;
         }
 
@@ -286,14 +286,14 @@ public class BRILELORFoundRod
                 int j = 0;
                 // j advances only for missing slots, so pick entries fill the gaps in a, b, c order.
                 BRILELORPossibleRod possibleRod = rod.FindRodFromTouches(
-                    (aTouchIndex >= 0) ? InputUtils.GetTouchFromFingerId(aTouchIndex) : pick[j++],
-                    (bTouchIndex >= 0) ? InputUtils.GetTouchFromFingerId(bTouchIndex) : pick[j++],
-                    (cTouchIndex >= 0) ? InputUtils.GetTouchFromFingerId(cTouchIndex) : pick[j++]);
+                    (aFingerId >= 0) ? InputUtils.GetTouchFromFingerId(aFingerId) : pick[j++],
+                    (bFingerId >= 0) ? InputUtils.GetTouchFromFingerId(bFingerId) : pick[j++],
+                    (cFingerId >= 0) ? InputUtils.GetTouchFromFingerId(cFingerId) : pick[j++]);
 
                 if (possibleRod != null) {
-                    aTouchIndex = possibleRod.foundRod.aTouchIndex;
-                    bTouchIndex = possibleRod.foundRod.bTouchIndex;
-                    cTouchIndex = possibleRod.foundRod.cTouchIndex;
+                    aFingerId = possibleRod.foundRod.aFingerId;
+                    bFingerId = possibleRod.foundRod.bFingerId;
+                    cFingerId = possibleRod.foundRod.cFingerId;
                     phase = TouchPhase.Moved;
                     return;
                 }
@@ -315,10 +315,10 @@ public class BRILELORFoundRod
             // Runs before UpdateTouch so recovered fingers are read this same frame.
             LookForMissingTouches(availableTouches);
 
-            a = UpdateTouch(ref aTouchIndex, a);
-            b = UpdateTouch(ref bTouchIndex, b);
-            c = UpdateTouch(ref cTouchIndex, c);
-            if (aTouchIndex < 0 && bTouchIndex < 0 && cTouchIndex < 0) {
+            a = UpdateTouch(ref aFingerId, a);
+            b = UpdateTouch(ref bFingerId, b);
+            c = UpdateTouch(ref cFingerId, c);
+            if (aFingerId < 0 && bFingerId < 0 && cFingerId < 0) {
                 phase = TouchPhase.Ended;
             }
             else if (phase == TouchPhase.Moved) {
