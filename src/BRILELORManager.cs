@@ -351,9 +351,9 @@ public class BRILELORManager : MonoBehaviour {
 							// Each leftover touch is compared with the nearest predicted point of
 							// every expected neighbour. A neighbour only becomes a candidate when
 							// some touch lies within maxApprox millimetres of one of its points.
-							foreach (int fingerId in groups.left)
+							foreach (int touchIndex in groups.left)
 							{
-								var touch = touches[fingerId];
+								var touch = touches[touchIndex];
 								var pos = touch.position;
 								foreach (BRILELORFoundRod r in expectedAttachedRods)
 								{
@@ -366,11 +366,11 @@ public class BRILELORManager : MonoBehaviour {
 										List<TouchApprox> approxes;
 										if (potentialRods.TryGetValue(r, out approxes))
 										{
-											approxes.Add(new TouchApprox(fingerId, d));
+											approxes.Add(new TouchApprox(touchIndex, d));
 										}
 										else {
 											approxes = new List<TouchApprox>();
-											approxes.Add(new TouchApprox(fingerId, d));
+											approxes.Add(new TouchApprox(touchIndex, d));
 											potentialRods.Add(r, approxes);
 										}
 									}
@@ -388,7 +388,7 @@ public class BRILELORManager : MonoBehaviour {
 								foundRods.Add(attachedRod);
 								foreach (TouchApprox touch in attachedTouches)
 								{
-									usedTouches.Add(touch.touch);
+									usedTouches.Add(touch.touchIndex);
 								}
 							}
 						}

@@ -5,10 +5,10 @@ using UnityEngine;
 /// </summary>
 public class TouchApprox
 {
-    public int touch;
+    public int touchIndex;
     public float approx;
-    public TouchApprox(int touch, float approx){
-        this.touch = touch;
+    public TouchApprox(int touchIndex, float approx){
+        this.touchIndex = touchIndex;
         this.approx = approx;
     }
 }
