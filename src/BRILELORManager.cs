@@ -490,8 +490,8 @@ public class BRILELORManager : MonoBehaviour {
 				var b = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
 				p = centerOffset + BRILELORUtils.Swapped(rod.p3) * BRILELORUtils.MILLIMETERS_TO_PIXELS;
 				var c = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
-				var tfr = new BRILELORFoundRod(rod, a, b, c);
-				result.Add(tfr);
+				var expectedRod = new BRILELORFoundRod(rod, a, b, c);
+				result.Add(expectedRod);
 
 				p = centerOffset - BRILELORUtils.Swapped(rod.p1) * BRILELORUtils.MILLIMETERS_TO_PIXELS;
 				a = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
@@ -499,8 +499,8 @@ public class BRILELORManager : MonoBehaviour {
 				b = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
 				p = centerOffset - BRILELORUtils.Swapped(rod.p3) * BRILELORUtils.MILLIMETERS_TO_PIXELS;
 				c = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
-				tfr = new BRILELORFoundRod(rod, a, b, c);
-				result.Add(tfr);
+				expectedRod = new BRILELORFoundRod(rod, a, b, c);
+				result.Add(expectedRod);
 
 				p = -centerOffset + BRILELORUtils.Swapped(rod.p1) * BRILELORUtils.MILLIMETERS_TO_PIXELS;
 				a = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
@@ -508,8 +508,8 @@ public class BRILELORManager : MonoBehaviour {
 				b = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
 				p = -centerOffset + BRILELORUtils.Swapped(rod.p3) * BRILELORUtils.MILLIMETERS_TO_PIXELS;
 				c = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
-				tfr = new BRILELORFoundRod(rod, a, b, c);
-				result.Add(tfr);
+				expectedRod = new BRILELORFoundRod(rod, a, b, c);
+				result.Add(expectedRod);
 
 				p = -centerOffset - BRILELORUtils.Swapped(rod.p1) * BRILELORUtils.MILLIMETERS_TO_PIXELS;
 				a = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
@@ -517,8 +517,8 @@ public class BRILELORManager : MonoBehaviour {
 				b = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
 				p = -centerOffset - BRILELORUtils.Swapped(rod.p3) * BRILELORUtils.MILLIMETERS_TO_PIXELS;
 				c = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
-				tfr = new BRILELORFoundRod(rod, a, b, c);
-				result.Add(tfr);
+				expectedRod = new BRILELORFoundRod(rod, a, b, c);
+				result.Add(expectedRod);
 			}
 		}
 		BRILELORUtils.RemoveDuplicates(result);
@@ -661,22 +661,22 @@ public class BRILELORManager : MonoBehaviour {
 	private void LookForNewRods() {
 		foreach (BRILELORRod r in rods) {
 			if (toyMode) {
-				BRILELORPossibleRod r2;
+				BRILELORPossibleRod possibleRod;
 				// Only the expected toy goes through FindExpectedRodFromTouches and reports the
 				// screen DPI it used; every other rod takes the normal search. Both searches see
 				// only the touches not yet owned by a current rod.
 				if (expectedToy == r.number) {
 					float screenDPIUsed = 0f;
-					r2 = r.FindExpectedRodFromTouches(GetCurrentlyUnusedTouches(), out screenDPIUsed);
-					if (r2 != null && onExpectedToyDetected != null) {
+					possibleRod = r.FindExpectedRodFromTouches(GetCurrentlyUnusedTouches(), out screenDPIUsed);
+					if (possibleRod != null && onExpectedToyDetected != null) {
 						onExpectedToyDetected(screenDPIUsed);
 					}
 				}
 				else {
-					r2 = r.FindRodFromTouches(GetCurrentlyUnusedTouches());
+					possibleRod = r.FindRodFromTouches(GetCurrentlyUnusedTouches());
 				}
-				if (r2 != null) {
-					currentRods.Add(r2.foundRod);
+				if (possibleRod != null) {
+					currentRods.Add(possibleRod.foundRod);
 				}
 			}
 		}

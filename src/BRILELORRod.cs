@@ -247,20 +247,20 @@ public class BRILELORRod
 		{
 			foreach (Duple<Touch> touchDuple in Duple<Touch>.Combinations(availableTouches))
 			{
-				BRILELORPossibleRod foundRod = FindRodFromTouches(touchDuple.a, touchDuple.b);
+				BRILELORPossibleRod possibleRod = FindRodFromTouches(touchDuple.a, touchDuple.b);
 
-				if (foundRod != null)
-					return foundRod;
+				if (possibleRod != null)
+					return possibleRod;
 			}
 		}
 		else
 		{
 			foreach (Tuple<Touch> touchTriple in Tuple<Touch>.Combinations(availableTouches))
 			{
-				BRILELORPossibleRod foundRod = FindRodFromTouches(touchTriple.a, touchTriple.b, touchTriple.c);
+				BRILELORPossibleRod possibleRod = FindRodFromTouches(touchTriple.a, touchTriple.b, touchTriple.c);
 
-				if (foundRod != null)
-					return foundRod;
+				if (possibleRod != null)
+					return possibleRod;
 			}
 		}
 
@@ -276,20 +276,20 @@ public class BRILELORRod
 		{
 			foreach (Duple<Touch> touchDuple in Duple<Touch>.Combinations(availableTouches))
 			{
-				BRILELORPossibleRod foundRod = FindExpectedRodFromTouches(touchDuple.a, touchDuple.b, out dpiUsed);
+				BRILELORPossibleRod possibleRod = FindExpectedRodFromTouches(touchDuple.a, touchDuple.b, out dpiUsed);
 
-				if (foundRod != null)
-					return foundRod;
+				if (possibleRod != null)
+					return possibleRod;
 			}
 		}
 		else
 		{
 			foreach (Tuple<Touch> touchTriple in Tuple<Touch>.Combinations(availableTouches))
 			{
-				BRILELORPossibleRod foundRod = FindExpectedRodFromTouches(touchTriple.a, touchTriple.b, touchTriple.c, out dpiUsed);
+				BRILELORPossibleRod possibleRod = FindExpectedRodFromTouches(touchTriple.a, touchTriple.b, touchTriple.c, out dpiUsed);
 				
-				if (foundRod != null)
-					return foundRod;
+				if (possibleRod != null)
+					return possibleRod;
 			}
 		}
 
