@@ -200,7 +200,7 @@ public class BRILELORManager : MonoBehaviour {
 
 	private void Awake() {
 		// Unless the store is a demo build, the saved play mode overrides the inspector value;
-		// demo builds still end with whatever PlayerPrefs holds, because line 216 runs afterwards.
+		// demo builds still end with whatever PlayerPrefs holds, because its read below runs afterwards.
 		if(singleton) {
 			if(_instance == null) {
 				_instance = this;
