@@ -21,12 +21,12 @@ public class LoopingBackgroundMesh : MonoBehaviour
 	void Update()
 	{
 		// We still don't know what is the offset: avoid.
-		if(float.IsNaN(_environment.targetAlphaX))
+		if(float.IsNaN(_environment.targetDeltaX))
 			return;
 
 		// Moves against the target's movement this frame while scrolling the texture, so the
 		// surface looks to travel by parallaxFactor.
-		_transform.Translate(Vector3.left * _environment.targetAlphaX);
-		_material.mainTextureOffset += Vector2.right * _environment.targetAlphaX * parallaxFactor;
+		_transform.Translate(Vector3.left * _environment.targetDeltaX);
+		_material.mainTextureOffset += Vector2.right * _environment.targetDeltaX * parallaxFactor;
 	}
 }

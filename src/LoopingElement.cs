@@ -53,7 +53,7 @@ public class LoopingElement : MonoBehaviour
 	private void Update()
 	{
 		if( parallaxFactor != 0 ){
-			_transform.Translate(Vector3.left * _environment.targetAlphaX * parallaxFactor);
+			_transform.Translate(Vector3.left * _environment.targetDeltaX * parallaxFactor);
 		}
 
 		// Closest point avoiding fewer bounds

@@ -12,7 +12,7 @@ public class LoopingEnvironment : MonoBehaviour
 	private static LoopingEnvironment _instance;
 	private float _loopingAreaHalfSize = float.NaN;
 	private float _targetLastX = float.NaN;
-	private float _targetAlphaX = 0;
+	private float _targetDeltaX = 0;
 
 	// Properties
 	//--------------------------------------------
@@ -27,10 +27,10 @@ public class LoopingEnvironment : MonoBehaviour
 		}
 	}
 
-	public float targetAlphaX
+	public float targetDeltaX
 	{
 		get {
-			return _targetAlphaX;
+			return _targetDeltaX;
 		}
 	}
 
@@ -54,7 +54,7 @@ public class LoopingEnvironment : MonoBehaviour
 	void Update()
 	{
 		// Per-frame delta along x; zero when the target stays still.
-		_targetAlphaX = (target.position.x - _targetLastX);
+		_targetDeltaX = (target.position.x - _targetLastX);
 		_targetLastX = target.position.x;
 	}
 }
