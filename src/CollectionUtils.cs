@@ -18,7 +18,7 @@ public static class CollectionUtils {
 			return new List<List<T>>() { new List<T>(elements) };
 
 		if (k == 1)
-			return elements.Select (np).ToList ();
+			return elements.Select (SingleItemList).ToList ();
 
 		List<List<T>> combinations = new List<List<T>> ();
 		// Each i fixes elements[i] as first and combines it with k-1 picks from the later
@@ -51,7 +51,7 @@ public static class CollectionUtils {
 	/// <summary>
 	/// Wraps one item in a new list for the k==1 case.
 	/// </summary>
-	static List<T> np<T>(T t){
+	static List<T> SingleItemList<T>(T t){
 		List<T> l = new List<T> ();
 		l.Add (t);
 		return l;

@@ -97,55 +97,55 @@ public class LightDisplayManager : MonoBehaviour
 					case "R1_Targets":
 						{
 							int i = 0;
-							Transform[] _temp = new Transform[1];
+							Transform[] targets = new Transform[1];
 							foreach (Transform targ in tr)
-								_temp[i++] = targ;
+								targets[i++] = targ;
 
-							lstObjTargets.Add(_temp);
+							lstObjTargets.Add(targets);
 						}
 						break;
 
 					case "R2_Targets":
 						{
 							int i = 0;
-							Transform[] _temp = new Transform[2];
+							Transform[] targets = new Transform[2];
 							foreach (Transform targ in tr)
-								_temp[i++] = targ;
+								targets[i++] = targ;
 
-							lstObjTargets.Add(_temp);
+							lstObjTargets.Add(targets);
 						}
 						break;
 
 					case "R3_Targets":
 						{
 							int i = 0;
-							Transform[] _temp = new Transform[3];
+							Transform[] targets = new Transform[3];
 							foreach (Transform targ in tr)
-								_temp[i++] = targ;
+								targets[i++] = targ;
 
-							lstObjTargets.Add(_temp);
+							lstObjTargets.Add(targets);
 						}
 						break;
 
 					case "R4_Targets":
 						{
 							int i = 0;
-							Transform[] _temp = new Transform[4];
+							Transform[] targets = new Transform[4];
 							foreach (Transform targ in tr)
-								_temp[i++] = targ;
+								targets[i++] = targ;
 
-							lstObjTargets.Add(_temp);
+							lstObjTargets.Add(targets);
 						}
 						break;
 
 					case "R5_Targets":
 						{
 							int i = 0;
-							Transform[] _temp = new Transform[5];
+							Transform[] targets = new Transform[5];
 							foreach (Transform targ in tr)
-								_temp[i++] = targ;
+								targets[i++] = targ;
 
-							lstObjTargets.Add(_temp);
+							lstObjTargets.Add(targets);
 						}
 						break;
 				}

@@ -16,10 +16,10 @@ public class PeekabooBehavior : MonoBehaviour
 	/// </summary>
 	public static PeekabooBehavior CreateComponent(GameObject gObject, PeekBehavior behavior)
 	{
-		PeekabooBehavior tempPeekabooBehavior = gObject.AddComponent<PeekabooBehavior> () as PeekabooBehavior;
-		tempPeekabooBehavior.peekBehavior = behavior;
+		PeekabooBehavior peekaboo = gObject.AddComponent<PeekabooBehavior> () as PeekabooBehavior;
+		peekaboo.peekBehavior = behavior;
 
-		return tempPeekabooBehavior;
+		return peekaboo;
 	}
 
 	/// <summary>
