@@ -201,7 +201,7 @@ public class BRILELORFoundRod
             // Offsets are symmetric about the centre: for 3 holes i - 1 gives -1, 0, 1 spacings;
             // for 4 holes -1.5 to 1.5.
             float modulus = (32f / BRILELORUtils.PIXELS_TO_MILLIMETERS) *
-                ((float)i - ((float)rod.number - 1) / 2);
+                (i - ((float)rod.number - 1) / 2);
 
             holesPositions.Add(center + unitVector * modulus);
         }

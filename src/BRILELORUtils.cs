@@ -259,8 +259,7 @@ public static class BRILELORUtils
 		float magnitude = v.magnitude;
 		float signedAngleDeg = SignedAngle(v);
 		float signedAngleRad = signedAngleDeg * Mathf.Deg2Rad;
-		Vector2 rotated = PolarToCartesian(signedAngleRad + angle, magnitude);
-		return rotated;
+		return PolarToCartesian(signedAngleRad + angle, magnitude);
 	}
 
 	public static Vector2 Swapped(this Vector2 v)

@@ -52,7 +52,7 @@ public class CameraZoom : MonoBehaviour
         // The tween starts from the current size, so a new call mid-zoom continues smoothly. It
         // always drives Camera.main, whichever camera carries this component.
         iTween.ValueTo ( this.gameObject, iTween.Hash ("from", Camera.main.orthographicSize,
-		                                               "to", (float)fOrthoSize, 
+		                                               "to", fOrthoSize, 
 		                                               "time", 1.0f, 
 		                                               "easetype", iTween.EaseType.easeInOutSine,
 		                                               "onupdate", "DynamicUpdateOrthoSize"));

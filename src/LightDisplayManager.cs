@@ -242,7 +242,7 @@ public class LightDisplayManager : MonoBehaviour
 		int _roundIndex = (int)this.eCurrentRound - 1;
 		for (int _objIndex = 0; _objIndex < (int)this.eCurrentRound; _objIndex++)
 		{
-			this.lstCurrentDisplayObjs [_objIndex].transform.position = (this.lstObjTargets [_roundIndex] as Transform[]) [_objIndex].position;
+			this.lstCurrentDisplayObjs [_objIndex].transform.position = this.lstObjTargets [_roundIndex] [_objIndex].position;
 		}
 
 		this.CurrentDisplayObj = this.lstCurrentDisplayObjs [0];

@@ -16,7 +16,7 @@ public class PeekabooBehavior : MonoBehaviour
 	/// </summary>
 	public static PeekabooBehavior CreateComponent(GameObject gObject, PeekBehavior behavior)
 	{
-		PeekabooBehavior peekaboo = gObject.AddComponent<PeekabooBehavior> () as PeekabooBehavior;
+		PeekabooBehavior peekaboo = gObject.AddComponent<PeekabooBehavior> ();
 		peekaboo.peekBehavior = behavior;
 
 		return peekaboo;
