@@ -17,7 +17,7 @@ public class GlowingDisc : MonoBehaviour
 	private GLOW_STATE eGlowState;
 	private SpriteRenderer[] srDiscParts;
 	private Color cNormal, cGlowCenter, cGlowTenta;
-	private float fRandBuffer;
+	private float fToggleInterval;
 	private float fCounter;
 	
 	/// <summary>
@@ -41,13 +41,13 @@ public class GlowingDisc : MonoBehaviour
 		
 		// This is the int overload of Random.Range, so the toggle interval is 2 or 3 seconds and
 		// is picked once per disc.
-		fRandBuffer = Random.Range(2,4);
+		fToggleInterval = Random.Range(2,4);
 	}
 	
 	void Update()
 	{
 		fCounter += Time.deltaTime;
-		if(fCounter >= fRandBuffer)
+		if(fCounter >= fToggleInterval)
 		{
 			fCounter = 0;
 			// Comparing with 0 tests for NORMAL, the first enum value, so the state flips each
