@@ -200,7 +200,7 @@ public class BRILELORManager : MonoBehaviour {
 
 	private void Awake() {
 		// Unless the store is a demo build, the saved play mode overrides the inspector value;
-		// demo builds still end with whatever PlayerPrefs holds, because line 216 runs afterwards.
+		// demo builds still end with whatever PlayerPrefs holds, because its read below runs afterwards.
 		if(singleton) {
 			if(_instance == null) {
 				_instance = this;
@@ -351,9 +351,9 @@ public class BRILELORManager : MonoBehaviour {
 							// Each leftover touch is compared with the nearest predicted point of
 							// every expected neighbour. A neighbour only becomes a candidate when
 							// some touch lies within maxApprox millimetres of one of its points.
-							foreach (int fingerId in groups.left)
+							foreach (int touchIndex in groups.left)
 							{
-								var touch = touches[fingerId];
+								var touch = touches[touchIndex];
 								var pos = touch.position;
 								foreach (BRILELORFoundRod r in expectedAttachedRods)
 								{
@@ -366,11 +366,11 @@ public class BRILELORManager : MonoBehaviour {
 										List<TouchApprox> approxes;
 										if (potentialRods.TryGetValue(r, out approxes))
 										{
-											approxes.Add(new TouchApprox(fingerId, d));
+											approxes.Add(new TouchApprox(touchIndex, d));
 										}
 										else {
 											approxes = new List<TouchApprox>();
-											approxes.Add(new TouchApprox(fingerId, d));
+											approxes.Add(new TouchApprox(touchIndex, d));
 											potentialRods.Add(r, approxes);
 										}
 									}
@@ -388,7 +388,7 @@ public class BRILELORManager : MonoBehaviour {
 								foundRods.Add(attachedRod);
 								foreach (TouchApprox touch in attachedTouches)
 								{
-									usedTouches.Add(touch.touch);
+									usedTouches.Add(touch.touchIndex);
 								}
 							}
 						}
@@ -490,8 +490,8 @@ public class BRILELORManager : MonoBehaviour {
 				var b = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
 				p = centerOffset + BRILELORUtils.Swapped(rod.p3) * BRILELORUtils.MILLIMETERS_TO_PIXELS;
 				var c = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
-				var tfr = new BRILELORFoundRod(rod, a, b, c);
-				result.Add(tfr);
+				var expectedRod = new BRILELORFoundRod(rod, a, b, c);
+				result.Add(expectedRod);
 
 				p = centerOffset - BRILELORUtils.Swapped(rod.p1) * BRILELORUtils.MILLIMETERS_TO_PIXELS;
 				a = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
@@ -499,8 +499,8 @@ public class BRILELORManager : MonoBehaviour {
 				b = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
 				p = centerOffset - BRILELORUtils.Swapped(rod.p3) * BRILELORUtils.MILLIMETERS_TO_PIXELS;
 				c = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
-				tfr = new BRILELORFoundRod(rod, a, b, c);
-				result.Add(tfr);
+				expectedRod = new BRILELORFoundRod(rod, a, b, c);
+				result.Add(expectedRod);
 
 				p = -centerOffset + BRILELORUtils.Swapped(rod.p1) * BRILELORUtils.MILLIMETERS_TO_PIXELS;
 				a = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
@@ -508,8 +508,8 @@ public class BRILELORManager : MonoBehaviour {
 				b = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
 				p = -centerOffset + BRILELORUtils.Swapped(rod.p3) * BRILELORUtils.MILLIMETERS_TO_PIXELS;
 				c = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
-				tfr = new BRILELORFoundRod(rod, a, b, c);
-				result.Add(tfr);
+				expectedRod = new BRILELORFoundRod(rod, a, b, c);
+				result.Add(expectedRod);
 
 				p = -centerOffset - BRILELORUtils.Swapped(rod.p1) * BRILELORUtils.MILLIMETERS_TO_PIXELS;
 				a = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
@@ -517,8 +517,8 @@ public class BRILELORManager : MonoBehaviour {
 				b = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
 				p = -centerOffset - BRILELORUtils.Swapped(rod.p3) * BRILELORUtils.MILLIMETERS_TO_PIXELS;
 				c = foundRod.center + BRILELORUtils.Rotated(p, foundRod.angle * Mathf.Deg2Rad);
-				tfr = new BRILELORFoundRod(rod, a, b, c);
-				result.Add(tfr);
+				expectedRod = new BRILELORFoundRod(rod, a, b, c);
+				result.Add(expectedRod);
 			}
 		}
 		BRILELORUtils.RemoveDuplicates(result);
@@ -661,22 +661,22 @@ public class BRILELORManager : MonoBehaviour {
 	private void LookForNewRods() {
 		foreach (BRILELORRod r in rods) {
 			if (toyMode) {
-				BRILELORPossibleRod r2;
+				BRILELORPossibleRod possibleRod;
 				// Only the expected toy goes through FindExpectedRodFromTouches and reports the
 				// screen DPI it used; every other rod takes the normal search. Both searches see
 				// only the touches not yet owned by a current rod.
 				if (expectedToy == r.number) {
 					float screenDPIUsed = 0f;
-					r2 = r.FindExpectedRodFromTouches(GetCurrentlyUnusedTouches(), out screenDPIUsed);
-					if (r2 != null && onExpectedToyDetected != null) {
+					possibleRod = r.FindExpectedRodFromTouches(GetCurrentlyUnusedTouches(), out screenDPIUsed);
+					if (possibleRod != null && onExpectedToyDetected != null) {
 						onExpectedToyDetected(screenDPIUsed);
 					}
 				}
 				else {
-					r2 = r.FindRodFromTouches(GetCurrentlyUnusedTouches());
+					possibleRod = r.FindRodFromTouches(GetCurrentlyUnusedTouches());
 				}
-				if (r2 != null) {
-					currentRods.Add(r2.foundRod);
+				if (possibleRod != null) {
+					currentRods.Add(possibleRod.foundRod);
 				}
 			}
 		}
