@@ -514,10 +514,7 @@ public class AudioLib : MonoBehaviour
 	{
 		get
 		{
-			AudioClip targetClip = null;
-			targetClip = GetRandomClipFromList(sfxScanStartList);
-			
-			return targetClip;
+			return GetRandomClipFromList(sfxScanStartList);
 		}
 	}
 	
@@ -563,10 +560,7 @@ public class AudioLib : MonoBehaviour
 	{
 		get
 		{
-			AudioClip targetClip = null;
-			targetClip = GetRandomClipFromList(sfxListWrongReply);
-
-			return targetClip;
+			return GetRandomClipFromList(sfxListWrongReply);
 		}
 	}
 	
@@ -579,34 +573,22 @@ public class AudioLib : MonoBehaviour
 	//Misc helper functions    
 	public AudioClip GetRandomClipFromList(AudioClip[] list)
 	{
-		AudioClip targetClip = null;
-		targetClip = list[UnityEngine.Random.Range(0,list.Length)];
-		
-		return targetClip;
+		return list[UnityEngine.Random.Range(0,list.Length)];
 	}
 	
 	public AudioClip GetRandomClipFromList(List<AudioClip> list)
 	{
-		AudioClip targetClip = null;
-		targetClip = list[UnityEngine.Random.Range(0,list.Count)];
-		
-		return targetClip;
+		return list[UnityEngine.Random.Range(0,list.Count)];
 	}
 
 	public LocalizableAudioClip GetRandomClipFromList(LocalizableAudioClip[] list)
 	{
-		LocalizableAudioClip targetClip = null;
-		targetClip = list[UnityEngine.Random.Range(0,list.Length)];
-
-		return targetClip;
+		return list[UnityEngine.Random.Range(0,list.Length)];
 	}
 
 	public LocalizableAudioClip GetRandomClipFromList(List<LocalizableAudioClip> list)
 	{
-		LocalizableAudioClip targetClip = null;
-		targetClip = list[UnityEngine.Random.Range(0,list.Count)];
-
-		return targetClip;
+		return list[UnityEngine.Random.Range(0,list.Count)];
 	}
 
 

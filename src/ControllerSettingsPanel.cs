@@ -94,8 +94,7 @@ public class ControllerSettingsPanel : MonoBehaviour {
 			clickablePanel.GetComponent<UIWidget>().SetDimensions(clickablePanel.GetComponent<UIWidget>().width, 440);
 			clickablePanel.GetComponent<TweenPosition>().to = new Vector3(0,-500,0);
 			labelParent.GetComponent<UIWidget>().GetComponent<UIRect>().bottomAnchor.absolute = -148;
-			string bundleID = "";
-			bundleID = Application.bundleIdentifier;
+			string bundleID = Application.bundleIdentifier;
 			if(bundleID.Contains("safari")) {
 				labelSetting.GetComponent<UIWidget>().GetComponent<UIRect>().bottomAnchor.absolute =196;
 				labelSetting.GetComponent<UIWidget>().GetComponent<UIRect>().topAnchor.absolute =261;

@@ -104,8 +104,7 @@ public class DoctorGameEngine : MonoBehaviour {
 	}
 	
 	ExaminationController GetCurrentExaminationController () {
-		var c = Examinations[currentExaminationIndex].examinationController;
-		return c;
+		return Examinations[currentExaminationIndex].examinationController;
 	}
 	
 

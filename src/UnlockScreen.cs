@@ -116,8 +116,7 @@ public class UnlockScreen : MonoBehaviour {
 
 	AudioSource componentSource {
 		get {
-			AudioSource source = GetComponent<AudioSource>();
-			return source;
+			return GetComponent<AudioSource>();
 		}
 	}
 
