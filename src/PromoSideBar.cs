@@ -48,7 +48,7 @@ public class PromoSideBar : MonoBehaviour {
 	private void LocalizeText() {
 		if(title != null) {
 			// The key is the app enum name followed by "WorksBestWith".
-			title.text = Localization.Get(((RentazaConstants.App)RentazaConstants.rentazaApp.app).ToString()+"WorksBestWith");
+			title.text = Localization.Get(RentazaConstants.rentazaApp.app.ToString()+"WorksBestWith");
 		}
 		if(description != null) {
 			if(RentazaConstants.instance.mainToys == RentazaConstants.Toys.Words) {

@@ -395,7 +395,7 @@ public class WaitingRoomController : MonoBehaviour {
 				}
 			}
 			
-			m_patient.afterEffectAnimation.PlayRange((int)m_aeAnimInfo.startFrame, (int)m_aeAnimInfo.endFrame);
+			m_patient.afterEffectAnimation.PlayRange(m_aeAnimInfo.startFrame, m_aeAnimInfo.endFrame);
 		}
 
 		// Patient 1 changes its look by swapping sprites; AEOverrideSprites must have at least as
@@ -763,7 +763,7 @@ public class WaitingRoomController : MonoBehaviour {
 
 		// Play animation with examination specific animation
 
-		targetAEAnimation.PlayRange((int)targetExamination.waitingRoomAEAnimPlayInfoTransitionToGameplay[0].startFrame , (int)targetExamination.waitingRoomAEAnimPlayInfoTransitionToGameplay[0].endFrame);
+		targetAEAnimation.PlayRange(targetExamination.waitingRoomAEAnimPlayInfoTransitionToGameplay[0].startFrame , targetExamination.waitingRoomAEAnimPlayInfoTransitionToGameplay[0].endFrame);
 		
 		Debug.Log("targetIndex:"+targetIndex+",GameSettings.examinationIndex:"+GameSettings.examinationIndex);
 
