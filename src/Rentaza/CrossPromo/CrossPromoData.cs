@@ -171,7 +171,7 @@ namespace Rentaza.CrossPromo
 		/// <summary>
 		/// Stores into lastInstantID and LAST_INSTANT_ID_KEY.
 		/// </summary>
-		public void SetLastInstanceIDUsed (int theID)
+		public void SetLastInstantIDUsed (int theID)
 		{
 			lastInstantID = theID;
 			PlayerPrefs.SetInt (LAST_INSTANT_ID_KEY, theID);
@@ -183,22 +183,22 @@ namespace Rentaza.CrossPromo
 			PlayerPrefs.SetInt (INSTANT_MIN_SESSION_KEY, instantMinSession);
 		}
 
-		public void SetMoreAppsToysOrderAuto (bool theSession)
+		public void SetMoreAppsToysOrderAuto (bool theValue)
 		{
-			moreAppsToysOrderAuto = theSession;
+			moreAppsToysOrderAuto = theValue;
 			PlayerPrefs.SetString (MORE_APPS_TOYS_ORDER_AUTO_KEY, moreAppsToysOrderAuto.ToString ());
 		}
 
-		public void SetPromoSideBar (bool theSession)
+		public void SetPromoSideBar (bool theValue)
 		{
-			print("SetPromoSideBar "+theSession);
-			promoSideBar = theSession;
+			print("SetPromoSideBar "+theValue);
+			promoSideBar = theValue;
 			PlayerPrefs.SetString (PROMO_SIDE_BAR_KEY, promoSideBar.ToString ());
 		}
 
-		public void SetShowMoreApps (bool theSession)
+		public void SetShowMoreApps (bool theValue)
 		{
-			showMoreApps = theSession;
+			showMoreApps = theValue;
 			PlayerPrefs.SetString (SHOW_MORE_APPS_KEY, showMoreApps.ToString ());
 		}
 		#endregion

@@ -126,7 +126,7 @@ namespace Rentaza.CrossPromo
                                     // The id is recorded before showing; if an earlier pop-up
                                     // already set hasUsedAnyPopUp, the show is refused but the id
                                     // is still spent.
-                                    CrossPromoData.instance.SetLastInstanceIDUsed(CrossPromoData.instance.instantPromotion.downloadedInfo.id);
+                                    CrossPromoData.instance.SetLastInstantIDUsed(CrossPromoData.instance.instantPromotion.downloadedInfo.id);
                                     ShowInstantView();
                                 }
                             }
@@ -177,7 +177,7 @@ namespace Rentaza.CrossPromo
             // rated.
             if (PlayerPrefs.GetInt(HAS_SUBMITTED_RATING_KEY) == 0 || forced)
             {
-                PopultateAndShowPopUpView(CrossPromoData.instance.rateUsPromotion, PromotionData.Type.Rating, forced);
+                PopulateAndShowPopUpView(CrossPromoData.instance.rateUsPromotion, PromotionData.Type.Rating, forced);
             }
         }
 
@@ -186,7 +186,7 @@ namespace Rentaza.CrossPromo
         /// </summary>
         public void ShowUpsellView()
         {
-            PopultateAndShowPopUpView(CrossPromoData.instance.upsellPromotion, PromotionData.Type.Upsell);
+            PopulateAndShowPopUpView(CrossPromoData.instance.upsellPromotion, PromotionData.Type.Upsell);
         }
 
         /// <summary>
@@ -194,7 +194,7 @@ namespace Rentaza.CrossPromo
         /// </summary>
         public void ShowInstantView()
         {
-            PopultateAndShowPopUpView(CrossPromoData.instance.instantPromotion, PromotionData.Type.Instant);
+            PopulateAndShowPopUpView(CrossPromoData.instance.instantPromotion, PromotionData.Type.Instant);
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace Rentaza.CrossPromo
         {
             if (PlayerPrefs.GetInt(HAS_SUBMITTED_EMAIL_KEY) == 0)
             {
-                PopultateAndShowPopUpView(CrossPromoData.instance.emailPromotion, PromotionData.Type.Email);
+                PopulateAndShowPopUpView(CrossPromoData.instance.emailPromotion, PromotionData.Type.Email);
             }
         }
         
@@ -217,7 +217,7 @@ namespace Rentaza.CrossPromo
         /// right time.
         /// </summary>
         /// <param name="theData"></param>
-        private void PopultateAndShowPopUpView(PromotionData theData, PromotionData.Type theType, bool forced = false)
+        private void PopulateAndShowPopUpView(PromotionData theData, PromotionData.Type theType, bool forced = false)
         {
             // Only one pop-up per run unless forced; only the rating pop-up can pass forced as
             // true.
