@@ -48,31 +48,31 @@ public class BilingualLocalizableAudioClip : LocalizableAudioClip
                     return null;
                 }
 
-                string key2;
+                string secondaryKey;
                 if (Localization.Exists(key))
                 {
                     // A key known to the primary table is looked up in the secondary one.
                     // Otherwise the secondary table's Language_Prefix value is prepended, so a
                     // prefix "L2_" and the key "Hello" give "L2_Hello".
-                    key2 = SecondaryLocalization.Get(key);
+                    secondaryKey = SecondaryLocalization.Get(key);
                 }
                 else
                 {
                     // use the lanaguge prefix
-                    key2 = SecondaryLocalization.Get("Language_Prefix") + key;
+                    secondaryKey = SecondaryLocalization.Get("Language_Prefix") + key;
                 }
 
-                if (string.IsNullOrEmpty(key2))
+                if (string.IsNullOrEmpty(secondaryKey))
                 {
                     Debug.LogWarning("LocalizableAudioClip key not found in dictionary");
                     return null;
                 }
 
-                _clip2 = Resources.Load(key2) as AudioClip;
+                _clip2 = Resources.Load(secondaryKey) as AudioClip;
 
                 if (_clip2 == null)
                 {
-                    Debug.LogWarning("LocalizableAudioClip clip not found in Resources:" + key2);
+                    Debug.LogWarning("LocalizableAudioClip clip not found in Resources:" + secondaryKey);
                 }
                 else
                 {

@@ -56,7 +56,7 @@ public class ControllerStandaloneShoppingPanel : MonoBehaviour
     }
 
     public void HandleInGameShoppingButtonPressButNoCreditCard() {
-        const string str = "You haven't set up your credit card \ndetails for Apple Pay. \n\nGo to settings and set up your Apple Pay\n account before trying again";
-        ControllerPopup.instance.Show(str, true, 3f, false, false, null);
+        const string message = "You haven't set up your credit card \ndetails for Apple Pay. \n\nGo to settings and set up your Apple Pay\n account before trying again";
+        ControllerPopup.instance.Show(message, true, 3f, false, false, null);
     }
 }

@@ -120,13 +120,13 @@ public class DoctorGameEngine : MonoBehaviour {
 		currentApplicationState = targetState;
 
 		
-		ExaminationController ex;
+		ExaminationController examinationController;
 		switch(currentApplicationState)
 		{
 		case ApplicationState.ingame:			
 			// Only ingame triggers work here; any other state is just recorded.
-			ex = GetCurrentExaminationController();
-			ex.StartExamination();			
+			examinationController = GetCurrentExaminationController();
+			examinationController.StartExamination();			
 			break;		
 			
 		}		

@@ -61,12 +61,12 @@ public class RentazaConstants : MonoBehaviour {
 		// Destroys the whole GameObject of every other copy, not just the component, so anything
 		// else attached to a duplicate goes with it. A copy arriving with a newly loaded scene
 		// removes the copy kept from earlier scenes.
-		RentazaConstants[] handlers = FindObjectsOfType(typeof(RentazaConstants)) as RentazaConstants[];
+		RentazaConstants[] copies = FindObjectsOfType(typeof(RentazaConstants)) as RentazaConstants[];
 		
-		foreach (RentazaConstants handler in handlers)
+		foreach (RentazaConstants copy in copies)
 		{
-			if (handler!=this) 
-				Destroy(handler.gameObject);
+			if (copy!=this) 
+				Destroy(copy.gameObject);
 		}
 	}
 

@@ -696,9 +696,9 @@ public class WaitingRoomController : MonoBehaviour {
 			yield return targetRequest;
 			Debug.Log("targetIndex:"+targetIndex+",targetRequest:"+targetRequest+",requestXRayBoy:"+requestXRayBoy+",requestGirl:"+requestGirl);
 
-			GameObject instanceG = Instantiate(targetRequest.asset) as GameObject;
+			GameObject standupInstance = Instantiate(targetRequest.asset) as GameObject;
 			targetRequest = null;
-			targetPatient.afterEffectAnimation_Selected = instanceG.GetComponent(typeof(AfterEffectAnimation)) as AfterEffectAnimation;
+			targetPatient.afterEffectAnimation_Selected = standupInstance.GetComponent(typeof(AfterEffectAnimation)) as AfterEffectAnimation;
 			// Parked far off to the side at x = -100 until PlayStandupAnim parents and positions
 			// it, so it stays out of view for the frame in between.
 			targetPatient.afterEffectAnimation_Selected.transform.localPosition = new Vector3(-100f, targetPatient.afterEffectAnimation_Selected.transform.localPosition.y, 0f);
