@@ -104,8 +104,7 @@ public class DoctorGameEngine : MonoBehaviour {
 	}
 	
 	ExaminationController GetCurrentExaminationController () {
-		var c = Examinations[currentExaminationIndex].examinationController;
-		return c;
+		return Examinations[currentExaminationIndex].examinationController;
 	}
 	
 
@@ -121,13 +120,13 @@ public class DoctorGameEngine : MonoBehaviour {
 		currentApplicationState = targetState;
 
 		
-		ExaminationController ex;
+		ExaminationController examinationController;
 		switch(currentApplicationState)
 		{
 		case ApplicationState.ingame:			
 			// Only ingame triggers work here; any other state is just recorded.
-			ex = GetCurrentExaminationController();
-			ex.StartExamination();			
+			examinationController = GetCurrentExaminationController();
+			examinationController.StartExamination();			
 			break;		
 			
 		}		
